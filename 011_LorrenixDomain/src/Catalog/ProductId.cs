@@ -1,0 +1,14 @@
+namespace Lorrenix.Domain.Catalog;
+
+/// <summary>
+/// Identificativo univoco di un prodotto o servizio del catalogo.
+/// </summary>
+public sealed record ProductId(Guid Value)
+{
+    /// <summary>
+    /// Guid ids, unlike Company's Ulid, carry no creation order.
+    /// </summary>
+    public static ProductId New() => new(Guid.NewGuid());
+    public static ProductId Parse(string value) => new(Guid.Parse(value));
+    public override string ToString() => Value.ToString();
+}

@@ -1,0 +1,10 @@
+namespace Lorrenix.Domain.Customers;
+
+/// <summary>
+/// Whether a customer is a natural person or a company.
+/// </summary>
+public enum CustomerType
+{
+    Person,
+    Company
+}

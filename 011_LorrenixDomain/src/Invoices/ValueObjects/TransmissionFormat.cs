@@ -1,0 +1,10 @@
+namespace Lorrenix.Domain.Invoices.ValueObjects;
+
+/// <summary>
+/// Transmission format of an electronic invoice.
+/// </summary>
+public enum TransmissionFormat
+{
+    FPA12,
+    FPR12
+}

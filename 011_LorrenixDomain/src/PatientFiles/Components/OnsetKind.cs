@@ -1,0 +1,11 @@
+namespace Lorrenix.Domain.PatientFiles.Components;
+
+/// <summary>
+/// How pain or a problem began.
+/// </summary>
+public enum OnsetKind
+{
+    Traumatic,
+    Gradual,
+    Other
+}

@@ -1,0 +1,13 @@
+namespace Lorrenix.Domain.Privacy;
+
+/// <summary>
+/// Purpose a consent covers.
+/// </summary>
+public enum ConsentTreatmentCategory
+{
+    GeneralPersonalData,
+    MarketingCommunications,
+    ThirdPartyDataSharing,
+    ClinicalFile,
+    Other
+}

@@ -1,0 +1,14 @@
+namespace Lorrenix.Domain.Privacy;
+
+/// <summary>
+/// Processing state of a data-subject request.
+/// </summary>
+public enum DataSubjectRequestStatus
+{
+    Received,
+    InProgress,
+    Completed,
+    PartiallyCompleted,
+    Refused,
+    DeferredLegalHold
+}

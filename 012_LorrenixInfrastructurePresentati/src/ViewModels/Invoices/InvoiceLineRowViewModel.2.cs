@@ -1,0 +1,30 @@
+using Lorrenix.Application.Invoices.DTOs;
+
+namespace Lorrenix.Infrastructure.Presentation.ViewModels.Invoices;
+
+public sealed class InvoiceLineRowViewModel
+{
+    internal InvoiceLineDto Dto { get; }
+    public int LineNumber { get; }
+    public string Description { get; }
+    public string Quantity { get; }
+    public string UnitPrice { get; }
+    public string VatRate { get; }
+    public string VatNature { get; }
+    public string LineTotal { get; }
+
+    public InvoiceLineRowViewModel(InvoiceLineDto dto)
+    {
+        Dto = dto;
+        LineNumber = dto.LineNumber;
+        Description = dto.Description;
+        // TrimEnd drops the trailing space when the unit of measure is empty, e.g. "3.00 " becomes
+        // "3.00".
+        Quantity = $"{dto.Quantity:N2} {dto.UnitOfMeasure}".TrimEnd();
+        UnitPrice = $"{dto.UnitPrice.Amount:N2} {dto.UnitPrice.Currency}";
+        // N0 rounds the rate to a whole number, so 5.5 shows as "6%".
+        VatRate = $"{dto.VatRate:N0}%";
+        VatNature = dto.VatNature;
+        LineTotal = $"{dto.LineTotal.Amount:N2} {dto.LineTotal.Currency}";
+    }
+}

@@ -1,0 +1,7 @@
+using Avalonia.Controls;
+
+namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles.Editors;
+
+public partial class InstrumentalExamRowView : UserControl
+{
+}

@@ -1,0 +1,121 @@
+using System;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Data.Core;
+using Avalonia.Data;
+using Avalonia.Markup.Xaml.MarkupExtensions;
+using Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings;
+using Avalonia.Media;
+
+namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
+
+public partial class PatientFileDetailView : UserControl
+{
+    private partial class XamlClosure_32
+    {
+        /// <summary>
+        /// Builds the life-history section: a stack of captions, each followed by a multi-line text
+        /// box bound to one property of the data context.
+        /// </summary>
+        public static object Build_43(IServiceProvider serviceProvider)
+        {
+            TextBox CreateMultilineTextBox(IPropertyInfo property, double height)
+            {
+                // AcceptsReturn keeps Enter inside the field as a new line. The fixed height lets
+                // long text scroll inside the box instead of growing the panel.
+                var textBox = new TextBox
+                {
+                    AcceptsReturn = true,
+                    Height = height
+                };
+                // The INPC accessor lets the text box refresh when the bound property raises
+                // PropertyChanged; otherwise it would show only the first value read.
+                var binding = new CompiledBindingExtension(new CompiledBindingPathBuilder()
+                    .Property(property, PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                    .Build());
+                // ProvideValue needs the service provider passed to Build_43 so the binding
+                // resolves against the surrounding data context; the helper therefore stays a
+                // local function capturing it.
+                textBox.Bind(TextBox.TextProperty, binding.ProvideValue(serviceProvider));
+                return textBox;
+            }
+
+            var panel = new StackPanel { Spacing = 10 };
+
+            panel.Children.Add(new TextBlock
+            {
+                Text = "Infanzia e adolescenza",
+                FontWeight = FontWeight.SemiBold
+            });
+            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.ChildhoodAndAdolescencePropertyInfo(), 100));
+
+            panel.Children.Add(new TextBlock { Text = "Istruzione e formazione" });
+            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.EducationAndTrainingPropertyInfo(), 60));
+
+            panel.Children.Add(new TextBlock { Text = "Carriera" });
+            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.CareerPropertyInfo(), 60));
+
+            panel.Children.Add(new TextBlock { Text = "Vita affettiva e relazionale" });
+            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.RelationshipsPropertyInfo(), 80));
+
+            panel.Children.Add(new TextBlock { Text = "Famiglia di origine" });
+            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.FamilyOfOriginPropertyInfo(), 80));
+
+            panel.Children.Add(new TextBlock { Text = "Famiglia attuale" });
+            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.CurrentFamilyPropertyInfo(), 80));
+
+            var genogramHint = new TextBlock
+            {
+                Text = "(Widget genogramma interattivo: futuro)",
+                FontSize = 11,
+                FontStyle = FontStyle.Italic
+            };
+            // Bound as a resource observable rather than set once, so the hint's colour follows
+            // theme changes at runtime.
+            genogramHint.Bind(TextBlock.ForegroundProperty, genogramHint.GetResourceObservable("TextFillColorTertiaryBrush"));
+            panel.Children.Add(genogramHint);
+
+            return panel;
+        }
+
+        /// <summary>
+        /// Builds the personality section the same way as Build_43, with its own copy of the
+        /// text-box helper.
+        /// </summary>
+        public static object Build_44(IServiceProvider serviceProvider)
+        {
+            TextBox CreateMultilineTextBox(IPropertyInfo property, double height)
+            {
+                var textBox = new TextBox
+                {
+                    AcceptsReturn = true,
+                    Height = height
+                };
+                var binding = new CompiledBindingExtension(new CompiledBindingPathBuilder()
+                    .Property(property, PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
+                    .Build());
+                textBox.Bind(TextBox.TextProperty, binding.ProvideValue(serviceProvider));
+                return textBox;
+            }
+
+            var panel = new StackPanel { Spacing = 10 };
+
+            panel.Children.Add(new TextBlock
+            {
+                Text = "Tratti caratteriali (uno per riga)",
+                FontWeight = FontWeight.SemiBold
+            });
+            // The caption asks for one trait per line, so these text boxes keep AcceptsReturn for
+            // entering several lines.
+            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.CharacterTraitsPropertyInfo(), 100));
+
+            panel.Children.Add(new TextBlock { Text = "Meccanismi di coping (uno per riga)" });
+            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.CopingMechanismsPropertyInfo(), 100));
+
+            panel.Children.Add(new TextBlock { Text = "Risorse personali e interessi" });
+            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.PersonalResourcesPropertyInfo(), 80));
+
+            return panel;
+        }
+    }
+}
