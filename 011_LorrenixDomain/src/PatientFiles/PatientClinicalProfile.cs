@@ -167,7 +167,7 @@ public sealed class PatientClinicalProfile : Entity<PatientClinicalProfileId>
 
             // A section set to null is Cleared. A section added where none existed is Updated with
             // a null snapshot.
-            var changeKind = next is null ? ComponentChangeKind.Cleared : ComponentChangeKind.Updated;
+            var changeKind = next is null ? ComponentChangeKind.Cleared : ComponentChangeKind.Set;
             // Serialized with the runtime type, so all of the section's properties are written,
             // not only those of the declared type.
             var snapshotJson = previous is null
@@ -189,7 +189,7 @@ public sealed class PatientClinicalProfile : Entity<PatientClinicalProfileId>
         // Draft file remains Draft.
         if (changedCodes.Count == 0)
         {
-            return ErrorOrFactory.From<IReadOnlyList<AnamnesisComponentCode>>([]);
+            return ErrorOrFactory.From<IReadOnlyList<AnamnesisComponentCode>>(Array.Empty<AnamnesisComponentCode>());
         }
 
         // The whole incoming bundle replaces the current one, including the sections that did not

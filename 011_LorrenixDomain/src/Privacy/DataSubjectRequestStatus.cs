@@ -10,5 +10,7 @@ public enum DataSubjectRequestStatus
     Completed,
     PartiallyCompleted,
     Refused,
-    DeferredLegalHold
+    DeferredLegalHold,
+    Restricted,
+    Rectified
 }

@@ -1,0 +1,7 @@
+namespace Lorrenix.Domain.PatientFiles.Components;
+
+public sealed record AllergyItem(
+    string Allergen,
+    AllergyCategory Category,
+    string? Severity = null,
+    string? Reaction = null);
