@@ -33,7 +33,7 @@ public sealed class AppointmentDurationResolver : IAppointmentDurationResolver
     public async Task<int?> ResolveAsync(Guid? productId, IReadOnlyList<Guid> resourceIds, CancellationToken ct = default)
     {
         // With the catalog module off, the product is ignored even when an id is given.
-        if (productId is not null && _modules.IsEnabled(LorrenixModule.ProductsCatalog))
+        if (productId is not null && _modules.IsEnabled(LorrenixModule.ProductCatalog))
         {
             var product = await _products.FindByIdAsync(new ProductId(productId.Value), ct);
             if (product?.DefaultDurationMinutes is { } productDuration)

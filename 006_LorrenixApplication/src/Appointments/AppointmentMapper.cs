@@ -17,7 +17,7 @@ internal static class AppointmentMapper
                 // An id with no match still yields a placeholder entry named "—", so the list
                 // keeps one entry per id in ResourceIds.
                 var resource = allResources.FirstOrDefault(x => x.Id.Value == rid);
-                if (resource is null) return new AppointmentResourceDto(rid, "—", ResourceType.Location, null, false, null, null, null);
+                if (resource is null) return new AppointmentResourceDto(rid, "—", ResourceType.Space, null, false, null, null, null);
                 return ToResourceDto(resource);
             })
             .ToList();

@@ -10,7 +10,7 @@ internal static class PatientFileMapper
         // Ids are sent as strings. A null LastUpdatedBy stays null, and history keeps the order
         // History yields.
         return new PatientFileDto(
-            ProfileId: profile.Id.ToString(),
+            Id: profile.Id.ToString(),
             PatientCustomerId: profile.PatientCustomerId.ToString(),
             OwnerOperatorId: profile.OwnerOperatorId.Value,
             Profile: profile.Profile,
@@ -52,7 +52,7 @@ internal static class PatientFileMapper
             .Count(c => profile.Components.GetByCode(c) is not null);
 
         return new PatientFileSummaryDto(
-            ProfileId: profile.Id.ToString(),
+            Id: profile.Id.ToString(),
             PatientCustomerId: profile.PatientCustomerId.ToString(),
             PatientDisplayName: patientDisplayName,
             OwnerOperatorId: profile.OwnerOperatorId.Value,
@@ -60,6 +60,6 @@ internal static class PatientFileMapper
             Status: profile.Status,
             OpenedAt: profile.OpenedAt,
             LastUpdatedAt: profile.LastUpdatedAt,
-            PopulatedComponentsCount: populatedCount);
+            CompletedComponentsCount: populatedCount);
     }
 }

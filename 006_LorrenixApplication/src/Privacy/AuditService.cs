@@ -46,7 +46,7 @@ public sealed class AuditService : IAuditService
         try
         {
             // With the privacy module disabled, nothing is recorded.
-            if (!_modules.IsEnabled(LorrenixModule.Privacy))
+            if (!_modules.IsEnabled(LorrenixModule.DataPrivacy))
                 return;
 
             // When the caller supplies a display name, the customer lookup and the person-only

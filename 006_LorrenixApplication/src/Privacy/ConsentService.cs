@@ -30,7 +30,7 @@ public sealed class ConsentService : IConsentService
     public async Task<IReadOnlyList<ConsentItemDto>> GetActiveItemsAsync(
         CancellationToken ct = default)
     {
-        if (!_modules.IsEnabled(LorrenixModule.Privacy))
+        if (!_modules.IsEnabled(LorrenixModule.DataPrivacy))
             return [];
 
         var definition = await _definitions.GetOrCreateAsync(ct);
@@ -47,7 +47,7 @@ public sealed class ConsentService : IConsentService
         CustomerId customerId,
         CancellationToken ct = default)
     {
-        if (!_modules.IsEnabled(LorrenixModule.Privacy))
+        if (!_modules.IsEnabled(LorrenixModule.DataPrivacy))
             return null;
 
         // Only the latest record counts; older records are never consulted.
@@ -60,7 +60,7 @@ public sealed class ConsentService : IConsentService
         ConsentTreatmentCategory category,
         CancellationToken ct = default)
     {
-        if (!_modules.IsEnabled(LorrenixModule.Privacy))
+        if (!_modules.IsEnabled(LorrenixModule.DataPrivacy))
             return false;
 
         var record = await _records.GetLatestByCustomerAsync(customerId, ct);

@@ -23,8 +23,8 @@ internal static class PurchaseInvoiceMapper
         return new PurchaseInvoiceSummaryDto(
             Id: invoiceId,
             CompanyId: companyId,
-            AnagraficaId: anagraficaId,
-            SupplierDisplayName: displayName,
+            SupplierId: anagraficaId!,
+            SupplierName: displayName!,
             SupplierDocumentNumber: invoice.SupplierDocumentNumber,
             IssueDate: invoice.IssueDate,
             ReceiptDate: invoice.ReceiptDate,
@@ -60,8 +60,8 @@ internal static class PurchaseInvoiceMapper
         return new PurchaseInvoiceDetailDto(
             Id: summary.Id,
             CompanyId: summary.CompanyId,
-            AnagraficaId: summary.AnagraficaId,
-            SupplierDisplayName: summary.SupplierDisplayName,
+            SupplierId: summary.SupplierId,
+            SupplierName: summary.SupplierName,
             SupplierDocumentNumber: summary.SupplierDocumentNumber,
             IssueDate: summary.IssueDate,
             ReceiptDate: summary.ReceiptDate,

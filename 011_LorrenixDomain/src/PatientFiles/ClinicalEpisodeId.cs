@@ -7,7 +7,8 @@ public sealed record ClinicalEpisodeId(Ulid Value)
 {
     public static ClinicalEpisodeId New() => new(Ulid.NewUlid());
 
-    public static ClinicalEpisodeId Parse(string value) => new(Ulid.Parse(value));
+    public static ClinicalEpisodeId Parse(string value) =>
+        Ulid.TryParse(value, out var ulid) ? new(ulid) : throw new FormatException($"Identificativo episodio non valido: '{value}'.");
 
     public override string ToString() => Value.ToString();
 }

@@ -7,7 +7,8 @@ public sealed record PatientClinicalProfileId(Ulid Value)
 {
     public static PatientClinicalProfileId New() => new(Ulid.NewUlid());
 
-    public static PatientClinicalProfileId Parse(string value) => new(Ulid.Parse(value));
+    public static PatientClinicalProfileId Parse(string value) =>
+        Ulid.TryParse(value, out var ulid) ? new(ulid) : throw new FormatException($"Identificativo cartella non valido: '{value}'.");
 
     public override string ToString() => Value.ToString();
 }

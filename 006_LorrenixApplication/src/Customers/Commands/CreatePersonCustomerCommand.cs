@@ -20,7 +20,7 @@ public sealed record CreatePersonCustomerCommand(
     string? SdiCode = null,
     string? PecAddress = null) : IRequest<ErrorOr<CustomerDto>>, IAuditableRequest<ErrorOr<CustomerDto>>
 {
-    public AuditActionType Action => AuditActionType.Create;
+    public AuditActionType Action => AuditActionType.CustomerCreated;
 
     /// <summary>
     /// An audit target is produced only for a successful response describing a person whose Id

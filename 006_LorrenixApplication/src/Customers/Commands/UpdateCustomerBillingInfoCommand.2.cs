@@ -8,13 +8,6 @@ using Synaptrix;
 
 namespace Lorrenix.Application.Customers.Commands;
 
-public sealed record UpdateCustomerBillingInfoCommand(
-    string CustomerId,
-    string? FiscalCode,
-    string? VatNumber,
-    string? SdiCode,
-    string? PecAddress) : IRequest<ErrorOr<Updated>>;
-
 /// <summary>
 /// Checks run in a fixed order: the id format first, then whether the customer exists, then the
 /// billing values. An unknown customer is reported before any format error, and nothing is saved if

@@ -11,19 +11,19 @@ public sealed record GetCustomerByIdQuery(string Id)
     : IRequest<ErrorOr<CustomerDto>>,
       IAuditableRequest<ErrorOr<CustomerDto>>
 {
-    public AuditActionType Action => AuditActionType.CustomerRead;
+    public AuditActionType Action => AuditActionType.CustomerViewed;
 
     /// <summary>
     /// Only a successful read of an individual customer yields an audit target. Errors, other
     /// customer types and an Id that fails to parse as a ULID produce none.
     /// </summary>
     public AuditTarget? ResolveTarget(ErrorOr<CustomerDto> response) =>
-        response.IsError || response.Value.Type != CustomerType.Individual
+        response.IsError || response.Value.Type != CustomerType.Person
             ? null
             : Ulid.TryParse(response.Value.Id, out var ulid)
                 ? new AuditTarget(
                     CustomerId: new CustomerId(ulid),
-                    SubjectDisplayName: response.Value.DisplayName)
+                    CustomerDisplayName: response.Value.DisplayName)
                 : null;
 }
 

@@ -35,7 +35,7 @@ public sealed record CreateInvoiceCommand(
 
         return new AuditTarget(
             CustomerId: new CustomerId(customerUlid),
-            ResourceType: "Invoice",
-            ResourceId: invoiceGuid);
+            RelatedEntityType: "Invoice",
+            RelatedEntityId: invoiceGuid);
     }
 }

@@ -69,7 +69,7 @@ internal sealed class MarkInvoiceReadyToSendCommandHandler(
         // recipient code or PEC.
         var supplierSnapshotResult = PartySnapshot.Create(
             countryCode: supplierInfo.CountryCode,
-            vatNumber: supplierInfo.VatId,
+            vatId: supplierInfo.VatId,
             fiscalCode: supplierInfo.FiscalCode,
             companyName: supplierInfo.CompanyName,
             firstName: supplierInfo.FirstName,
@@ -80,7 +80,7 @@ internal sealed class MarkInvoiceReadyToSendCommandHandler(
             postalCode: supplierInfo.PostalCode,
             city: supplierInfo.City,
             province: supplierInfo.Province,
-            country: supplierInfo.Country);
+            addressCountry: supplierInfo.Country);
 
         if (supplierSnapshotResult.IsError)
         {
@@ -121,7 +121,7 @@ internal sealed class MarkInvoiceReadyToSendCommandHandler(
             // always null for the customer.
             var snapshotResult = PartySnapshot.Create(
                 countryCode: vatNumber?.CountryCode ?? "IT",
-                vatNumber: vatNumber?.Number,
+                vatId: vatNumber?.Number,
                 fiscalCode: customer.BillingInfo?.FiscalCode?.Value,
                 companyName: customer.CompanyName?.Name,
                 firstName: customer.PersonName?.FirstName,
@@ -132,9 +132,9 @@ internal sealed class MarkInvoiceReadyToSendCommandHandler(
                 postalCode: address.PostalCode,
                 city: address.City,
                 province: address.Province,
-                country: address.Country,
-                codiceDestinatario: customer.BillingInfo?.SdiCode,
-                pec: customer.BillingInfo?.PecAddress);
+                addressCountry: address.Country,
+                sdiCode: customer.BillingInfo?.SdiCode,
+                pecAddress: customer.BillingInfo?.PecAddress);
 
             if (snapshotResult.IsError)
             {

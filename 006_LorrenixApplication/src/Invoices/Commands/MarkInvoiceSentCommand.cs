@@ -43,11 +43,10 @@ internal sealed class MarkInvoiceSentCommandHandler(IInvoiceRepository repositor
         }
 
         var transmissionResult = TransmissionData.Create(
-            sdiProgressiveId: request.ProgressiveId,
+            progressiveId: request.ProgressiveId,
             format: format,
             destinationCode: request.DestinationCode,
-            pecDestination: request.PecDestination,
-            transmissionFilename: string.Empty);
+            pecDestination: request.PecDestination);
 
         if (transmissionResult.IsError)
         {

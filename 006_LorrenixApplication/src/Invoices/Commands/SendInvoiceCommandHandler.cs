@@ -119,7 +119,7 @@ namespace Lorrenix.Application.Invoices.Commands
         invoiceId: invoice.Id.ToString(),
         invoiceNumber: invoice.Number,
         xmlContent: xmlContent,
-        cloudId: cloudId,
+        companyCloudId: cloudId,
         cancellationToken: cancellationToken);
       if (sendResult.IsError)
       {
@@ -202,7 +202,7 @@ namespace Lorrenix.Application.Invoices.Commands
       // A six-character code selects the PA format. Seven characters, or an empty or missing code,
       // select FPR12.
       var isB2G = sdiCode.Length == 6;
-      return isB2G ? TransmissionFormat.PA : TransmissionFormat.FPR12;
+      return isB2G ? TransmissionFormat.FPA12 : TransmissionFormat.FPR12;
     }
 
     private static string ResolveDestinationCode(PartySnapshot? customer)

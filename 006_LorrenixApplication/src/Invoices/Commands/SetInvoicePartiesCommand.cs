@@ -86,7 +86,7 @@ namespace Lorrenix.Application.Invoices.Commands
         postalCode: supplierInfo.PostalCode,
         city: supplierInfo.City,
         province: supplierInfo.Province,
-        country: supplierInfo.Country);
+        addressCountry: supplierInfo.Country);
       if (supplierSnapshotResult.IsError)
       {
         return supplierSnapshotResult.Errors;
@@ -107,7 +107,7 @@ namespace Lorrenix.Application.Invoices.Commands
         var customer = customerResult.Value;
         // The registered address is preferred, otherwise the first one in the list. A customer
         // without addresses fails validation.
-        var address = customer.Addresses.FirstOrDefault(a => a.Type == AddressType.Registered)
+        var address = customer.Addresses.FirstOrDefault(a => a.Type == AddressType.RegisteredOffice)
                       ?? customer.Addresses.FirstOrDefault();
         if (address is null)
         {
@@ -128,8 +128,8 @@ namespace Lorrenix.Application.Invoices.Commands
           postalCode: address.PostalCode,
           city: address.City,
           province: address.Province,
-          country: address.Country,
-          emailAddress: null,
+          addressCountry: address.Country,
+          email: null,
           sdiCode: customer.BillingInfo?.SdiCode,
           pecAddress: customer.BillingInfo?.PecAddress);
         if (customerSnapshotResult.IsError)

@@ -86,7 +86,7 @@ internal sealed class SetInvoiceRivalsaCommandHandler(IInvoiceRepository reposit
         var rivalsaResult = Rivalsa.Create(
             tipoCassa: request.TipoCassa,
             rate: request.Rate.Value,
-            taxableBaseOnWhichApplied: baseResult.Value,
+            taxableBase: baseResult.Value,
             vatRate: request.VatRate,
             subjectToWithholding: request.SubjectToWithholding);
 

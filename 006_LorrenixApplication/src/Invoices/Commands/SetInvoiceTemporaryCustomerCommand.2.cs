@@ -7,32 +7,6 @@ using Ulid = System.Ulid;
 namespace Lorrenix.Application.Invoices.Commands;
 
 /// <summary>
-/// Aggiorna lo snapshot del cliente su una fattura.
-/// Utilizzato in due scenari:
-/// <list type="bullet">
-///   <item>Cambio del cliente selezionato (anagrafica <see cref="Lorrenix.Domain.Customers.Customer"/>).</item>
-///   <item>Inserimento o modifica dei dati del cliente temporaneo (non in anagrafica).</item>
-/// </list>
-/// </summary>
-public sealed record SetInvoiceTemporaryCustomerCommand(
-    string InvoiceId,
-    CountryCode CountryCode,
-    string? VatId,
-    string? FiscalCode,
-    string? CompanyName,
-    string? FirstName,
-    string? LastName,
-    string? Street,
-    string? StreetNumber,
-    string? PostalCode,
-    string? City,
-    string? Province,
-    string? AddressCountry,
-    string? Email,
-    string? SdiCode,
-    string? PecAddress) : IRequest<ErrorOr<Success>>;
-
-/// <summary>
 /// Loads the invoice, builds a new customer snapshot from the request, replaces it on the invoice
 /// and stores the invoice. Any failing step returns its errors at once, so nothing is stored unless
 /// every step succeeds.

@@ -13,7 +13,7 @@ namespace Lorrenix.Application.Invoices.Queries;
 public sealed record GetInvoiceByIdQuery(string Id)
     : IRequest<ErrorOr<InvoiceDto>>, IAuditableRequest<ErrorOr<InvoiceDto>>
 {
-    public AuditActionType Action => AuditActionType.Read;
+    public AuditActionType Action => AuditActionType.InvoiceViewed;
 
     /// <summary>
     /// No audit target is produced when the query failed, the DTO has no customer, the customer id
@@ -26,9 +26,8 @@ public sealed record GetInvoiceByIdQuery(string Id)
             ? null
             : new AuditTarget(
                 new CustomerId(cUlid),
-                CompanyId: null,
-                ResourceId: resourceId,
-                ResourceType: "Invoice");
+                RelatedEntityId: resourceId,
+                RelatedEntityType: "Invoice");
 }
 
 /// <summary>Pure data movement: no Synapse notifications.</summary>

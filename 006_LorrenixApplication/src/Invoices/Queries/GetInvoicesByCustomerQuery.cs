@@ -24,7 +24,7 @@ internal sealed class GetInvoicesByCustomerQueryHandler
     {
         // CustomerId goes to the repository as the raw string with no ULID check, so an unknown or
         // malformed id reaches the repository as-is.
-        ErrorOr<IReadOnlyList<Invoice>> entities = await _repository.GetByCustomerIdAsync(request.CustomerId, cancellationToken);
+        ErrorOr<IReadOnlyList<Invoice>> entities = await _repository.GetByCustomerAsync(Lorrenix.Domain.Customers.CustomerId.Parse(request.CustomerId), cancellationToken);
         if (entities.IsError)
         {
             return entities.Errors;

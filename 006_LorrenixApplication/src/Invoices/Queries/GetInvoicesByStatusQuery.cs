@@ -24,7 +24,7 @@ internal sealed class GetInvoicesByStatusQueryHandler
     {
         // Status is forwarded as the raw request string. How it is matched against stored statuses
         // is left entirely to the repository.
-        ErrorOr<IReadOnlyList<Invoice>> entities = await _repository.GetByStatusAsync(request.Status, cancellationToken);
+        ErrorOr<IReadOnlyList<Invoice>> entities = await _repository.GetByStatusAsync(Enum.Parse<InvoiceStatus>(request.Status), cancellationToken);
         if (entities.IsError)
         {
             return entities.Errors;

@@ -24,7 +24,7 @@ internal sealed class GetInvoicesByYearQueryHandler
     {
         // CompanyId and Year are forwarded without validation, so any int, including zero or
         // negative, reaches the repository.
-        ErrorOr<IReadOnlyList<Invoice>> entities = await _repository.GetByYearAsync(request.CompanyId, request.Year, cancellationToken);
+        ErrorOr<IReadOnlyList<Invoice>> entities = await _repository.GetByCompanyAndYearAsync(Lorrenix.Domain.Companies.CompanyId.Parse(request.CompanyId), request.Year, cancellationToken);
         if (entities.IsError)
         {
             return entities.Errors;

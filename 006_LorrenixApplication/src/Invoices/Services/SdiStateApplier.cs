@@ -56,7 +56,7 @@ public static class SdiStateApplier
             case "CONS":
             case "NONC":
                 // RC | NE → CONSEGNATA (already Delivered → no-op).
-                if (invoice.Status == InvoiceStatus.Issued)
+                if (invoice.Status == InvoiceStatus.Sent)
                 {
                     ErrorOr<Success> result = invoice.MarkDelivered();
                     if (result.IsError)
@@ -73,7 +73,7 @@ public static class SdiStateApplier
                 // Accepted → no-op). DECO is not an emitted fiscal
                 // document but is persisted as the aggregate's Accepted
                 // outcome.
-                if (invoice.Status == InvoiceStatus.Issued)
+                if (invoice.Status == InvoiceStatus.Sent)
                 {
                     // Accept only runs from Delivered, so an Issued invoice is promoted first. If
                     // Accept then fails, the errors are returned with the aggregate already at
@@ -102,7 +102,7 @@ public static class SdiStateApplier
             case "ERRO":
                 // NE rejection / transmission error → RIFIUTATA
                 // (already Rejected → no-op).
-                if (invoice.Status == InvoiceStatus.Issued ||
+                if (invoice.Status == InvoiceStatus.Sent ||
                     invoice.Status == InvoiceStatus.Delivered)
                 {
                     // Only Issued and Delivered can be rejected. A rejection notice for an

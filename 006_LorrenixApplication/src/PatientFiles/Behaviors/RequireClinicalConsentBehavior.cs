@@ -43,7 +43,7 @@ public sealed class RequireClinicalConsentBehavior<TRequest, TResponse> : IPipel
 
         // Con modulo consenso spento il gate non si applica; con cartella spenta
         // nemmeno.
-        if (!_modules.IsEnabled(LorrenixModule.Consent)
+        if (!_modules.IsEnabled(LorrenixModule.DataPrivacy)
             || !_modules.IsEnabled(LorrenixModule.PatientFiles))
         {
             return await next(cancellationToken);

@@ -15,17 +15,12 @@ public static class ProfessionComposition
     /// </summary>
     private static readonly IReadOnlyList<AnamnesisComponentCode> _osteopata =
     [
-        AnamnesisComponentCode.Odontoiatrica,
-        AnamnesisComponentCode.Dietetica,
-        AnamnesisComponentCode.Intestinale,
-        AnamnesisComponentCode.Ginecologica,
-        AnamnesisComponentCode.Urologica,
-        AnamnesisComponentCode.Cardiovascolare
+        AnamnesisComponentCode.RevisioneSistemiOsteopatica
     ];
 
     private static readonly IReadOnlyList<AnamnesisComponentCode> _fisioterapista =
     [
-        AnamnesisComponentCode.Cardiovascolare
+        AnamnesisComponentCode.RevisioneSistemiMedica
     ];
 
     /// <summary>

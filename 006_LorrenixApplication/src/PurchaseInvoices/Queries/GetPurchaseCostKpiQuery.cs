@@ -31,9 +31,9 @@ internal sealed class GetPurchaseCostKpiQueryHandler
 
         var allYearInvoices = await _repository.GetByCompanyAsync(
             new CompanyId(companyUlid),
-            dateFrom: dateFrom,
-            dateTo: dateTo,
-            statusFilter: null,
+            from: dateFrom,
+            to: dateTo,
+            status: null,
             cancellationToken);
 
         // Drafts and discarded invoices never count toward costs.

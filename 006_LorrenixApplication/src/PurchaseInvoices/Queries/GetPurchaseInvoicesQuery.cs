@@ -19,7 +19,9 @@ internal sealed class GetPurchaseInvoicesQueryHandler(IPurchaseInvoiceRepository
     public async ValueTask<ErrorOr<IReadOnlyList<PurchaseInvoiceSummaryDto>>> Handle(
         GetPurchaseInvoicesQuery request, CancellationToken cancellationToken)
     {
-        var invoices = await repository.GetByCompanyAsync(request.CompanyId, request.From, request.To, request.Status);
+        var invoices = await repository.GetByCompanyAsync(
+            Lorrenix.Domain.Companies.CompanyId.Parse(request.CompanyId), request.From, request.To,
+            request.Status is null ? null : Enum.Parse<PurchaseInvoiceStatus>(request.Status));
 
         // Newest issue date first. OrderByDescending is stable, so invoices on the same date keep
         // the repository's order. No matches give an empty list, not an error.

@@ -36,19 +36,6 @@ public sealed class RemoteAccessSettingsDto
 }
 
 /// <summary>
-/// Riepilogo stato accesso remoto per il pannello impostazioni.
-/// </summary>
-public sealed record RemoteAccessStatusDto(
-	bool IsEnabled,
-	Guid AppKey,
-	bool IsHostRunning,
-	bool LastNatMappingSucceeded,
-	string? LastNatProtocol,
-	string? PublicIp,
-	int? ExternalPort,
-	int LocalPort);
-
-/// <summary>
 /// Vista minimale di un client remoto registrato per la lista in Settings.
 /// </summary>
 public sealed record RemoteClientDto(

@@ -32,7 +32,7 @@ internal sealed class CreateAppointmentCommandHandler
     {
         // The module check runs first, so a disabled module yields Forbidden even when the subject
         // data is also invalid.
-        if (!_modules.IsEnabled(LorrenixModule.Appuntamenti))
+        if (!_modules.IsEnabled(LorrenixModule.Appointments))
             return Error.Forbidden("Appointments.ModuleDisabled", "Modulo Appuntamenti non attivo.");
         var subjectResult = AppointmentSubject.Create(
             request.SubjectDisplayName,

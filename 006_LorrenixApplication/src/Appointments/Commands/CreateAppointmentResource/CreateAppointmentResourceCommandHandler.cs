@@ -21,7 +21,7 @@ internal sealed class CreateAppointmentResourceCommandHandler : IRequestHandler<
     {
         // Refused with Forbidden when the Appuntamenti module is off, before an id is generated or
         // anything is stored.
-        if (!_modules.IsEnabled(LorrenixModule.Appuntamenti))
+        if (!_modules.IsEnabled(LorrenixModule.Appointments))
             return Error.Forbidden("Appointments.ModuleDisabled", "Modulo Appuntamenti non attivo.");
 
         var id = AppointmentResourceId.New();

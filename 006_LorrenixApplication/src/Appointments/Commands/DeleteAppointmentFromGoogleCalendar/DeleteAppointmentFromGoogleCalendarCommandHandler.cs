@@ -41,7 +41,7 @@ internal sealed class DeleteAppointmentFromGoogleCalendarCommandHandler
         CancellationToken cancellationToken)
     {
         // With the module off or no calendar connected, nothing is touched, not even the mapping.
-        if (!_modules.IsEnabled(LorrenixModule.ConnettoriSocial))
+        if (!_modules.IsEnabled(LorrenixModule.GoogleCalendarSync))
             return Result.Success;
 
         var settings = await _settings.GetAsync(cancellationToken);

@@ -85,7 +85,7 @@ internal sealed class RecordAppointmentOutcomeCommandHandler(
         {
             // Cancelled removes the calendar copy. Outcomes other than Cancelled and Rescheduled
             // leave it unchanged.
-            case AppointmentOutcome.Cancelled:
+            case AppointmentOutcome.NoShow:
                 externalSync.NotifyDeleted(appointment.Id.Value);
                 break;
             case AppointmentOutcome.Rescheduled:
@@ -102,7 +102,7 @@ internal sealed class RecordAppointmentOutcomeCommandHandler(
 
         // GDPR art. 5.2 — "consulted": audit SOLO se il modulo Customers e' ON
         // e la prenotazione e' collegata a un cliente.
-        if (modules.IsEnabled(LorrenixModule.Customers) && appointment.Subject.LinkedCustomerId is not null)
+        if (modules.IsEnabled(LorrenixModule.DataPrivacy) && appointment.Subject.LinkedCustomerId is not null)
         {
             // The audit runs only when the Customers module is enabled and the booking is linked
             // to a customer, and it records no actor.
@@ -110,10 +110,10 @@ internal sealed class RecordAppointmentOutcomeCommandHandler(
             await audit.RecordAsync(
                 AuditActionType.AppointmentOutcomeRecorded,
                 customerId,
-                actorOperatorId: null,
+                customerDisplayName: null,
                 relatedEntityId: appointment.Id.Value,
                 relatedEntityType: nameof(Appointment),
-                detail: null,
+                notes: null,
                 cancellationToken);
         }
 

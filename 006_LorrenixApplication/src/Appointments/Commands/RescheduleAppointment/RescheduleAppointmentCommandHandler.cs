@@ -29,8 +29,8 @@ internal sealed class RescheduleAppointmentCommandHandler(
         var result = appointment.Reschedule(
             request.NewStart,
             request.NewEnd,
-            rescheduledByOperatorId: op?.Id,
-            rescheduledByOperatorName: op?.Name,
+            changedByOperatorId: op?.Id,
+            changedByOperatorName: op?.Name,
             reason: request.Reason);
         if (result.IsError)
         {

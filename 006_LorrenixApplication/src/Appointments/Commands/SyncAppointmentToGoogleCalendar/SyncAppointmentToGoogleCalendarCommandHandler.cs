@@ -28,7 +28,7 @@ internal sealed class SyncAppointmentToGoogleCalendarCommandHandler(
     {
         // If the module is off, the calendar is not connected or has no id, or the appointment is
         // gone, nothing is written.
-        if (!modules.IsEnabled(LorrenixModule.GoogleCalendar))
+        if (!modules.IsEnabled(LorrenixModule.GoogleCalendarSync))
             return Result.Success;
 
         Lorrenix.Application.Settings.GoogleCalendar.DTOs.GoogleCalendarSettingsDto snapshot =
@@ -49,7 +49,7 @@ internal sealed class SyncAppointmentToGoogleCalendarCommandHandler(
         if (tokensResult.IsError)
         {
             GoogleCalendarEventMapping pending = existing ?? GoogleCalendarEventMapping.Create(
-                appointmentId, gCalEventId: string.Empty, GCalSyncStatus.Pending, lastSyncedAt: null, lastError: tokensResult.FirstError.Description);
+                appointmentId, gcalEventId: string.Empty, GCalSyncStatus.PendingSync, lastSyncedAt: null, errorMessage: tokensResult.FirstError.Description);
             // Also applied to a newly created mapping, so new and existing records end up in the
             // same Pending state.
             pending.MarkPending(tokensResult.FirstError.Description);
@@ -72,7 +72,7 @@ internal sealed class SyncAppointmentToGoogleCalendarCommandHandler(
             if (createResult.IsError)
             {
                 GoogleCalendarEventMapping pending = existing ?? GoogleCalendarEventMapping.Create(
-                    appointmentId, gCalEventId: string.Empty, GCalSyncStatus.Pending, lastSyncedAt: null, lastError: createResult.FirstError.Description);
+                    appointmentId, gcalEventId: string.Empty, GCalSyncStatus.PendingSync, lastSyncedAt: null, errorMessage: createResult.FirstError.Description);
                 pending.MarkPending(createResult.FirstError.Description);
                 await mappings.UpsertAsync(pending, cancellationToken);
                 return Result.Success;

@@ -18,7 +18,7 @@ internal sealed class GetExternalGoogleCalendarEventsQueryHandler(
         GetExternalGoogleCalendarEventsQuery request, CancellationToken cancellationToken)
     {
         // Module-off or not configured -> no overlay; the UI stays internal-only.
-        if (!modules.IsEnabled(LorrenixModule.GoogleCalendar))
+        if (!modules.IsEnabled(LorrenixModule.GoogleCalendarSync))
         {
             return Array.Empty<GCalEventDto>();
         }

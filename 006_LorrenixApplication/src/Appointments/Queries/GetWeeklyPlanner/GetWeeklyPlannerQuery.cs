@@ -42,15 +42,15 @@ internal sealed class GetWeeklyPlannerQueryHandler : IRequestHandler<GetWeeklyPl
         // appointment.
         List<PlannerLaneDto> lanes = groupingMode switch
         {
-            Lorrenix.Domain.Appointments.PlannerGroupingMode.ByExam =>
+            Lorrenix.Domain.Appointments.PlannerGroupingMode.Equipment =>
                 BuildResourceLanes(allDtos,
-                    allResources.Where(r => r.Type == Lorrenix.Domain.Appointments.ResourceType.Exam).ToList()),
-            Lorrenix.Domain.Appointments.PlannerGroupingMode.ByLocation =>
+                    allResources.Where(r => r.Type == Lorrenix.Domain.Appointments.ResourceType.Equipment).ToList()),
+            Lorrenix.Domain.Appointments.PlannerGroupingMode.Space =>
                 BuildResourceLanes(allDtos,
-                    allResources.Where(r => r.Type == Lorrenix.Domain.Appointments.ResourceType.Location).ToList()),
-            Lorrenix.Domain.Appointments.PlannerGroupingMode.OperatorCalendar =>
+                    allResources.Where(r => r.Type == Lorrenix.Domain.Appointments.ResourceType.Space).ToList()),
+            Lorrenix.Domain.Appointments.PlannerGroupingMode.ServiceProvider =>
                 BuildResourceLanes(allDtos,
-                    allResources.Where(r => r.Type == Lorrenix.Domain.Appointments.ResourceType.Operator).ToList()),
+                    allResources.Where(r => r.Type == Lorrenix.Domain.Appointments.ResourceType.ServiceProvider).ToList()),
             _ => new() { new PlannerLaneDto(null, null, null, allDtos) }
         };
 

@@ -20,6 +20,6 @@ internal sealed class GetAllCompaniesQueryHandler(ICompanyRepository repository)
 
         // The list is built once here and wrapped read-only. No companies yields an empty list,
         // not an error.
-        return result.Value.Select(c => c.ToDto()).ToList().AsReadOnly();
+        return result.Value.Select(CompanyMapper.ToDto).ToList().AsReadOnly();
     }
 }

@@ -25,7 +25,7 @@ internal sealed class SemanticSearchCustomersQueryHandler(
     {
         // Query text goes to the repository as given. Repository errors pass through, and mapped
         // results keep the order returned.
-        var result = await repository.SearchAsync(request.Query, request.K, cancellationToken);
+        var result = await repository.SemanticSearchAsync(embedding.GenerateEmbedding(request.Query), request.K, cancellationToken);
         return result.IsError
             ? result.Errors
             : result.Value.Select(CustomerMapper.ToDto).ToList();

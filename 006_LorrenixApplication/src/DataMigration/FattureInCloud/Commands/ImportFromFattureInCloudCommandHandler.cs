@@ -66,7 +66,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
                     FiscalCode:    dto.FiscalCode,
                     PecAddress:    dto.PecAddress,
                     SdiCode:       null,
-                    Note:          null);
+                    IndirizzoSpedizione: null);
 
                 var (isNew, warning) = await UpsertCustomerAsync(asCliente, isSupplier: true, cancellationToken);
                 if (warning is not null) warnings.Add(warning);
@@ -122,7 +122,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
                 postalCode:         supplier.PostalCode,
                 city:               supplier.City,
                 province:           supplier.Province,
-                country:            supplier.Country);
+                addressCountry:            supplier.Country);
 
             if (sellerResult.IsError)
                 return Error.Validation("FattureInCloud.SupplierSnapshot", sellerResult.FirstError.Description);
@@ -266,7 +266,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
         {
             var addrType = customer.Type == CustomerType.Person
                 ? AddressType.Residence
-                : AddressType.Headquarters;
+                : AddressType.RegisteredOffice;
 
             var hasAddress = customer.Addresses.Any(a => a.Type == addrType);
             if (!hasAddress)
@@ -336,7 +336,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
         if (!string.IsNullOrWhiteSpace(dto.Indirizzo) && !string.IsNullOrWhiteSpace(dto.Comune))
         {
             // Private customers don't have Headquarters/LegalHead — use Residence
-            var addrType = isPrivate ? AddressType.Residence : AddressType.Headquarters;
+            var addrType = isPrivate ? AddressType.Residence : AddressType.RegisteredOffice;
             var (street, number) = SplitStreet(dto.Indirizzo);
             var addrResult = Address.Create(
                 type:         addrType,
@@ -401,12 +401,12 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
                 name:                 dto.Nome.Trim(),
                 description:          description,
                 unitOfMeasure:        dto.UnitaDiMisura?.Trim(),
-                unitPrice:            moneyResult.Value,
+                defaultUnitPrice:     moneyResult.Value,
                 vatRate:              dto.AliquotaIva,
-                vatNorm:              vatNorm,
-                withholdingTaxRate:   null,
+                vatNature:            vatNorm,
+                defaultDiscountPercent: null,
                 internalCode:         dto.Codice?.Trim(),
-                requiredPlanDuration: null);
+                defaultDurationMinutes: null);
 
             if (updateResult.IsError)
                 return (IsNew: false, Warning: $"Impossibile aggiornare '{dto.Nome}': {updateResult.FirstError.Description}");
@@ -421,12 +421,12 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
             name:                 dto.Nome.Trim(),
             description:          description,
             unitOfMeasure:        dto.UnitaDiMisura?.Trim(),
-            unitPrice:            moneyResult.Value,
+            defaultUnitPrice:     moneyResult.Value,
             vatRate:              dto.AliquotaIva,
-            vatNorm:              vatNorm,
-            withholdingTaxRate:   null,
+            vatNature:            vatNorm,
+            defaultDiscountPercent: null,
             internalCode:         dto.Codice?.Trim(),
-            requiredPlanDuration: null);
+            defaultDurationMinutes: null);
 
         if (productResult.IsError)
             return (IsNew: false, Warning: $"Impossibile creare '{dto.Nome}': {productResult.FirstError.Description}");
@@ -487,7 +487,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
         if (customer is not null)
         {
             var addr = customer.Addresses
-                .FirstOrDefault(a => a.Type == AddressType.FiscalDomicile)
+                .FirstOrDefault(a => a.Type == AddressType.Domicile)
                     ?? customer.Addresses.FirstOrDefault();
 
             customerSnapshotResult = PartySnapshot.Create(
@@ -503,7 +503,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
                 postalCode:   addr?.PostalCode ?? "00000",
                 city:         addr?.City ?? "—",
                 province:     addr?.Province,
-                country:      addr?.Country ?? "IT",
+                addressCountry:      addr?.Country ?? "IT",
                 sdiCode:      customer.BillingInfo?.SdiCode,
                 pecAddress:   customer.BillingInfo?.PecAddress);
         }
@@ -524,7 +524,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
                 postalCode:  "00000",
                 city:        "—",
                 province:    null,
-                country:     "IT");
+                addressCountry:     "IT");
         }
 
         if (customerSnapshotResult.IsError)
@@ -546,7 +546,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
             quantity:    1m,
             unitPrice:   amountResult.Value,
             vatRate:     dto.Iva,
-            vatNorm:     dto.Iva == 0 ? "N2.2" : null);
+            vatNature:   dto.Iva == 0 ? "N2.2" : null);
 
         if (lineResult.IsError)
             return (IsNew: false, Skipped: true,
@@ -564,7 +564,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
                 var rivalsaResult = Lorrenix.Domain.Invoices.ValueObjects.Rivalsa.Create(
                     tipoCassa:           rivalsaTipoCassa,
                     rate:                rivalsaRate,
-                    importo:             rivalsaImporto.Value,
+                    taxableBase:         rivalsaImporto.Value,
                     vatRate:             rivalsaVatRate,
                     subjectToWithholding: rivalsaSubjectToWithholding);
                 if (!rivalsaResult.IsError) rivalsa = rivalsaResult.Value;
@@ -578,26 +578,25 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
 
         var invoiceResult = Domain.Invoices.Invoice.Reconstitute(
             id:             InvoiceId.New(),
-            type:           InvoiceType.Sale,
-            status:         InvoiceStatus.Imported,
+            type:           InvoiceType.Invoice,
+            status:         InvoiceStatus.Sent,
             customerId:     customerId,
             companyId:      companyId,
             number:         invoiceNumber,
-            date:           dto.Data,
-            dueDate:        null,
+            issueDate:      dto.Data,
+            receiptDate:    null,
             currency:       "EUR",
             description:    null,
-            sellerSnapshot: supplierSnapshot,
-            customerSnapshot: snapshot,
-            withholding:    null,
-            stampDuty:      null,
-            transmission:   null,
+            supplier:       supplierSnapshot,
+            customer:       snapshot,
+            withholdingTax: null,
+            stamp:          null,
+            transmissionData: null!,
             lines:          lines,
             payments:       [],
-            notes:          null,
+            xmlContent:     null,
             sdiTracking:    null,
-            rivalsa:        rivalsa,
-            isReverseCharge: false);
+            rivalsa:        rivalsa);
 
         var saveResult = await invoiceRepository.AddAsync(invoiceResult, cancellationToken);
         if (saveResult.IsError)

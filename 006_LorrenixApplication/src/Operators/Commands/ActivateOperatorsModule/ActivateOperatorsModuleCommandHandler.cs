@@ -38,7 +38,7 @@ internal sealed class ActivateOperatorsModuleCommandHandler(
 
         // Enabling comes last, so this handler only turns the module on once the administrator PIN
         // has been stored.
-        var enableResult = await _modules.SetEnabledAsync(LorrenixModule.OperatorsManagement, true);
+        var enableResult = await _modules.SetEnabledAsync(LorrenixModule.Operators, true);
         if (enableResult.IsError)
             return enableResult.Errors;
 

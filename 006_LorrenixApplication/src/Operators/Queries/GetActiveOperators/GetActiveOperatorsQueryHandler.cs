@@ -23,7 +23,7 @@ internal sealed class GetActiveOperatorsQueryHandler
         GetActiveOperatorsQuery request,
         CancellationToken cancellationToken)
     {
-        var result = await _repository.GetActiveAsync(cancellationToken);
+        var result = await _repository.GetAllActiveAsync(cancellationToken);
         if (result.IsError)
             return result.Errors;
 

@@ -15,7 +15,7 @@ namespace Lorrenix.Application.PatientFiles.Commands.ArchivePatientFile;
 /// <param name="ProfileId">Identificativo della cartella.</param>
 public sealed record ArchivePatientFileCommand(
     string PatientCustomerId,
-    string ProfileId) : IAuditableRequest<ErrorOr<Updated>>
+    string ProfileId) : IRequest<ErrorOr<Updated>>, IAuditableRequest<ErrorOr<Updated>>
 {
     /// <inheritdoc />
     public AuditActionType Action => AuditActionType.PatientFileArchived;

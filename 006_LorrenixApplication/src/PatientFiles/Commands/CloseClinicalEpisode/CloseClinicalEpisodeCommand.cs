@@ -17,7 +17,7 @@ namespace Lorrenix.Application.PatientFiles.Commands.CloseClinicalEpisode;
 public sealed record CloseClinicalEpisodeCommand(
     string PatientCustomerId,
     string EpisodeId,
-    string? Summary = null) : IAuditableRequest<ErrorOr<Updated>>
+    string? Summary = null) : IRequest<ErrorOr<Updated>>, IAuditableRequest<ErrorOr<Updated>>
 {
     /// <inheritdoc />
     public AuditActionType Action => AuditActionType.ClinicalEpisodeClosed;

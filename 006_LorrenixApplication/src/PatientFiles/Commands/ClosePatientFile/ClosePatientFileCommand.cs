@@ -15,7 +15,7 @@ namespace Lorrenix.Application.PatientFiles.Commands.ClosePatientFile;
 /// <param name="ProfileId">Identificativo della cartella.</param>
 public sealed record ClosePatientFileCommand(
     string PatientCustomerId,
-    string ProfileId) : IAuditableRequest<ErrorOr<Updated>>
+    string ProfileId) : IRequest<ErrorOr<Updated>>, IAuditableRequest<ErrorOr<Updated>>
 {
     /// <inheritdoc />
     public AuditActionType Action => AuditActionType.PatientFileClosed;

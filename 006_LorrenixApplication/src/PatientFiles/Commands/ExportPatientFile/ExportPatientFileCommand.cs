@@ -28,7 +28,7 @@ public sealed record ExportPatientFileCommand(
     public IReadOnlyList<BodyChartViewExportData> BodyChartViews { get; init; } =
         Array.Empty<BodyChartViewExportData>();
 
-    public AuditActionType Action => AuditActionType.PatientRecordExported;
+    public AuditActionType Action => AuditActionType.PatientFileExported;
 
     public AuditTarget? ResolveTarget(ErrorOr<byte[]> response)
     {

@@ -21,7 +21,7 @@ public sealed record ExportPatientFileAuditLogCommand(
     string ProfileId,
     string PatientDisplayName) : IRequest<ErrorOr<byte[]>>, IAuditableRequest<ErrorOr<byte[]>>
 {
-    public AuditActionType Action => AuditActionType.AuditLogExported;
+    public AuditActionType Action => AuditActionType.PatientFileExported;
 
     public AuditTarget? ResolveTarget(ErrorOr<byte[]> response)
     {
@@ -64,12 +64,12 @@ internal sealed class ExportPatientFileAuditLogCommandHandler(
         var entries = await auditRepository.GetPagedAsync(
             page: 1,
             pageSize: 1000,
-            performerId: null,
+            operatorId: null,
             customerId: customerId,
             action: null,
             from: null,
             to: null,
-            cancellationToken: cancellationToken);
+            ct: cancellationToken);
 
         var dtos = entries.Select(PrivacyMappers.ToDto).ToList();
 

@@ -35,8 +35,8 @@ public sealed record OpenClinicalEpisodeCommand(
             return null;
         if (!Ulid.TryParse(PatientCustomerId, out var ulid))
             return null;
-        return new AuditTarget(new CustomerId(ulid), EntityType: "ClinicalEpisode",
-            Summary: $"ProfileId={ProfileId};EpisodeId={response.Value.Id}");
+        return new AuditTarget(new CustomerId(ulid), RelatedEntityType: "ClinicalEpisode",
+            Notes: $"ProfileId={ProfileId};EpisodeId={response.Value.Id}");
     }
 
     /// <inheritdoc />

@@ -23,7 +23,7 @@ public sealed record OpenPatientFileCommand(
     : IRequest<ErrorOr<PatientFileDto>>, IAuditableRequest<ErrorOr<PatientFileDto>>, IRequiresClinicalConsent
 {
     /// <summary>Azione auditata.</summary>
-    public AuditActionType Action => AuditActionType.ClinicalProfileOpened;
+    public AuditActionType Action => AuditActionType.PatientFileOpened;
 
     /// <summary>Risolve il target dell'audit.</summary>
     public AuditTarget? ResolveTarget(ErrorOr<PatientFileDto> response)
@@ -34,8 +34,8 @@ public sealed record OpenPatientFileCommand(
             return null;
         if (!Ulid.TryParse(response.Value.PatientCustomerId, out var ulid))
             return null;
-        return new AuditTarget(new CustomerId(ulid), EntityType: "PatientClinicalProfile",
-            Summary: $"ProfileId={response.Value.Id};Profile={response.Value.Profile}");
+        return new AuditTarget(new CustomerId(ulid), RelatedEntityType: "PatientClinicalProfile",
+            Notes: $"ProfileId={response.Value.Id};Profile={response.Value.Profile}");
     }
 
     /// <inheritdoc />

@@ -23,7 +23,7 @@ public sealed record UpdatePatientFileCommand(
     : IRequest<ErrorOr<PatientFileDto>>, IAuditableRequest<ErrorOr<PatientFileDto>>, IRequiresClinicalConsent
 {
     /// <summary>Azione auditata.</summary>
-    public AuditActionType Action => AuditActionType.ClinicalProfileUpdated;
+    public AuditActionType Action => AuditActionType.PatientFileUpdated;
 
     /// <summary>Risolve il target dell'audit.</summary>
     public AuditTarget? ResolveTarget(ErrorOr<PatientFileDto> response)
@@ -48,7 +48,7 @@ public sealed record UpdatePatientFileCommand(
             ? $"ProfileId={ProfileId};NoChanges"
             : $"ProfileId={ProfileId};Changed={string.Join(',', changed)}";
 
-        return new AuditTarget(new CustomerId(ulid), EntityType: "PatientClinicalProfile", Summary: summary);
+        return new AuditTarget(new CustomerId(ulid), RelatedEntityType: "PatientClinicalProfile", Notes: summary);
     }
 
     /// <inheritdoc />

@@ -14,7 +14,7 @@ public sealed record GetPatientFileByIdQuery(
       IAuditableRequest<ErrorOr<PatientFileDto>>,
       IRequiresClinicalConsent
 {
-    public AuditActionType Action => AuditActionType.PatientFileRead;
+    public AuditActionType Action => AuditActionType.PatientFileViewed;
 
     // La chiave di GDPR export è il PatientCustomerId, non il ProfileId.
     public AuditTarget? ResolveTarget(ErrorOr<PatientFileDto> response)
@@ -33,9 +33,9 @@ public sealed record GetPatientFileByIdQuery(
         // The target uses the owner id from the returned file, not the request; for example, the
         // entity id reads "ProfileId=" followed by the profile id.
         return new AuditTarget(
-            TargetCustomerId: new CustomerId(id),
-            TargetEntityType: nameof(Domain.PatientFiles.PatientClinicalProfile),
-            TargetEntityId: "ProfileId=" + response.Value.Id);
+            CustomerId: new CustomerId(id),
+            RelatedEntityType: nameof(Domain.PatientFiles.PatientClinicalProfile),
+            Notes: "ProfileId=" + response.Value.Id);
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ internal sealed class GetPatientFileByIdQueryHandler
     public async ValueTask<ErrorOr<PatientFileDto>> Handle(
         GetPatientFileByIdQuery request, CancellationToken cancellationToken)
     {
-        if (!_modules.IsEnabled(LorrenixModule.PatientClinicalProfiles))
+        if (!_modules.IsEnabled(LorrenixModule.PatientFiles))
         {
             return Error.Forbidden("PatientFiles.ModuleDisabled", "Modulo Cartelle Cliniche non attivo.");
         }

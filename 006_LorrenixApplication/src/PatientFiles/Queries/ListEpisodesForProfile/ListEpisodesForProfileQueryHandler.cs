@@ -27,7 +27,7 @@ internal sealed class ListEpisodesForProfileQueryHandler
     public async ValueTask<ErrorOr<IReadOnlyList<ClinicalEpisodeDto>>> Handle(
         ListEpisodesForProfileQuery request, CancellationToken cancellationToken)
     {
-        if (!_modules.IsEnabled(LorrenixModule.PatientClinicalProfiles))
+        if (!_modules.IsEnabled(LorrenixModule.PatientFiles))
         {
             return Error.Forbidden("PatientFiles.ModuleDisabled", "Modulo Cartelle Cliniche non attivo.");
         }

@@ -3,6 +3,7 @@ using Lorrenix.Application.PatientFiles.DTOs;
 using Lorrenix.Application.Privacy;
 using Lorrenix.Domain.Customers;
 using Lorrenix.Domain.Privacy;
+using Synaptrix;
 
 namespace Lorrenix.Application.PatientFiles.Queries.ListPatientFilesForCustomer;
 
@@ -15,7 +16,7 @@ namespace Lorrenix.Application.PatientFiles.Queries.ListPatientFilesForCustomer;
 public sealed record ListPatientFilesForCustomerQuery(string PatientCustomerId)
     : IRequest<ErrorOr<IReadOnlyList<PatientFileSummaryDto>>>, IAuditableRequest<ErrorOr<IReadOnlyList<PatientFileSummaryDto>>>, IRequiresClinicalConsent
 {
-    public AuditActionType Action => AuditActionType.ViewPatientFile;
+    public AuditActionType Action => AuditActionType.PatientFileViewed;
 
     /// <summary>
     /// No audit target for an error response or an id that is not a valid Ulid. Extra holds the
@@ -29,11 +30,9 @@ public sealed record ListPatientFilesForCustomerQuery(string PatientCustomerId)
             return null;
         var customerId = new CustomerId(ulid);
         return new AuditTarget(
-            PatientCustomerId: customerId,
-            PatientFileProfileId: null,
-            OperatorId: null,
-            EntityName: nameof(Lorrenix.Domain.PatientFiles.PatientClinicalProfile),
-            Extra: $"List;Count={response.Value.Count}");
+            CustomerId: customerId,
+            RelatedEntityType: nameof(Lorrenix.Domain.PatientFiles.PatientClinicalProfile),
+            Notes: $"List;Count={response.Value.Count}");
     }
 
     /// <summary>

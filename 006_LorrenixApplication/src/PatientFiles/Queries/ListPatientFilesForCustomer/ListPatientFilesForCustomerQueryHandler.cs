@@ -33,7 +33,7 @@ internal sealed class ListPatientFilesForCustomerQueryHandler
     {
         // The module check runs before parsing, so a disabled module answers Forbidden even when
         // the id is malformed.
-        if (!_modules.IsEnabled(LorrenixModule.PatientClinicalProfiles))
+        if (!_modules.IsEnabled(LorrenixModule.PatientFiles))
         {
             return Error.Forbidden("PatientFiles.ModuleDisabled", "Modulo Cartelle Cliniche non attivo.");
         }

@@ -6,6 +6,7 @@ using Lorrenix.Domain.Customers;
 using Lorrenix.Domain.Modules;
 using Lorrenix.Domain.Operators;
 using Lorrenix.Domain.PatientFiles;
+using Synaptrix;
 
 namespace Lorrenix.Application.PatientFiles.Queries.ListPatientFilesForOperator;
 
@@ -43,7 +44,7 @@ internal sealed class ListPatientFilesForOperatorQueryHandler
     {
         // The module check comes first, so a disabled module gives Forbidden even with no operator
         // signed in.
-        if (!_modules.IsEnabled(LorrenixModule.ClinicalCharts))
+        if (!_modules.IsEnabled(LorrenixModule.PatientFiles))
             return Error.Forbidden("PatientFiles.ModuleDisabled", "Modulo Cartelle Cliniche non attivo.");
 
         var operatorDto = _operator.Current;

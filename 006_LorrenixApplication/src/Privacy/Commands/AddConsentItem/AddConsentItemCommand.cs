@@ -2,6 +2,7 @@ using ErrorOr;
 using Lorrenix.Application.Privacy.DTOs;
 using Lorrenix.Domain.Privacy;
 using Lorrenix.Domain.Privacy.Consents;
+using Synaptrix;
 
 namespace Lorrenix.Application.Privacy.Commands.AddConsentItem;
 

@@ -2,6 +2,7 @@ using ErrorOr;
 using Lorrenix.Application.Privacy.ESignature;
 using Lorrenix.Domain.Privacy.ESignature;
 using Lorrenix.Domain.Repositories;
+using Synaptrix;
 
 namespace Lorrenix.Application.Privacy.Commands.CheckPrivacySignatureStatus;
 
@@ -40,7 +41,7 @@ internal sealed class CheckPrivacySignatureStatusCommandHandler
         // Reconcile only a local request still AwaitingSignature when the server reports exactly
         // "Expired" (case-sensitive). A missing local request is skipped, not an error.
         if (signatureRequest is not null
-            && signatureRequest.Status == PrivacySignatureStatus.AwaitingSignature
+            && signatureRequest.Status == PrivacySignatureStatus.Pending
             && status.Status == "Expired")
         {
             signatureRequest.MarkExpired();

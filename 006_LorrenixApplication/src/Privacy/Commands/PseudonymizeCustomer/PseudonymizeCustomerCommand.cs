@@ -12,7 +12,7 @@ namespace Lorrenix.Application.Privacy.Commands.PseudonymizeCustomer;
 public sealed record PseudonymizeCustomerCommand(string CustomerId, string? Reason = null)
     : IRequest<ErrorOr<Updated>>, IAuditableRequest<ErrorOr<Updated>>
 {
-    public AuditActionType Action => AuditActionType.CustomerPseudonymized;
+    public AuditActionType Action => AuditActionType.ErasureExecuted;
 
     public AuditTarget? ResolveTarget(ErrorOr<Updated> response)
     {

@@ -22,7 +22,7 @@ public sealed record RecordCustomerConsentCommand(
     /// <summary>
     /// Every request of this kind is audited as ConsentChanged.
     /// </summary>
-    public AuditActionType Action => AuditActionType.ConsentChanged;
+    public AuditActionType Action => AuditActionType.ConsentCollected;
 
     /// <summary>
     /// No audit target is returned when the response is an error or its CustomerId is not a valid
@@ -42,8 +42,8 @@ public sealed record RecordCustomerConsentCommand(
 
         return new AuditTarget(
             CustomerId: new CustomerId(customerUlid),
-            CustomerName: null,
-            EntityId: response.Value.Id,
-            EntityType: "ConsentRecord");
+            CustomerDisplayName: null,
+            RelatedEntityId: response.Value.Id,
+            RelatedEntityType: "ConsentRecord");
     }
 }

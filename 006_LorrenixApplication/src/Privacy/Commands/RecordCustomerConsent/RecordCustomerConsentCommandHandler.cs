@@ -31,7 +31,7 @@ internal sealed class RecordCustomerConsentCommandHandler(
         if (customerResult.IsError) return customerResult.Errors;
         // Only customers of type PrivatoConPartitaIva pass; every other type is rejected before
         // the consent definition is loaded.
-        if (customerResult.Value.Type != CustomerType.PrivatoConPartitaIva)
+        if (customerResult.Value.Type != CustomerType.Person)
             return Error.Validation("Consent.NotPerson",
                 "Il consenso si raccoglie solo per le persone fisiche.");
 

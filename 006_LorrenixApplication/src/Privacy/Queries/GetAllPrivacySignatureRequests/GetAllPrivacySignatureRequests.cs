@@ -30,7 +30,7 @@ internal sealed class GetAllPrivacySignatureRequestsQueryHandler(
             .Select(r => new PrivacySignatureRequestDto(
                 Id: r.Id.Value,
                 CustomerId: r.CustomerId.Value.ToString(),
-                CustomerFullName: null,
+                CustomerName: null!,
                 SignerUrl: r.SignerUrl,
                 Status: r.Status.ToString(),
                 RequestedAt: r.RequestedAt,

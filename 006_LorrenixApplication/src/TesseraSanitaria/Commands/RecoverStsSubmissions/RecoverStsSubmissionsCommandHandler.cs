@@ -34,7 +34,7 @@ internal sealed class RecoverStsSubmissionsCommandHandler
             if (await _stsQueue.EnqueueIfEligibleAsync(invoice, cancellationToken))
             {
                 // Queue missed it — re-apply status & persist
-                if (invoice.Status == Lorrenix.Domain.Invoices.InvoiceStatus.Confirmed
+                if (invoice.Status == Lorrenix.Domain.Invoices.InvoiceStatus.Sent
                     && invoice.SdiTracking is not null)
                 {
                     // For confirmed invoices with SDI tracking, the last recorded stato is

@@ -63,12 +63,12 @@ internal sealed class SendStsSubmissionsCommandHandler
         {
             var all = await _queue.GetAllAsync(status: null, cancellationToken);
             candidates = all
-                .Where(s => command.SubmissionIds.Contains(s.Id) && s.Status == StsSubmissionStatus.Idle)
+                .Where(s => command.SubmissionIds.Contains(s.Id) && s.Status == StsSubmissionStatus.ReadyToSend)
                 .ToList();
         }
         else
         {
-            candidates = await _queue.GetAllAsync(status: StsSubmissionStatus.Idle, cancellationToken);
+            candidates = await _queue.GetAllAsync(status: StsSubmissionStatus.ReadyToSend, cancellationToken);
         }
 
         if (candidates.Count == 0)
@@ -112,7 +112,7 @@ internal sealed class SendStsSubmissionsCommandHandler
             foreach (var sub in candidates)
             {
                 await _queue.UpdateStatusAsync(sub.Id, StsSubmissionStatus.Failed,
-                    errore: invioResult.FirstError.Description,
+                    failureReason: invioResult.FirstError.Description,
                     cancellationToken: cancellationToken);
             }
             return invioResult.Errors;
@@ -125,7 +125,7 @@ internal sealed class SendStsSubmissionsCommandHandler
         {
             if (!sentIds.Contains(sub.Id)) continue;
             await _queue.UpdateStatusAsync(sub.Id, StsSubmissionStatus.Sent,
-                protocollo: protocollo, cancellationToken: cancellationToken);
+                protocolloSts: protocollo, cancellationToken: cancellationToken);
         }
 
         // Skipped submissions are counted as Failed in the result, but their queue status is not

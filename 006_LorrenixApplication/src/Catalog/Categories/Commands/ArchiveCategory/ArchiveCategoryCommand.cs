@@ -24,7 +24,7 @@ internal sealed class ArchiveCategoryCommandHandler : IRequestHandler<ArchiveCat
     {
         // The module check runs before the lookup, so a disabled module answers Forbidden even for
         // an unknown id.
-        if (!_modules.IsEnabled(LorrenixModule.ProductsCatalog))
+        if (!_modules.IsEnabled(LorrenixModule.ProductCatalog))
             return Error.Forbidden(
                 "Catalog.ModuleDisabled",
                 "Modulo catalogo prodotti non attivo.");

@@ -28,7 +28,7 @@ internal sealed class CreateCategoryCommandHandler
         CreateCategoryCommand request,
         CancellationToken cancellationToken)
     {
-        if (!_modules.IsEnabled(LorrenixModule.ProductsCatalog))
+        if (!_modules.IsEnabled(LorrenixModule.ProductCatalog))
             return Error.Forbidden(
                 "Catalog.ModuleDisabled",
                 "Modulo catalogo prodotti non attivo.");

@@ -28,7 +28,7 @@ internal sealed class UpdateCategoryCommandHandler : IRequestHandler<UpdateCateg
     {
         // The module check comes before the lookup, so a disabled module answers Forbidden even
         // for an unknown id.
-        if (!_modules.IsEnabled(LorrenixModule.ProductsCatalog))
+        if (!_modules.IsEnabled(LorrenixModule.ProductCatalog))
             return Error.Forbidden(
                 "Catalog.ModuleDisabled",
                 "Modulo catalogo prodotti non attivo.");

@@ -28,12 +28,12 @@ internal sealed class GetAllCategoriesQueryHandler : IRequestHandler<GetAllCateg
     {
         // The catalog module is checked first, so a disabled module gives Forbidden even when
         // categories exist.
-        if (!_modules.IsEnabled(LorrenixModule.ProductsCatalog))
+        if (!_modules.IsEnabled(LorrenixModule.ProductCatalog))
             return Error.Forbidden(
                 "Catalog.ModuleDisabled",
                 "Modulo catalogo prodotti non attivo.");
 
-        var categories = await _repository.FindAllAsync(cancellationToken);
+        var categories = await _repository.GetAllActiveAsync(cancellationToken);
 
         // Returns an empty list, not an error, when no categories are stored.
         return categories.Select(CatalogMapper.ToCategoryDto).ToList();

@@ -29,7 +29,7 @@ internal sealed class ArchiveProductCommandHandler
     {
         // The module check runs before the lookup, so a disabled module returns Forbidden for any
         // id.
-        if (!_modules.IsEnabled(LorrenixModule.Catalog_Product))
+        if (!_modules.IsEnabled(LorrenixModule.ProductCatalog))
         {
             return Error.Forbidden(
                 "Catalog.ModuleDisabled",

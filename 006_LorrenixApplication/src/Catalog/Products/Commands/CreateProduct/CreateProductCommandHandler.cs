@@ -33,7 +33,7 @@ internal sealed class CreateProductCommandHandler
         CreateProductCommand request,
         CancellationToken cancellationToken)
     {
-        if (!_modules.IsEnabled(LorrenixModule.Catalog_Product))
+        if (!_modules.IsEnabled(LorrenixModule.ProductCatalog))
         {
             return Error.Forbidden(
                 "Catalog.ModuleDisabled",

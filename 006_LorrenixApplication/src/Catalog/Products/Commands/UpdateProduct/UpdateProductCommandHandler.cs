@@ -35,7 +35,7 @@ internal sealed class UpdateProductCommandHandler
     {
         // The module check comes first, so a disabled module returns Forbidden even for ids that
         // do not exist.
-        if (!_modules.IsEnabled(LorrenixModule.Catalog_Product))
+        if (!_modules.IsEnabled(LorrenixModule.ProductCatalog))
         {
             return Error.Forbidden(
                 "Catalog.ModuleDisabled",

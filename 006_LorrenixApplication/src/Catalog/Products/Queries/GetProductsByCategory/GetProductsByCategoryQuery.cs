@@ -15,7 +15,7 @@ internal sealed class GetProductsByCategoryQueryHandler(IProductRepository repos
 
     public async ValueTask<ErrorOr<IReadOnlyList<ProductDto>>> Handle(GetProductsByCategoryQuery request, CancellationToken cancellationToken)
     {
-        if (!modules.IsEnabled(LorrenixModule.Catalog))
+        if (!modules.IsEnabled(LorrenixModule.ProductCatalog))
             return Error.Forbidden("Catalog.ModuleDisabled", "Modulo catalogo prodotti non attivo.");
 
         var categoryId = new CategoryId(request.CategoryId);

@@ -15,7 +15,7 @@ internal sealed class SearchProductsQueryHandler(IProductRepository repository, 
 
     public async ValueTask<ErrorOr<IReadOnlyList<ProductDto>>> Handle(SearchProductsQuery request, CancellationToken cancellationToken)
     {
-        if (!modules.IsEnabled(LorrenixModule.Catalog))
+        if (!modules.IsEnabled(LorrenixModule.ProductCatalog))
             return Error.Forbidden("Catalog.ModuleDisabled", "Modulo catalogo prodotti non attivo.");
 
         var products   = await repository.SearchAsync(request.Query, cancellationToken);
