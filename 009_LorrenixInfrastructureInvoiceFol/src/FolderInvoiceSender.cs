@@ -80,12 +80,12 @@ public sealed class FolderInvoiceSender : IInvoiceSender
             _logger.LogInformation("Fattura {InvoiceId} salvata come {FileName} nella cartella di destinazione.", invoiceId, fileName);
 
             return new InvoiceSendOutcome(
-                Ok: false,
-                MessageId: "",
-                ReceiptCode: "FPR12",
-                ReceiptDescription: "0000000",
-                ErrorDescription: null,
-                SenderLocalId: "");
+                ShouldMarkSent: false,
+                ProgressiveId: "",
+                Format: "FPR12",
+                DestinationCode: "0000000",
+                PecDestination: null,
+                SenderKey: "");
         }
         catch (Exception ex)
         {

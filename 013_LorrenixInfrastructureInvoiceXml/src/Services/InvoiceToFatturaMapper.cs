@@ -275,22 +275,22 @@ internal static class InvoiceToFatturaMapper
     /// </summary>
     private static TipoDocumentoType ResolveType(InvoiceType type) => type switch
     {
-        InvoiceType.Ricevuta => TipoDocumentoType.Td01,
-        InvoiceType.NotaCredito => TipoDocumentoType.Td04,
-        InvoiceType.NotaDebito => TipoDocumentoType.Td05,
-        InvoiceType.Autofattura => TipoDocumentoType.Td02,
-        InvoiceType.DichiarazioneOperazione => TipoDocumentoType.Td03,
-        InvoiceType.DocumentoConsegna => TipoDocumentoType.Td06,
-        InvoiceType.FatturaSpesometroRettificativa => TipoDocumentoType.Td16,
-        InvoiceType.FatturaSpesometroIntegrativa => TipoDocumentoType.Td17,
-        InvoiceType.IntegrazioneBeniIntracomunitari => TipoDocumentoType.Td18,
-        InvoiceType.IntegrazioneBeniArt17 => TipoDocumentoType.Td19,
-        InvoiceType.DocumentoCerificazioneMatematica => TipoDocumentoType.Td20,
-        InvoiceType.AutofatturaSplafonamento => TipoDocumentoType.Td21,
-        InvoiceType.FatturaEnasarco => TipoDocumentoType.Td24,
-        InvoiceType.FatturaAcquisto => TipoDocumentoType.Td25,
-        InvoiceType.ProgettoItaliaNuovoRiconoscimento => TipoDocumentoType.Td26,
-        InvoiceType.AutoconsumoCessioniGratuite => TipoDocumentoType.Td27,
+        InvoiceType.Invoice => TipoDocumentoType.Td01,
+        InvoiceType.CreditNote => TipoDocumentoType.Td04,
+        InvoiceType.DebitNote => TipoDocumentoType.Td05,
+        InvoiceType.InvoiceDeposit => TipoDocumentoType.Td02,
+        InvoiceType.FeeDeposit => TipoDocumentoType.Td03,
+        InvoiceType.Fee => TipoDocumentoType.Td06,
+        InvoiceType.SelfBilledReverseCharge => TipoDocumentoType.Td16,
+        InvoiceType.SelfBilledForeignService => TipoDocumentoType.Td17,
+        InvoiceType.SelfBilledIntraCommunity => TipoDocumentoType.Td18,
+        InvoiceType.SelfBilledDomesticGoods => TipoDocumentoType.Td19,
+        InvoiceType.SelfBilledRegularization => TipoDocumentoType.Td20,
+        InvoiceType.SelfBilledExceededPlafond => TipoDocumentoType.Td21,
+        InvoiceType.DeferredInvoice => TipoDocumentoType.Td24,
+        InvoiceType.DeferredInvoiceB => TipoDocumentoType.Td25,
+        InvoiceType.DepreciableAssetsSale => TipoDocumentoType.Td26,
+        InvoiceType.SelfConsumption => TipoDocumentoType.Td27,
         _ => TipoDocumentoType.Td01
     };
 
@@ -299,20 +299,24 @@ internal static class InvoiceToFatturaMapper
     /// </summary>
     private static RegimeFiscaleType MapTaxRegime(TaxRegime? regime) => regime switch
     {
-        TaxRegime.OrdinarioResidente => RegimeFiscaleType.Rf01,
-        TaxRegime.MinimoForfettario2012 => RegimeFiscaleType.Rf02,
-        TaxRegime.TrasparenzaFiscale => RegimeFiscaleType.Rf04,
-        TaxRegime.MusiciAutori => RegimeFiscaleType.Rf05,
-        TaxRegime.MinimiNonForfettario => RegimeFiscaleType.Rf06,
-        TaxRegime.RegimeForfettario => RegimeFiscaleType.Rf07,
-        TaxRegime.AgenziaViaggiTuristico => RegimeFiscaleType.Rf08,
-        TaxRegime.AgricolturaVendita => RegimeFiscaleType.Rf09,
-        TaxRegime.RegimeForfettario20 => RegimeFiscaleType.Rf10,
-        TaxRegime.RegimeForfettario2023 => RegimeFiscaleType.Rf11,
-        TaxRegime.RegimeTransitorio => RegimeFiscaleType.Rf12,
-        TaxRegime.ContribuzioneZero => RegimeFiscaleType.Rf13,
-        TaxRegime.EditoriaRegolare => RegimeFiscaleType.Rf14,
-        TaxRegime.EditoriaMinimi => RegimeFiscaleType.Rf15,
+        TaxRegime.Ordinary => RegimeFiscaleType.Rf01,
+        TaxRegime.Minimo => RegimeFiscaleType.Rf02,
+        TaxRegime.Agriculture => RegimeFiscaleType.Rf04,
+        TaxRegime.SaltAndTobacco => RegimeFiscaleType.Rf05,
+        TaxRegime.Matches => RegimeFiscaleType.Rf06,
+        TaxRegime.Publishing => RegimeFiscaleType.Rf07,
+        TaxRegime.PublicTelephony => RegimeFiscaleType.Rf08,
+        TaxRegime.TransportDocuments => RegimeFiscaleType.Rf09,
+        TaxRegime.Entertainment => RegimeFiscaleType.Rf10,
+        TaxRegime.TravelAgency => RegimeFiscaleType.Rf11,
+        TaxRegime.Agritourism => RegimeFiscaleType.Rf12,
+        TaxRegime.DoorToDoor => RegimeFiscaleType.Rf13,
+        TaxRegime.UsedGoods => RegimeFiscaleType.Rf14,
+        TaxRegime.ArtAuction => RegimeFiscaleType.Rf15,
+        TaxRegime.VatOnCashPA => RegimeFiscaleType.Rf16,
+        TaxRegime.VatOnCash => RegimeFiscaleType.Rf17,
+        TaxRegime.Other => RegimeFiscaleType.Rf18,
+        TaxRegime.FlatRate => RegimeFiscaleType.Rf19,
         _ => RegimeFiscaleType.Rf01
     };
 
@@ -321,20 +325,20 @@ internal static class InvoiceToFatturaMapper
     /// </summary>
     private static ModalitaPagamentoType MapPaymentMethod(PaymentMethod method) => method switch
     {
-        PaymentMethod.Contanti => ModalitaPagamentoType.Mp01,
-        PaymentMethod.Assegno => ModalitaPagamentoType.Mp02,
-        PaymentMethod.AssegnoCircolare => ModalitaPagamentoType.Mp03,
-        PaymentMethod.ContanTesoreria => ModalitaPagamentoType.Mp04,
-        PaymentMethod.BonificoBancario => ModalitaPagamentoType.Mp05,
-        PaymentMethod.Vaglia => ModalitaPagamentoType.Mp06,
-        PaymentMethod.BollettinoPostale => ModalitaPagamentoType.Mp07,
-        PaymentMethod.SDD => ModalitaPagamentoType.Mp08,
-        PaymentMethod.RID => ModalitaPagamentoType.Mp12,
-        PaymentMethod.CartaPagoBancario => ModalitaPagamentoType.Mp16,
-        PaymentMethod.PagoBlink => ModalitaPagamentoType.Mp19,
-        PaymentMethod.POSPagoBancario => ModalitaPagamentoType.Mp20,
-        PaymentMethod.PayPal => ModalitaPagamentoType.Mp21,
-        PaymentMethod.FatturaEsenteTerritorio => ModalitaPagamentoType.Mp23,
+        PaymentMethod.Cash => ModalitaPagamentoType.Mp01,
+        PaymentMethod.Cheque => ModalitaPagamentoType.Mp02,
+        PaymentMethod.BankCheque => ModalitaPagamentoType.Mp03,
+        PaymentMethod.CashAtTreasury => ModalitaPagamentoType.Mp04,
+        PaymentMethod.BankTransfer => ModalitaPagamentoType.Mp05,
+        PaymentMethod.PromissoryNote => ModalitaPagamentoType.Mp06,
+        PaymentMethod.BankSlip => ModalitaPagamentoType.Mp07,
+        PaymentMethod.PaymentCard => ModalitaPagamentoType.Mp08,
+        PaymentMethod.Riba => ModalitaPagamentoType.Mp12,
+        PaymentMethod.DirectDebit => ModalitaPagamentoType.Mp16,
+        PaymentMethod.SepaDirectDebit => ModalitaPagamentoType.Mp19,
+        PaymentMethod.SepaDirectDebitCore => ModalitaPagamentoType.Mp20,
+        PaymentMethod.SepaDirectDebitB2B => ModalitaPagamentoType.Mp21,
+        PaymentMethod.PagoPA => ModalitaPagamentoType.Mp23,
         _ => ModalitaPagamentoType.Mp05
     };
 
@@ -343,12 +347,12 @@ internal static class InvoiceToFatturaMapper
     /// </summary>
     private static TipoRitenutaType MapWithholdingType(WithholdingTaxType type) => type switch
     {
-        WithholdingTaxType.RitenutaPersonaFisica => TipoRitenutaType.Rt01,
-        WithholdingTaxType.RitenutaPersonaGiuridica => TipoRitenutaType.Rt02,
-        WithholdingTaxType.RitenutaPrestazioniSportive => TipoRitenutaType.Rt03,
-        WithholdingTaxType.RitenutaPrestazioniEsenti => TipoRitenutaType.Rt04,
-        WithholdingTaxType.RitenutaGaranziaLocatore => TipoRitenutaType.Rt05,
-        WithholdingTaxType.RitenutaAgenti => TipoRitenutaType.Rt06,
+        WithholdingTaxType.Individual => TipoRitenutaType.Rt01,
+        WithholdingTaxType.LegalEntity => TipoRitenutaType.Rt02,
+        WithholdingTaxType.Inps => TipoRitenutaType.Rt03,
+        WithholdingTaxType.Enasarco => TipoRitenutaType.Rt04,
+        WithholdingTaxType.Enpam => TipoRitenutaType.Rt05,
+        WithholdingTaxType.Other => TipoRitenutaType.Rt06,
         _ => TipoRitenutaType.Rt02
     };
 

@@ -643,18 +643,18 @@ public sealed class DefaultFatturaPdfTemplate : IFatturaPdfTemplate
     /// </summary>
     private static string MapInvoiceType(InvoiceType type) => type switch
     {
-        InvoiceType.FatturaImmediata               => "Fattura",
-        InvoiceType.NotaCredito                    => "Nota di credito",
-        InvoiceType.NotaDebito                     => "Nota di debito",
-        InvoiceType.Parcella                       => "Parcella",
-        InvoiceType.FatturaSemplificata            => "Fattura semplificata",
-        InvoiceType.IntegrazioneReverseCharge      => "Integrazione reverse charge",
-        InvoiceType.AutofatturaServiziEsteri       => "Autofattura servizi esteri",
-        InvoiceType.IntegrazioneIntracomunitaria   => "Integrazione intracomunitaria",
-        InvoiceType.AutofatturaBeni17              => "Autofattura beni art.17",
-        InvoiceType.AutofatturaRegolarizzazione    => "Autofattura regolarizzazione",
-        InvoiceType.FatturaDifferita               => "Fattura differita",
-        InvoiceType.FatturaDifferita21b            => "Fattura differita art.21 lett.b",
+        InvoiceType.Invoice                        => "Fattura",
+        InvoiceType.CreditNote                     => "Nota di credito",
+        InvoiceType.DebitNote                      => "Nota di debito",
+        InvoiceType.Fee                            => "Parcella",
+        InvoiceType.SimplifiedInvoice              => "Fattura semplificata",
+        InvoiceType.SelfBilledReverseCharge        => "Integrazione reverse charge",
+        InvoiceType.SelfBilledForeignService       => "Autofattura servizi esteri",
+        InvoiceType.SelfBilledIntraCommunity       => "Integrazione intracomunitaria",
+        InvoiceType.SelfBilledDomesticGoods        => "Autofattura beni art.17",
+        InvoiceType.SelfBilledRegularization       => "Autofattura regolarizzazione",
+        InvoiceType.DeferredInvoice                => "Fattura differita",
+        InvoiceType.DeferredInvoiceB               => "Fattura differita art.21 lett.b",
         _                                          => type.ToString()
     };
 
@@ -664,15 +664,15 @@ public sealed class DefaultFatturaPdfTemplate : IFatturaPdfTemplate
     private static string MapPaymentMethod(PaymentMethod code) => code switch
     {
         PaymentMethod.Cash                   => "Contanti",
-        PaymentMethod.Check                  => "Assegno",
-        PaymentMethod.BankCheck              => "Assegno circolare",
+        PaymentMethod.Cheque                 => "Assegno",
+        PaymentMethod.BankCheque             => "Assegno circolare",
         PaymentMethod.BankTransfer           => "Bonifico bancario",
         PaymentMethod.PaymentCard            => "Carta di pagamento",
         PaymentMethod.Riba                   => "Riba",
-        PaymentMethod.BankDomiciliation      => "Domiciliazione bancaria",
-        PaymentMethod.Mp11Sdd                => "SEPA direct debit",
-        PaymentMethod.Mp12Riba               => "SEPA direct debit",
-        PaymentMethod.Sdd                    => "SEPA direct debit",
+        PaymentMethod.DirectDebit            => "Domiciliazione bancaria",
+        PaymentMethod.SepaDirectDebitCore    => "SEPA direct debit",
+        PaymentMethod.SepaDirectDebitB2B     => "SEPA direct debit",
+        PaymentMethod.SepaDirectDebit        => "SEPA direct debit",
         PaymentMethod.PagoPA                 => "PagoPA",
         _                                    => code.ToString()
     };

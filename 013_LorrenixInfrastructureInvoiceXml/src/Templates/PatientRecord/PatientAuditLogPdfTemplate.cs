@@ -173,17 +173,17 @@ internal sealed class PatientAuditLogPdfTemplate
 
     private static string MapAction(AuditActionType action) => action switch
     {
-        AuditActionType.RecordOpened          => "Apertura cartella clinica",
-        AuditActionType.RecordViewed          => "Consultazione cartella",
-        AuditActionType.RecordExported        => "Aggiornamento cartella",
-        AuditActionType.RecordPdfExported     => "Export PDF cartella",
-        AuditActionType.RecordPrinted         => "Stampa cartella",
-        AuditActionType.RecordClosed          => "Chiusura cartella",
-        AuditActionType.RecordArchived        => "Archiviazione cartella",
-        AuditActionType.EpisodeOpened         => "Apertura episodio clinico",
-        AuditActionType.EpisodeClosed         => "Chiusura episodio clinico",
+        AuditActionType.PatientFileOpened     => "Apertura cartella clinica",
+        AuditActionType.PatientFileViewed     => "Consultazione cartella",
+        AuditActionType.PatientFileUpdated    => "Aggiornamento cartella",
+        AuditActionType.PatientFileExported   => "Export PDF cartella",
+        AuditActionType.PatientFilePrinted    => "Stampa cartella",
+        AuditActionType.PatientFileClosed     => "Chiusura cartella",
+        AuditActionType.PatientFileArchived   => "Archiviazione cartella",
+        AuditActionType.ClinicalEpisodeOpened => "Apertura episodio clinico",
+        AuditActionType.ClinicalEpisodeClosed => "Chiusura episodio clinico",
         AuditActionType.ConsentCollected      => "Raccolta consenso",
-        AuditActionType.ReportGenerated       => "Generazione report accessi",
+        AuditActionType.AccessReportGenerated => "Generazione report accessi",
         _                                     => action.ToString()
     };
 }

@@ -329,7 +329,7 @@ internal sealed class PatientRecordPdfTemplate
         // without strokes instead of aborting the whole PDF.
         try
         {
-            var jsonBytes = Convert.FromBase64String(drawing.DataBase64);
+            var jsonBytes = System.Convert.FromBase64String(drawing.DataBase64);
             strokes = System.Text.Json.JsonSerializer.Deserialize<List<PdfStrokeDto>>(UTF8.GetString(jsonBytes));
         }
         catch { }
@@ -1530,10 +1530,10 @@ internal sealed class PatientRecordPdfTemplate
         // Values outside the four named levels print their enum name.
         return level switch
         {
-            RiskLevel.Assente   => "Assente",
-            RiskLevel.Passivo   => "Passivo",
-            RiskLevel.Attivo    => "Attivo",
-            RiskLevel.Imminente => "Imminente",
+            RiskLevel.None      => "Assente",
+            RiskLevel.Passive   => "Passivo",
+            RiskLevel.Active    => "Attivo",
+            RiskLevel.Imminent  => "Imminente",
             _ => level.ToString()
         };
     }
