@@ -27,7 +27,7 @@ internal sealed class AppointmentsModuleSettingsStore : IAppointmentsModuleSetti
         // Defaults when nothing was saved: label "Appuntamento", 60 minutes, grouping by
         // competency.
         if (doc is null)
-            return new AppointmentsModuleSettingsDto("Appuntamento", 60, PlannerGroupingMode.Competency);
+            return new AppointmentsModuleSettingsDto("Appuntamento", 60, PlannerGroupingMode.ServiceProvider);
 
         // The grouping mode is stored as the enum name, so renaming an enum member makes
         // Enum.Parse throw on existing data.

@@ -11,7 +11,6 @@ using BLite.Core.Catalog;
 using Lorrenix.Infrastructure.Persistence.Documents;
 using Lorrenix.Infrastructure.Persistence.Documents.Filters;
 using Lorrenix.Domain.Privacy.Consents;
-using Lorrenix.Infrastructure.Persistence.Storage;
 
 namespace Lorrenix.Infrastructure.Persistence.Context;
 

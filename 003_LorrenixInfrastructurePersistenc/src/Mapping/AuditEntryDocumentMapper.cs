@@ -28,7 +28,7 @@ internal static class AuditEntryDocumentMapper
         Lorrenix.Domain.Privacy.Audit.AuditEntry.Rehydrate(
             doc.Id,
             new DateTimeOffset(DateTime.SpecifyKind(doc.OccurredAt, DateTimeKind.Utc)),
-            Enum.TryParse<AuditActionType>(doc.Action, out var action) ? action : AuditActionType.Insert,
+            Enum.TryParse<AuditActionType>(doc.Action, out var action) ? action : AuditActionType.CustomerCreated,
             CustomerId.Parse(doc.CustomerId),
             doc.CustomerDisplayName,
             doc.OperatorId,

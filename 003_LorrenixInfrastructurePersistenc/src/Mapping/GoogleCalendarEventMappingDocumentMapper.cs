@@ -31,7 +31,7 @@ internal static class GoogleCalendarEventMappingDocumentMapper
             new GoogleCalendarEventMappingId(doc.Id),
             new AppointmentId(doc.AppointmentId),
             doc.GCalEventId,
-            Enum.TryParse<GCalSyncStatus>(doc.SyncStatus, out var parsed) ? parsed : GCalSyncStatus.Pending,
+            Enum.TryParse<GCalSyncStatus>(doc.SyncStatus, out var parsed) ? parsed : GCalSyncStatus.PendingSync,
             new DateTimeOffset(doc.LastAttemptedAtTicks, TimeSpan.Zero),
             doc.LastSyncedAtTicks is {} ls ? new DateTimeOffset(ls, TimeSpan.Zero) : null,
             doc.ErrorMessage);

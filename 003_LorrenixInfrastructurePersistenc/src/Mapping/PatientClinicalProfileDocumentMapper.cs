@@ -94,7 +94,7 @@ internal static class PatientClinicalProfileDocumentMapper
     private static ComponentUpdateRecord ToHistoryDomain(ComponentUpdateRecordDocument d) =>
         ComponentUpdateRecord.Reconstitute(
             id: ComponentUpdateRecordId.Parse(d.Id),
-            componentCode: (AnamnesisComponentCode)d.ComponentCode,
+            code: (AnamnesisComponentCode)d.ComponentCode,
             changeKind: (ComponentChangeKind)d.ChangeKind,
             changedAt: new DateTimeOffset(d.ChangedAt, TimeSpan.Zero),
             changedBy: new OperatorId(d.ChangedBy),

@@ -47,7 +47,7 @@ internal static class ProductDocumentMapper
             vatNature:             doc.VatNature,
             defaultDiscountPercent: doc.DefaultDiscountPercent,
             internalCode:          doc.InternalCode,
-            durationMinutes:       doc.DefaultDurationMinutes);
+            defaultDurationMinutes: doc.DefaultDurationMinutes);
 
         if (result.IsError)
             throw new InvalidOperationException(

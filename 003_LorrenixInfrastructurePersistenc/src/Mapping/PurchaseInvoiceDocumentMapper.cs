@@ -70,14 +70,14 @@ internal static class PurchaseInvoiceDocumentMapper
         {
             var money = Money.Of(lineDoc.UnitPrice, lineDoc.Currency);
             var line  = new PurchaseInvoiceLine(
-                lineNumber:      lineDoc.LineNumber,
-                description:     lineDoc.Description,
-                quantity:        lineDoc.Quantity,
-                unitOfMeasure:   lineDoc.UnitOfMeasure,
-                unitPrice:       money,
-                vatRate:         lineDoc.VatRate,
-                vatNature:       lineDoc.VatNature,
-                discountPercent: lineDoc.DiscountPercent);
+                LineNumber:      lineDoc.LineNumber,
+                Description:     lineDoc.Description,
+                Quantity:        lineDoc.Quantity,
+                UnitOfMeasure:   lineDoc.UnitOfMeasure,
+                UnitPrice:       money,
+                VatRate:         lineDoc.VatRate,
+                VatNature:       lineDoc.VatNature,
+                DiscountPercent: lineDoc.DiscountPercent);
             lines.Add(line);
         }
 

@@ -36,26 +36,26 @@ public sealed class ModuleRegistry : IModuleRegistry
     private static readonly IReadOnlyList<ModuleDescriptor> Catalog = new[]
     {
         new ModuleDescriptor(
-            LorrenixModule.Assistenza,
+            LorrenixModule.HelpCenter,
             "Centro assistenza",
             "Guida interattiva che risponde alle tue domande sull'utilizzo del programma."),
 
         new ModuleDescriptor(
-            LorrenixModule.AiRagChat,
+            LorrenixModule.AiAgent,
             "Assistente intelligente",
             "Un assistente virtuale che capisce le tue domande in linguaggio naturale e ti fornisce risposte pertinenti."),
 
         new ModuleDescriptor(
-            LorrenixModule.AiFunctionCalling,
+            LorrenixModule.AiAgentActions,
             "Azioni dell'assistente",
             "Permette all'assistente di creare e modificare fatture per tuo conto, seguendo le tue istruzioni.",
-            RequiredModules: new[] { LorrenixModule.AiRagChat }),
+            RequiredModules: new[] { LorrenixModule.AiAgent }),
 
         new ModuleDescriptor(
-            LorrenixModule.AiSemanticSearch,
+            LorrenixModule.InvoiceSemanticSearch,
             "Ricerca intelligente nelle fatture",
             "Trova fatture descrivendo quello che cerchi a parole tue, senza dover ricordare codici o date esatte.",
-            RequiredModules: new[] { LorrenixModule.AiRagChat }),
+            RequiredModules: new[] { LorrenixModule.AiAgent }),
 
         new ModuleDescriptor(
             LorrenixModule.ProductCatalog,
@@ -63,7 +63,7 @@ public sealed class ModuleRegistry : IModuleRegistry
             "Gestione di categorie e prodotti con selezione rapida durante la compilazione delle fatture."),
 
         new ModuleDescriptor(
-            LorrenixModule.PassiveCycle,
+            LorrenixModule.PassiveInvoiceCycle,
             "Ciclo Passivo",
             "Gestione fatture di acquisto: importazione, consultazione, creazione e KPI di costo."),
 
@@ -73,23 +73,23 @@ public sealed class ModuleRegistry : IModuleRegistry
             "Accesso multi-utente con PIN, login obbligatorio, timeout inattività automatico."),
 
         new ModuleDescriptor(
-            LorrenixModule.Gdpr,
+            LorrenixModule.DataPrivacy,
             "Privacy & GDPR",
             "Registro audit accessi ai dati personali, gestione richieste degli interessati (Art. 15–21), registro dei trattamenti Art. 30, pseudonymization e raccolta del consenso esplicito (Art. 7) per clienti persone fisiche.",
             RequiredModules: new[] { LorrenixModule.Operators }),
 
         new ModuleDescriptor(
-            LorrenixModule.Appuntamenti,
+            LorrenixModule.Appointments,
             "Appuntamenti",
             "Pianificazione e gestione degli appuntamenti con planner settimanale e risorse prenotabili. Integrazione opzionale con catalogo prodotti (derivazione durata), operatori (ServiceProvider) e modulo Privacy (raccolta consenso GDPR al check-in)."),
         new ModuleDescriptor(
-            LorrenixModule.CartelleCliniche,
+            LorrenixModule.PatientFiles,
             "Cartelle Cliniche",
             "Cartella Clinica Paziente per Osteopata, Fisioterapista, Medico, Psicologo, Nutrizionista. Tratta categorie particolari di dati (salute, Art. 9 GDPR): richiede l'attivazione di Privacy & GDPR e del modulo Operatori.",
-            RequiredModules: new[] { LorrenixModule.Gdpr, LorrenixModule.Operators }),
+            RequiredModules: new[] { LorrenixModule.DataPrivacy, LorrenixModule.Operators }),
 
         new ModuleDescriptor(
-            LorrenixModule.AccessoRemoto,
+            LorrenixModule.RemoteAccess,
             "Accesso Remoto",
             "Consente a client pre-registrati di accedere ai servizi di questa installazione Lorrenix da fuori rete locale, senza configurazione manuale del router e senza transito di dati applicativi su cloud.",
             RequiredModules: new[] { LorrenixModule.Operators }),
@@ -102,8 +102,8 @@ public sealed class ModuleRegistry : IModuleRegistry
             LorrenixModule.GoogleCalendarSync,
             "Sincronizzazione Google Calendar",
             "Sincronizza automaticamente gli appuntamenti di Lorrenix con il tuo Google Calendar personale. Usa le tue credenziali OAuth (BYOC): nessun dato passa per i server di Lorrenix. Richiede l'attivazione del modulo Appuntamenti.",
-            RequiredModules: new[] { LorrenixModule.Appuntamenti },
-            LicensedWith: LorrenixModule.Appuntamenti),
+            RequiredModules: new[] { LorrenixModule.Appointments },
+            LicensedWith: LorrenixModule.Appointments),
     };
 
     public ModuleRegistry(ICompanyContextManager manager)
@@ -305,7 +305,7 @@ public sealed class ModuleRegistry : IModuleRegistry
         {
             // Bootstrap di default: solo Ciclo Passivo attivo dopo il primo login
             // del database neonato.
-            _enabled.Add(LorrenixModule.PassiveCycle);
+            _enabled.Add(LorrenixModule.PassiveInvoiceCycle);
         }
 
         _loaded = true;

@@ -39,6 +39,7 @@ internal sealed class TesseraSanitariaSettingsStore : ITesseraSanitariaSettingsS
     {
         var doc = new TesseraSanitariaSettingsDocument
         {
+            Id = SettingsId,
             IsTest = settings.IsTest,
             Username = settings.Username,
             Password = settings.Password,

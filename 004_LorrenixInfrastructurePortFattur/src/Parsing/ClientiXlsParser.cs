@@ -33,20 +33,20 @@ internal static class ClientiXlsParser
                 continue;
 
             result.Add(new FattureInCloudClienteDto(
-                Codice: codice,
-                NomePrincipale: XlsReaderHelper.GetString(reader, 2),
-                RiferimentoPersona: XlsReaderHelper.GetString(reader, 3),
-                Cap: XlsReaderHelper.GetCap(reader, 4),
+                Denominazione: XlsReaderHelper.GetString(reader, 2) ?? string.Empty,
                 Indirizzo: XlsReaderHelper.GetString(reader, 5),
-                Citta: XlsReaderHelper.GetString(reader, 7),
+                Comune: XlsReaderHelper.GetString(reader, 7),
+                Cap: XlsReaderHelper.GetCap(reader, 4),
                 Provincia: XlsReaderHelper.GetString(reader, 8),
-                TelefonoVoce: XlsReaderHelper.GetString(reader, 10),
-                TelefonoFax: XlsReaderHelper.GetString(reader, 20),
+                Paese: XlsReaderHelper.GetString(reader, 21),
                 Email: XlsReaderHelper.GetString(reader, 11),
-                PartitaIva: XlsReaderHelper.GetString(reader, 12),
-                CodiceFiscale: XlsReaderHelper.GetString(reader, 14),
-                PecEmail: XlsReaderHelper.GetString(reader, 15),
-                Nazione: XlsReaderHelper.GetString(reader, 21)
+                Telefono: XlsReaderHelper.GetString(reader, 10),
+                Fax: XlsReaderHelper.GetString(reader, 20),
+                VatNumber: XlsReaderHelper.GetString(reader, 12),
+                FiscalCode: XlsReaderHelper.GetString(reader, 14),
+                PecAddress: XlsReaderHelper.GetString(reader, 15),
+                SdiCode: null,
+                IndirizzoSpedizione: null
             ));
         }
 

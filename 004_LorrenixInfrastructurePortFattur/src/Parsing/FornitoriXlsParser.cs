@@ -32,17 +32,17 @@ internal static class FornitoriXlsParser
                 continue;
 
             result.Add(new FattureInCloudFornitoreDto(
-                Codice: codice,
-                NomePrincipale: XlsReaderHelper.GetString(reader, 2),
-                RiferimentoPersona: XlsReaderHelper.GetString(reader, 3),
-                Cap: XlsReaderHelper.GetCap(reader, 4),
+                Denominazione: XlsReaderHelper.GetString(reader, 2) ?? string.Empty,
                 Indirizzo: XlsReaderHelper.GetString(reader, 5),
-                Citta: XlsReaderHelper.GetString(reader, 7),
+                Comune: XlsReaderHelper.GetString(reader, 7),
+                Cap: XlsReaderHelper.GetCap(reader, 4),
                 Provincia: XlsReaderHelper.GetString(reader, 8),
+                Paese: null,
+                Email: XlsReaderHelper.GetString(reader, 14),
                 Telefono: XlsReaderHelper.GetString(reader, 10),
-                CodiceFiscale: XlsReaderHelper.GetString(reader, 11),
-                PartitaIva: XlsReaderHelper.GetString(reader, 12),
-                Email: XlsReaderHelper.GetString(reader, 14)
+                VatNumber: XlsReaderHelper.GetString(reader, 12),
+                FiscalCode: XlsReaderHelper.GetString(reader, 11),
+                PecAddress: null
             ));
         }
 

@@ -33,14 +33,14 @@ internal static class ProdottiXlsParser
                 continue;
 
             result.Add(new FattureInCloudProdottoDto(
-                Codice: XlsReaderHelper.GetString(reader, 0),
-                Tipo: XlsReaderHelper.GetString(reader, 1),
+                Categoria: XlsReaderHelper.GetString(reader, 3) ?? string.Empty,
+                Codice: XlsReaderHelper.GetString(reader, 0) ?? string.Empty,
                 Nome: nome,
-                Categoria: XlsReaderHelper.GetString(reader, 3),
+                Descrizione: string.Empty,
                 PrezzoNetto: XlsReaderHelper.GetDecimal(reader, 4),
                 AliquotaIva: XlsReaderHelper.GetDecimal(reader, 6),
-                Stato: XlsReaderHelper.GetString(reader, 7),
-                TipoDato: XlsReaderHelper.GetString(reader, 8)
+                DescrizioneAliquotaIva: string.Empty,
+                UnitaDiMisura: string.Empty
             ));
         }
 

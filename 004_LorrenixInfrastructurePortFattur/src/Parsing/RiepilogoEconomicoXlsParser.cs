@@ -57,16 +57,16 @@ internal static class RiepilogoEconomicoXlsParser
             if (dataObj is not DateTime dataEmissione) continue;
 
             result.Add(new FattureInCloudFatturaEmessaDto(
-                Progressivo: (int)progressivo,
-                DataEmissione: DateOnly.FromDateTime(dataEmissione),
-                NomeCliente: XlsReaderHelper.GetString(reader, 2) ?? string.Empty,
-                CodiceFiscaleCliente: XlsReaderHelper.GetString(reader, 3),
-                PartitaIvaCliente: XlsReaderHelper.GetString(reader, 4),
-                Netto: XlsReaderHelper.GetDecimal(reader, 5),
+                Numero: (int)progressivo,
+                Data: DateOnly.FromDateTime(dataEmissione),
+                ClienteNome: XlsReaderHelper.GetString(reader, 2) ?? string.Empty,
+                VatNumber: XlsReaderHelper.GetString(reader, 4) ?? string.Empty,
+                CodiceFiscale: XlsReaderHelper.GetString(reader, 3) ?? string.Empty,
+                Imponibile: XlsReaderHelper.GetDecimal(reader, 5),
                 Iva: XlsReaderHelper.GetDecimal(reader, 6),
-                Totale: XlsReaderHelper.GetDecimal(reader, 9),
-                IvaDetraibile: XlsReaderHelper.GetDecimal(reader, 10),
-                IvaNonDetraibile: XlsReaderHelper.GetDecimal(reader, 11)
+                RivalsaInps: 0m,
+                CassaPrevidenziale: 0m,
+                AltraCassaPrevidenziale: 0m
             ));
         }
 

@@ -2,12 +2,9 @@ using System.Linq;
 using ErrorOr;
 using Microsoft.Extensions.DependencyInjection;
 using Lorrenix.Application.Generated;
-using Lorrenix.Application.Infrastructure;
 using Lorrenix.Application.TesseraSanitaria;
 using Lorrenix.Application.TesseraSanitaria.Commands;
 using Lorrenix.Application.TesseraSanitaria.DTOs;
-using Lorrenix.Domain.TesseraSanitaria.Entities;
-using Lorrenix.Domain.TesseraSanitaria.ValueObjects;
 using Lorrenix.Infrastructure.TesseraSanitaria;
 using Synaptrix;
 

@@ -147,7 +147,7 @@ internal sealed class TesseraSanitariaSoapClient
     {
         // The start parameter must equal the root part's Content-ID, "<rootpart@sts>", and parts
         // are added root first.
-        MultipartContent multipart = new("related")
+        MultipartContent multipart = new("related", boundary)
         {
             Headers =
             {

@@ -10,7 +10,7 @@ namespace Lorrenix.Infrastructure.Persistence.Context.LorrenixDbContext_Lorrenix
         /// One converter per mapper instance, shared by serialization, deserialization and
         /// index-key conversion so all three agree on the id format.
         /// </summary>
-        private readonly global::Lorrenix.Infrastructure.Persistence.Documents.Converters.PatientClinicalProfileIdConverter _idConverter = new global::Lorrenix.Infrastructure.Persistence.Documents.Converters.PatientClinicalProfileIdConverter();
+        private readonly global::Lorrenix.Infrastructure.Persistence.Context.PatientClinicalProfileIdConverter _idConverter = new global::Lorrenix.Infrastructure.Persistence.Context.PatientClinicalProfileIdConverter();
 
         /// <summary>
         /// Collection name for this document type.
@@ -415,7 +415,7 @@ namespace Lorrenix.Infrastructure.Persistence.Context.LorrenixDbContext_Lorrenix
     /// </summary>
     public class Lorrenix_Infrastructure_Persistence_Documents_ClinicalEpisodeDocumentMapper : global::BLite.Core.Collections.DocumentMapperBase<global::Lorrenix.Domain.PatientFiles.ClinicalEpisodeId, global::Lorrenix.Infrastructure.Persistence.Documents.ClinicalEpisodeDocument>
     {
-        private readonly global::Lorrenix.Infrastructure.Persistence.Documents.Converters.ClinicalEpisodeIdConverter _idConverter = new global::Lorrenix.Infrastructure.Persistence.Documents.Converters.ClinicalEpisodeIdConverter();
+        private readonly global::Lorrenix.Infrastructure.Persistence.Context.ClinicalEpisodeIdConverter _idConverter = new global::Lorrenix.Infrastructure.Persistence.Context.ClinicalEpisodeIdConverter();
 
         /// <summary>
         /// Collection name for this document type.

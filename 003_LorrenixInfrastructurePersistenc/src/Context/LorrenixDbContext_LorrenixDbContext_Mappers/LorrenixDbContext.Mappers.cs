@@ -17,7 +17,7 @@ public class Lorrenix_Infrastructure_Persistence_Documents_OperatorDocumentMappe
     /// The ID is stored as a string both in "_id" and in index keys, so this converter has to
     /// round-trip every ID without loss or lookups will miss.
     /// </summary>
-    private readonly Lorrenix.Infrastructure.Persistence.Documents.OperatorIdConverter _idConverter = new();
+    private readonly OperatorIdConverter _idConverter = new();
     
     
     
@@ -281,7 +281,7 @@ public class Lorrenix_Infrastructure_Persistence_Documents_OperatorDocumentMappe
 /// </summary>
 public class Lorrenix_Infrastructure_Persistence_Documents_AuditEntryDocumentMapper : DocumentMapperBase<Lorrenix.Domain.Privacy.Audit.AuditEntryId, Lorrenix.Infrastructure.Persistence.Documents.AuditEntryDocument>
 {
-    private readonly Lorrenix.Infrastructure.Persistence.Documents.AuditEntryIdConverter _idConverter = new();
+    private readonly AuditEntryIdConverter _idConverter = new();
     
     
     
@@ -651,7 +651,7 @@ public class Lorrenix_Infrastructure_Persistence_Documents_AuditEntryDocumentMap
 /// </summary>
 public class Lorrenix_Infrastructure_Persistence_Documents_DataSubjectRequestDocumentMapper : DocumentMapperBase<Lorrenix.Domain.Privacy.DataSubjectRequests.DataSubjectRequestId, Lorrenix.Infrastructure.Persistence.Documents.DataSubjectRequestDocument>
 {
-    private readonly Lorrenix.Infrastructure.Persistence.Documents.DataSubjectRequestIdConverter _idConverter = new();
+    private readonly DataSubjectRequestIdConverter _idConverter = new();
     
     
     

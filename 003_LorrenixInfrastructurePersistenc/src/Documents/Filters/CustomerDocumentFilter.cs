@@ -1,4 +1,3 @@
-using Lorrenix.Domain.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

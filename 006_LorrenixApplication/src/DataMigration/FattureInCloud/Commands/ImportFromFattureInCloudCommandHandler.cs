@@ -545,7 +545,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
             description: "Prestazione professionale",
             quantity:    1m,
             unitPrice:   amountResult.Value,
-            vatRate:     dto.Iva,
+            vatRate:     dto.Imponibile == 0 ? 0m : Math.Round(dto.Iva * 100m / dto.Imponibile),
             vatNature:   dto.Iva == 0 ? "N2.2" : null);
 
         if (lineResult.IsError)
