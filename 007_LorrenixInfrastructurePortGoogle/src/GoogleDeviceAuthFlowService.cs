@@ -20,6 +20,7 @@ public sealed class GoogleDeviceAuthFlowService : IGoogleDeviceAuthFlow
     /// </summary>
     private const string DeviceCodeEndpoint = "https://oauth2.googleapis.com/device/code";
     private const string TokenEndpoint = "https://oauth2.googleapis.com/token";
+    private const string DefaultBaseUrl = "https://oauth2.googleapis.com";
     /// <summary>
     /// Full read-write calendar scope; it is the only scope requested, so the token covers nothing
     /// else.
@@ -41,6 +42,14 @@ public sealed class GoogleDeviceAuthFlowService : IGoogleDeviceAuthFlow
     }
 
     /// <summary>
+    /// The endpoint on the base address set in GoogleOAuthOptions.OAuthBaseUrl, else Google's own.
+    /// </summary>
+    private string Url(string endpoint) =>
+        string.IsNullOrWhiteSpace(_opts.Value.OAuthBaseUrl)
+            ? endpoint
+            : _opts.Value.OAuthBaseUrl.TrimEnd('/') + endpoint[DefaultBaseUrl.Length..];
+
+    /// <summary>
     /// Starts a sign-in; the returned Interval is the minimum wait in seconds between calls to
     /// PollForTokenAsync.
     /// </summary>
@@ -54,7 +63,7 @@ public sealed class GoogleDeviceAuthFlowService : IGoogleDeviceAuthFlow
                 new KeyValuePair<string,string>("client_id", _opts.Value.ClientId),
                 new KeyValuePair<string,string>("scope", Scope),
             });
-            using var resp = await _http.PostAsync(DeviceCodeEndpoint, content, cancellationToken);
+            using var resp = await _http.PostAsync(Url(DeviceCodeEndpoint), content, cancellationToken);
             var body = await resp.Content.ReadAsStringAsync(cancellationToken);
             if (!resp.IsSuccessStatusCode)
             {
@@ -73,8 +82,8 @@ public sealed class GoogleDeviceAuthFlowService : IGoogleDeviceAuthFlow
                 DeviceCode:      root.GetProperty("device_code").GetString() ?? string.Empty,
                 UserCode:        root.GetProperty("user_code").GetString() ?? string.Empty,
                 VerificationUrl: root.TryGetProperty("verification_url", out var v) ? v.GetString() ?? "https://www.google.com/device" : "https://www.google.com/device",
-                ExpiresIn:       root.GetProperty("expires_in").GetInt32(),
-                Interval:        root.TryGetProperty("interval", out var iv) ? iv.GetInt32() : 5);
+                ExpiresInSeconds: root.GetProperty("expires_in").GetInt32(),
+                IntervalSeconds:  root.TryGetProperty("interval", out var iv) ? iv.GetInt32() : 5);
         }
         catch (Exception ex)
         {
@@ -99,7 +108,7 @@ public sealed class GoogleDeviceAuthFlowService : IGoogleDeviceAuthFlow
                 new KeyValuePair<string,string>("device_code", deviceCode),
                 new KeyValuePair<string,string>("grant_type", "urn:ietf:params:oauth:grant-type:device_code"),
             });
-            using var resp = await _http.PostAsync(TokenEndpoint, content, cancellationToken);
+            using var resp = await _http.PostAsync(Url(TokenEndpoint), content, cancellationToken);
             var body = await resp.Content.ReadAsStringAsync(cancellationToken);
             // Parsed before the status check because error replies also carry a JSON body with an
             // "error" field; a non-JSON body throws and ends in the catch.
@@ -155,7 +164,7 @@ public sealed class GoogleDeviceAuthFlowService : IGoogleDeviceAuthFlow
                 new KeyValuePair<string,string>("refresh_token", refreshToken),
                 new KeyValuePair<string,string>("grant_type", "refresh_token"),
             });
-            using var resp = await _http.PostAsync(TokenEndpoint, content, cancellationToken);
+            using var resp = await _http.PostAsync(Url(TokenEndpoint), content, cancellationToken);
             var body = await resp.Content.ReadAsStringAsync(cancellationToken);
             if (!resp.IsSuccessStatusCode)
             {

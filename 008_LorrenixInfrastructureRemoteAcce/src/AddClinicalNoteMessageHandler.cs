@@ -58,7 +58,7 @@ internal sealed class AddClinicalNoteMessageHandler : INetworkMessageHandler
         var profile = profilesResult.Value
             .FirstOrDefault(p => p.Status is
                 PatientFileLifecycleStatus.Active or
-                PatientFileLifecycleStatus.Suspended);
+                PatientFileLifecycleStatus.Draft);
 
         if (profile is null)
             return (Fail("Nessuna cartella clinica attiva per questo paziente."), MessageTypes.AddClinicalNoteResp);

@@ -110,10 +110,10 @@ internal static class AppointmentItemMapper
     /// </summary>
     internal static string MapStatus(AppointmentOutcome? outcome) => outcome switch
     {
-        AppointmentOutcome.Present => "Completed",
-        AppointmentOutcome.Done => "Completed",
+        AppointmentOutcome.Attended => "Completed",
+        AppointmentOutcome.LateArrival => "Completed",
         AppointmentOutcome.NoShow => "NoShow",
-        AppointmentOutcome.Cancelled => "Cancelled",
+        AppointmentOutcome.Rescheduled => "Cancelled",
         _ => "Scheduled"
     };
 
@@ -128,7 +128,7 @@ internal static class AppointmentItemMapper
         foreach (var resourceId in appt.ResourceIds)
         {
             if (resourceIndex.TryGetValue(resourceId, out var resource)
-                && resource.Type == ResourceType.Person
+                && resource.Type == ResourceType.ServiceProvider
                 && resource.LinkedOperatorId.HasValue)
                 return resource.LinkedOperatorId.Value.ToString();
         }

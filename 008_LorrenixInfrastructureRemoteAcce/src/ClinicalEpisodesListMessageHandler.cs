@@ -64,7 +64,7 @@ internal sealed class ClinicalEpisodesListMessageHandler : INetworkMessageHandle
         // Only the first profile whose status is Open or Closed is used. Profiles in any other
         // status are ignored, and if none remain the reply is empty.
         var profile = profilesResult.Value
-            .FirstOrDefault(p => p.Status is PatientFileLifecycleStatus.Open or PatientFileLifecycleStatus.Closed);
+            .FirstOrDefault(p => p.Status is PatientFileLifecycleStatus.Active or PatientFileLifecycleStatus.Closed);
 
         if (profile is null)
             return (new ClinicalEpisodesListResponse(), MT.ClinicalEpisodesListResp);

@@ -75,7 +75,7 @@ internal sealed class GetAllCustomersMessageHandler : INetworkMessageHandler
         // Mobile and landline are treated alike, and the first one in contact order wins. For
         // example, [Landline, Mobile] sends the landline number.
         var firstPhone = c.Contacts.FirstOrDefault(
-            x => x.Type is ContactType.MobilePhone or ContactType.LandlinePhone)?.Value ?? string.Empty;
+            x => x.Type is ContactType.Mobile or ContactType.Phone)?.Value ?? string.Empty;
 
         // Only the first email is sent; any others are dropped.
         var firstEmail = c.Contacts.FirstOrDefault(

@@ -74,7 +74,7 @@ internal sealed class RecordConsentMessageHandler : INetworkMessageHandler
             return (Fail("Modulo di consenso non trovato o disattivato."), LorrenixLiteMessageTypes.RecordConsentResp);
 
         // Always given: true, so this path can grant consent but never record a refusal.
-        var decisionResult = ConsentDecision.Create(item.Id, item.Category, item.Title, given: true);
+        var decisionResult = ConsentDecision.Create(item.Id, item.Category, item.Title, granted: true);
         if (decisionResult.IsError)
             return (Fail(decisionResult.FirstError.Description), LorrenixLiteMessageTypes.RecordConsentResp);
 
@@ -86,12 +86,12 @@ internal sealed class RecordConsentMessageHandler : INetworkMessageHandler
         var recordResult = ConsentRecord.Create(
             ConsentRecordId.New(),
             customerId,
-            source: "Lite",
+            contextType: "Lite",
             new[] { decisionResult.Value },
-            operatorId: operatorId,
-            operatorName: null,
+            collectedByOperatorId: operatorId,
+            collectedByOperatorName: null,
             notes: null,
-            deviceInfo: null);
+            contextReference: null);
 
         if (recordResult.IsError)
             return (Fail(recordResult.FirstError.Description), LorrenixLiteMessageTypes.RecordConsentResp);

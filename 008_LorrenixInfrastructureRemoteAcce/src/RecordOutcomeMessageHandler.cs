@@ -95,11 +95,11 @@ internal sealed class RecordOutcomeMessageHandler : INetworkMessageHandler
     {
         switch (outcomeStr)
         {
-            case "Completed": outcome = AppointmentOutcomeDomain.Completed; return true;
+            case "Completed": outcome = AppointmentOutcomeDomain.Attended; return true;
             case "NoShow":    outcome = AppointmentOutcomeDomain.NoShow;    return true;
             // The out parameter must be assigned, but callers ignore it when the method returns
             // false.
-            default:          outcome = AppointmentOutcomeDomain.Completed; return false;
+            default:          outcome = AppointmentOutcomeDomain.Attended; return false;
         }
     }
 

@@ -3,6 +3,7 @@ using EntglDb.Network.Security;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Lorrenix.Application.RemoteAccess;
+using Lorrenix.Infrastructure.RemoteAccess.Handlers;
 
 namespace Lorrenix.Infrastructure.RemoteAccess;
 

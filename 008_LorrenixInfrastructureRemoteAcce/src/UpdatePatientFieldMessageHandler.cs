@@ -81,7 +81,7 @@ internal sealed class UpdatePatientFieldMessageHandler : INetworkMessageHandler
         // Remove existing contacts of the same type
         var existing = customer.Contacts
             .Where(c => c.Type == contactType ||
-                       (contactType == ContactType.Mobile && c.Type == ContactType.Landline))
+                       (contactType == ContactType.Mobile && c.Type == ContactType.Phone))
             .ToList();
 
         // The list is materialised first so the loop does not enumerate Contacts while
@@ -125,8 +125,8 @@ internal sealed class UpdatePatientFieldMessageHandler : INetworkMessageHandler
         // Only files in compilation or completed qualify. If several do, the repository's order
         // decides which one is edited.
         var profile = profilesResult.Value.FirstOrDefault(p =>
-            p.Status is PatientFileLifecycleStatus.InCompilation
-                      or PatientFileLifecycleStatus.Completed);
+            p.Status is PatientFileLifecycleStatus.Draft
+                      or PatientFileLifecycleStatus.Active);
 
         if (profile is null)
             return (Fail("Nessuna cartella clinica attiva per questo paziente."), LiteProtocol.MSG_UPDATE_PATIENT_FIELD_RESP);

@@ -114,10 +114,10 @@ public sealed class FatturaElettronicaApiInvoiceSender : IInvoiceSender
     /// receiptConfirmed false.
     /// </summary>
     private static bool IsTerminalState(SdiStato s) => s is
-        SdiStato.NonConsegnata or
-        SdiStato.ConsegnataEmittente or
-        SdiStato.RifiutataEmittente or
-        SdiStato.AccettataEmittente or
-        SdiStato.DecorrenzaTerminiEmittente or
-        SdiStato.FallitaEmittente;
+        SdiStato.NonConsegnato or
+        SdiStato.Consegnato or
+        SdiStato.Rifiutato or
+        SdiStato.Accettato or
+        SdiStato.DecorrenzaTermini or
+        SdiStato.Errore;
 }

@@ -124,15 +124,15 @@ internal sealed class FatturaElettronicaApiPurchaseInvoiceImporter(
 
         List<PurchaseInvoiceLineDto> lines = body.DatiBeniServizi.DettaglioLinee
             .Select(line => new PurchaseInvoiceLineDto(
-                Number: line.NumeroLinea,
+                LineNumber: line.NumeroLinea,
                 Description: line.Descrizione ?? string.Empty,
                 Quantity: line.Quantita ?? 1m,
-                Unit: line.UnitaMisura,
+                UnitOfMeasure: line.UnitaMisura,
                 UnitPrice: line.PrezzoUnitario,
                 Currency: document.Divisa,
                 VatRate: vatRate,
                 VatNature: vatNature,
-                DiscountPercentage: line.ScontoMaggiorazione.FirstOrDefault()?.Percentuale))
+                DiscountPercent: line.ScontoMaggiorazione.FirstOrDefault()?.Percentuale))
             .ToList();
 
         // Number and date from the API listing take precedence over the XML values, which are used
@@ -150,12 +150,12 @@ internal sealed class FatturaElettronicaApiPurchaseInvoiceImporter(
             : DateOnly.Parse(apiInvoice.DataCreazione![..10]);
 
         return new PurchaseInvoiceDto(
-            InvoiceNumber: invoiceNumber,
+            SupplierDocumentNumber: invoiceNumber,
             IssueDate: issueDate,
-            ReceivedDate: receivedDate,
+            ReceiptDate: receivedDate,
             Currency: document.Divisa,
             XmlContent: xml,
-            ImporterKey: Key,
+            ImportSource: Key,
             Supplier: supplier,
             Lines: lines);
     }
@@ -169,20 +169,20 @@ internal sealed class FatturaElettronicaApiPurchaseInvoiceImporter(
         AnagraficaType anagrafica = supplier.DatiAnagrafici.Anagrafica;
 
         ErrorOr<PartySnapshot> result = PartySnapshot.Create(
-            vatCountry: supplier.DatiAnagrafici.IdFiscaleIva?.IdPaese ?? "IT",
+            countryCode: supplier.DatiAnagrafici.IdFiscaleIva?.IdPaese ?? "IT",
             vatId: supplier.DatiAnagrafici.IdFiscaleIva is null ? null :
                 supplier.DatiAnagrafici.IdFiscaleIva.IdPaese + supplier.DatiAnagrafici.IdFiscaleIva.IdCodice,
-            taxCode: supplier.DatiAnagrafici.CodiceFiscale,
+            fiscalCode: supplier.DatiAnagrafici.CodiceFiscale,
             companyName: anagrafica.Denominazione,
             firstName: anagrafica.Nome,
             lastName: anagrafica.Cognome,
             taxRegime: Enum.TryParse<TaxRegime>(supplier.DatiAnagrafici.RegimeFiscale.ToString(), out TaxRegime tr) ? tr : null,
-            address: supplier.Sede.Indirizzo,
+            street: supplier.Sede.Indirizzo,
             streetNumber: supplier.Sede.NumeroCivico,
             postalCode: supplier.Sede.Cap,
             city: supplier.Sede.Comune,
             province: supplier.Sede.Provincia,
-            country: supplier.Sede.Nazione);
+            addressCountry: supplier.Sede.Nazione);
 
         return result.IsError ? null : result.Value;
     }
