@@ -281,7 +281,7 @@ public partial class MainViewModel : ViewModelBase, IDisposable
         // A null service stays null here, because null?.Availability is null and so differs from
         // Unavailable. A service that reports Unavailable is stored as null, which hides agent
         // chat both in navigation and when the page is recreated.
-        _agentChat = agentChatService?.Availability != Lorrenix.Application.Agent.AgentAvailability.Unavailable
+        _agentChat = agentChatService?.Availability != Lorrenix.Application.Help.LlmAvailability.NotSupported
             ? agentChatService
             : null;
         if (_supportClient != null)
@@ -541,7 +541,7 @@ public partial class MainViewModel : ViewModelBase, IDisposable
                     ? new DashboardViewModel(_sender, SelectedCompany?.Id ?? string.Empty, _modules)
                     : new Lorrenix.Infrastructure.Presentation.ViewModels.Agent.AgentChatViewModel(
                         _agentChat, _sender,
-                        sessionCompanyIdProvider: () => SelectedCompany?.Id,
+                        getCompanyId: () => SelectedCompany?.Id ?? string.Empty,
                         systemPrompt: Lorrenix.Application.Agent.AgentToolRegistry.BuildAgentSystemPrompt()),
             _ => CurrentPage
         };
@@ -560,11 +560,11 @@ public partial class MainViewModel : ViewModelBase, IDisposable
         // Opening an invoice from the customers page goes through NavigateToInvoicesAndOpen, which
         // replaces this page.
         CurrentPage = new CustomersViewModel(_sender, _dialog, _municipalityLookup, _modules, companyId,
-            onOpenInvoice: NavigateToInvoicesAndOpen,
+            onNavigateToInvoice: NavigateToInvoicesAndOpen,
             cloudCompanyId: SelectedCompany?.CloudId,
-            signatureCreditsProvider: _signatureCreditsProvider,
-            storageProviderAccessor: _storageProviderAccessor,
-            privacyPdfGenerator: _privacyPdfGenerator);
+            creditsProvider: _signatureCreditsProvider,
+            storageAccessor: _storageProviderAccessor,
+            pdfGenerator: _privacyPdfGenerator);
     }
 
     [RelayCommand]
@@ -723,7 +723,7 @@ public partial class MainViewModel : ViewModelBase, IDisposable
         CurrentPage = new Lorrenix.Infrastructure.Presentation.ViewModels.Agent.AgentChatViewModel(
             _agentChat,
             _sender,
-            sessionCompanyIdProvider: () => SelectedCompany?.Id,
+            getCompanyId: () => SelectedCompany?.Id ?? string.Empty,
             systemPrompt: Lorrenix.Application.Agent.AgentToolRegistry.BuildAgentSystemPrompt());
     }
 
@@ -753,7 +753,7 @@ public partial class MainViewModel : ViewModelBase, IDisposable
         if (_supportClient is null) return;
         try
         {
-            var notifs = await _supportClient.GetNotificationsAsync(unreadOnly: true);
+            var notifs = await _supportClient.GetNotificationsAsync(onlyUnread: true);
             // Notifications are marked one at a time. A failure stops the remaining ones and skips
             // the bell refresh.
             foreach (var n in notifs.Where(n => n.TicketId == ticketId))

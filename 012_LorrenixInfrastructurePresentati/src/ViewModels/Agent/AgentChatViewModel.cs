@@ -76,7 +76,7 @@ public sealed partial class AgentChatViewModel : ViewModelBase, IDisposable
 
         chatService.AvailabilityChanged += OnAvailabilityChanged;
 
-        if (chatService.Availability == LlmAvailability.ModelNotDownloaded)
+        if (chatService.Availability == LlmAvailability.ModelMissing)
         {
             _isModelLoading = true;
             // Fire-and-forget: LoadModelAsync swallows its own exceptions and always clears
@@ -119,7 +119,7 @@ public sealed partial class AgentChatViewModel : ViewModelBase, IDisposable
         // sent.
         if (_helpSearch?.IsReady ?? false)
         {
-            var searchResultsOrError = await _helpSearch.SearchAsync(userText, topK: 3);
+            var searchResultsOrError = await _helpSearch.SearchAsync(userText, k: 3);
             if (!searchResultsOrError.IsError && searchResultsOrError.Value.Count > 0)
             {
                 // With two results, this gives "[S] T\nbody\n\n---\n\n[S2] T2\nbody2". The block
@@ -156,11 +156,11 @@ public sealed partial class AgentChatViewModel : ViewModelBase, IDisposable
                         assistantMsg.Content = textBuilder.ToString();
                         assistantMsg.IsLoading = false;
                         break;
-                    case AgentChunkType.ToolCallStart:
+                    case AgentChunkType.ToolCallStarted:
                         IsToolCallActive = true;
                         ToolIndicatorText = ToolIndicatorFor(chunk.ToolName);
                         break;
-                    case AgentChunkType.ToolCallEnd:
+                    case AgentChunkType.ToolCallCompleted:
                         IsToolCallActive = false;
                         ToolIndicatorText = null;
                         break;
@@ -228,9 +228,9 @@ public sealed partial class AgentChatViewModel : ViewModelBase, IDisposable
 
         var summary = BuildConversationSummary();
         var result = await _supportClient.CreateTicketAsync(
-            title: "Richiesta aperta dall'assistente",
-            resourceType: "GeneralSupport",
-            description: summary);
+            subject: "Richiesta aperta dall'assistente",
+            category: "Support",
+            message: summary);
 
         // Only the first error's description is shown.
         var confirmation = result.IsError
@@ -254,7 +254,7 @@ public sealed partial class AgentChatViewModel : ViewModelBase, IDisposable
         var tool = AgentToolRegistry.GetTool(toolName);
         if (tool is null) return "Questa funzionalità non è ancora disponibile nell'assistente.";
 
-        if (tool.Kind == AgentToolKind.Action)
+        if (tool.Kind == AgentToolKind.Mutative)
         {
             // The TaskCompletionSource is created before the pending action is shown, so
             // ConfirmAction or CancelAction always find one to complete.

@@ -55,7 +55,7 @@ public sealed class AgentToolDispatcher
         var query = args.GetValueOrDefault("query", "");
 
         var result = await _sender.Send(
-            new SemanticSearchInvoicesQuery(query, Limit: 5));
+            new SemanticSearchInvoicesQuery(query, K: 5));
 
         if (result.IsError)
             return $"Errore nella ricerca: {result.Errors[0].Description}";
@@ -80,7 +80,7 @@ public sealed class AgentToolDispatcher
         var query = args.GetValueOrDefault("query", "");
 
         var result = await _sender.Send(
-            new SemanticSearchCustomersQuery(query, Limit: 5));
+            new SemanticSearchCustomersQuery(query, K: 5));
 
         if (result.IsError)
             return $"Errore nella ricerca: {result.Errors[0].Description}";
@@ -191,7 +191,7 @@ public sealed class AgentToolDispatcher
             CompanyId: companyId,
             CustomerId: customerId,
             Type: type,
-            RecipientVatNumber: null,
+            Number: null,
             IssueDate: issueDate,
             Currency: "EUR"));
 
@@ -278,13 +278,12 @@ public sealed class AgentToolDispatcher
 
         var result = await _sender.Send(new CreateAppointmentCommand(
             subject, null, null,
-            CustomerId: customerId,
-            ModelId: null,
+            SubjectLinkedCustomerId: customerId,
+            BillingCustomerId: null,
             Start: start,
             End: null,
             notes, ProductId: productId,
-            ResourceIds: resourceIds,
-            CompanyId: null), ct);
+            ResourceIds: resourceIds), ct);
 
         if (result.IsError)
             return $"Errore creazione appuntamento: {result.Errors[0].Description}";

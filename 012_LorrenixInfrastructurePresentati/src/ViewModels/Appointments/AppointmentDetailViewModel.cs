@@ -4,7 +4,6 @@ using Lorrenix.Application.Appointments.Commands.DeleteAppointment;
 using Lorrenix.Application.Appointments.Commands.MarkConsentCollected;
 using Lorrenix.Application.Appointments.Commands.ToggleAppointmentRegularized;
 using Lorrenix.Application.Appointments.DTOs;
-using Lorrenix.Application.Appointments.Queries.GetAppointmentDetails;
 using Lorrenix.Application.Modules;
 using Lorrenix.Domain.Appointments;
 using Lorrenix.Domain.Modules;
@@ -77,24 +76,24 @@ public partial class AppointmentDetailViewModel : ViewModelBase
     /// </summary>
     public string? OutcomeLabel => _appointment.Outcome switch
     {
-        AppointmentOutcome.Present => "Presente",
-        AppointmentOutcome.Late => "In ritardo",
+        AppointmentOutcome.Attended => "Presente",
+        AppointmentOutcome.LateArrival => "In ritardo",
         AppointmentOutcome.NoShow => "Non presentato",
         AppointmentOutcome.Rescheduled => "Spostato",
         _ => null
     };
 
     /// <summary>
-    /// A null module registry counts as Healthcare disabled. The button also needs a linked
+    /// A null module registry counts as DataPrivacy disabled. The button also needs a linked
     /// customer and consent not yet collected.
     /// </summary>
     public bool ShowConsentButton =>
-        (_modules?.IsEnabled(LorrenixModule.Healthcare) ?? false) &&
+        (_modules?.IsEnabled(LorrenixModule.DataPrivacy) ?? false) &&
         !_appointment.ConsentCollected &&
         _appointment.Subject.LinkedCustomerId is not null;
 
     public bool ShowConsentStatus =>
-        (_modules?.IsEnabled(LorrenixModule.Healthcare) ?? false) &&
+        (_modules?.IsEnabled(LorrenixModule.DataPrivacy) ?? false) &&
         _appointment.ConsentCollected;
 
     public AppointmentDetailViewModel(

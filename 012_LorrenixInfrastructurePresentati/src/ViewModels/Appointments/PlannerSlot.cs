@@ -12,7 +12,7 @@ public sealed record AppointmentSlot(AppointmentDto Appointment) : PlannerSlot {
     public bool IsPastWithoutOutcome => Appointment.End < DateTimeOffset.Now && Appointment.Outcome is null;
 
     /// <summary>Indica se il paziente si è presentato all'appuntamento (esito Attended o Late).</summary>
-    public bool IsAttended => Appointment.Outcome is Lorrenix.Domain.Appointments.AppointmentOutcome.Attended or Lorrenix.Domain.Appointments.AppointmentOutcome.Late;
+    public bool IsAttended => Appointment.Outcome is Lorrenix.Domain.Appointments.AppointmentOutcome.Attended or Lorrenix.Domain.Appointments.AppointmentOutcome.LateArrival;
 
     /// <summary>Indica se il paziente non si è presentato (Assente / No-Show).</summary>
     public bool IsNoShow => Appointment.Outcome == Lorrenix.Domain.Appointments.AppointmentOutcome.NoShow;

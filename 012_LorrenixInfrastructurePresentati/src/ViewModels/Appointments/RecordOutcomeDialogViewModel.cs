@@ -35,7 +35,7 @@ public partial class RecordOutcomeDialogViewModel : ViewModelBase
     [ObservableProperty]
     private string? _errorMessage;
 
-    public bool ShowRescheduleForm => SelectedOutcome == AppointmentOutcome.Reschedule;
+    public bool ShowRescheduleForm => SelectedOutcome == AppointmentOutcome.Rescheduled;
 
     public IReadOnlyList<AppointmentOutcome> AvailableOutcomes { get; } = Enum.GetValues<AppointmentOutcome>().ToList();
 

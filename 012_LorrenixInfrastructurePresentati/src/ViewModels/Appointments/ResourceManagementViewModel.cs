@@ -83,7 +83,7 @@ public partial class ResourceManagementViewModel : ViewModelBase
             // the change through the property notification.
             Spaces = new ObservableCollection<AppointmentResourceDto>(items.Where(r => r.Type == ResourceType.Space));
             Equipment = new ObservableCollection<AppointmentResourceDto>(items.Where(r => r.Type == ResourceType.Equipment));
-            Providers = new ObservableCollection<AppointmentResourceDto>(items.Where(r => r.Type == ResourceType.Provider));
+            Providers = new ObservableCollection<AppointmentResourceDto>(items.Where(r => r.Type == ResourceType.ServiceProvider));
         }
         finally { IsLoading = false; }
     }
@@ -110,7 +110,7 @@ public partial class ResourceManagementViewModel : ViewModelBase
 
     [RelayCommand(CanExecute = nameof(CanCreateProvider))]
     private async Task CreateProviderAsync()
-        => await CreateResourceAsync(NewProviderName, ResourceType.Provider, () => NewProviderName = string.Empty);
+        => await CreateResourceAsync(NewProviderName, ResourceType.ServiceProvider, () => NewProviderName = string.Empty);
 
     private bool CanCreateProvider() => !string.IsNullOrWhiteSpace(NewProviderName);
 
@@ -233,8 +233,8 @@ public partial class ResourceManagementViewModel : ViewModelBase
                 EditProviderName.Trim(),
                 EditProviderDurationMinutes,
                 slots,
-                IsActive: true,
-                LinkedOperatorId: EditProviderLinkedCollaborator?.Id);
+                UpdateLinkedOperator: true,
+                NewLinkedOperatorId: EditProviderLinkedCollaborator?.Id);
 
             var result = await _sender.Send(cmd);
             if (result.IsError) { ErrorMessage = result.FirstError.Description; return; }

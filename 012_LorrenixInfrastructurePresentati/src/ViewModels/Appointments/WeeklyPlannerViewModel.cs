@@ -204,7 +204,7 @@ public partial class WeeklyPlannerViewModel : ViewModelBase
                     () => OpenAppointmentCommand.Execute(dto));
                 AppointmentDetail = null;
             },
-            closePortraitPanelRequested: () => { ClosePanel(); _ = LoadAsync(); });
+            onDeleted: () => { ClosePanel(); _ = LoadAsync(); });
 
         // Only the detail panel should stay open, so the others are cleared.
         AppointmentEdit = null;

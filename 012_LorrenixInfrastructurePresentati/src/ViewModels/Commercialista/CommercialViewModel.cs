@@ -137,7 +137,7 @@ public partial class CommercialViewModel : ViewModelBase
         card.SendToAccountantCommand.NotifyCanExecuteChanged();
 
         // ZPL files are included only when the Carico module is enabled.
-        var includeZpl = _modules.IsEnabled(LorrenixModule.Carico);
+        var includeZpl = _modules.IsEnabled(LorrenixModule.PassiveInvoiceCycle);
         var result = await _sender.Send(new GenerateMonthlyZipCommand(SelectedYear, card.Month, _companyId, includeZpl));
 
         card.IsGenerating = false;

@@ -16,9 +16,9 @@ public sealed record CompanyContactTypeOption(CompanyContactType Value, string L
     public static IReadOnlyList<CompanyContactTypeOption> All { get; } =
     [
         new CompanyContactTypeOption(CompanyContactType.Phone,  "Telefono"),
-        new CompanyContactTypeOption(CompanyContactType.Mobile, "Cellulare"),
+        new CompanyContactTypeOption(CompanyContactType.MobilePhone, "Cellulare"),
         new CompanyContactTypeOption(CompanyContactType.Email,  "E-mail"),
-        new CompanyContactTypeOption(CompanyContactType.Pec,    "PEC"),
+        new CompanyContactTypeOption(CompanyContactType.PecEmail,    "PEC"),
         new CompanyContactTypeOption(CompanyContactType.Fax,    "Fax"),
     ];
 

@@ -29,10 +29,10 @@ public sealed class CompanyContactItemViewModel
     private static string Localize(CompanyContactType t) => t switch
     {
         CompanyContactType.Phone  => "Telefono",
-        CompanyContactType.Mobile => "Cellulare",
+        CompanyContactType.MobilePhone => "Cellulare",
         CompanyContactType.Fax    => "Fax",
         CompanyContactType.Email  => "E-mail",
-        CompanyContactType.Pec    => "PEC",
+        CompanyContactType.PecEmail    => "PEC",
         _                         => t.ToString(),
     };
 }

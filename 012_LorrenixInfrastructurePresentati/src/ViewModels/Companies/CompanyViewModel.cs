@@ -399,7 +399,7 @@ public partial class CompanyViewModel : ViewModelBase
     {
         // Both callbacks close the inline form. Only a successful add applies the returned DTO.
         AddContactForm = new AddCompanyContactFormViewModel(_sender,
-            onAdded: dto =>
+            onSaved: dto =>
             {
                 IsAddingContact = false;
                 AddContactForm = null;
@@ -438,7 +438,7 @@ public partial class CompanyViewModel : ViewModelBase
     private void AddBankAccount()
     {
         AddBankAccountForm = new AddBankAccountFormViewModel(_sender,
-            onAdded: dto =>
+            onSaved: dto =>
             {
                 IsAddingBankAccount = false;
                 AddBankAccountForm = null;

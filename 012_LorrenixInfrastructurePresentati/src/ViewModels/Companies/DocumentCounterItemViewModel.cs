@@ -99,14 +99,14 @@ public partial class DocumentCounterItemViewModel : ViewModelBase
 
     private static string Localize(InvoiceType t) => t switch
     {
-        InvoiceType.Standard                   => "Fattura (TD01)",
-        InvoiceType.InvoiceTranche             => "Acconto su fattura (TD02)",
-        InvoiceType.FeeAdvance                 => "Acconto su parcella (TD03)",
+        InvoiceType.Invoice                    => "Fattura (TD01)",
+        InvoiceType.InvoiceDeposit             => "Acconto su fattura (TD02)",
+        InvoiceType.FeeDeposit                 => "Acconto su parcella (TD03)",
         InvoiceType.CreditNote                 => "Nota di credito (TD04)",
         InvoiceType.DebitNote                  => "Nota di debito (TD05)",
         InvoiceType.Fee                        => "Parcella (TD06)",
-        InvoiceType.SimplifiedCreditNote       => "Fattura semplificata (TD07)",
-        InvoiceType.SimplifiedCreditNoteTd08   => "Nota di credito semplificata (TD08)",
+        InvoiceType.SimplifiedInvoice          => "Fattura semplificata (TD07)",
+        InvoiceType.SimplifiedCreditNote       => "Nota di credito semplificata (TD08)",
         _                                      => t.ToString()
     };
 }

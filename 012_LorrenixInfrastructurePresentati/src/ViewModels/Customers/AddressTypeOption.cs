@@ -14,9 +14,9 @@ public sealed record AddressTypeOption(AddressType Value, string Label)
     {
         new AddressTypeOption(AddressType.Residence,        "Residenza"),
         new AddressTypeOption(AddressType.Domicile,         "Domicilio"),
-        new AddressTypeOption(AddressType.LegalHeadquarters,"Sede legale"),
-        new AddressTypeOption(AddressType.OperationalDesk,  "Sede operativa"),
-        new AddressTypeOption(AddressType.Delivery,         "Spedizione"),
-        new AddressTypeOption(AddressType.Invoicing,        "Fatturazione"),
+        new AddressTypeOption(AddressType.RegisteredOffice, "Sede legale"),
+        new AddressTypeOption(AddressType.OperationalSite,  "Sede operativa"),
+        new AddressTypeOption(AddressType.Shipping,         "Spedizione"),
+        new AddressTypeOption(AddressType.Billing,          "Fatturazione"),
     };
 }

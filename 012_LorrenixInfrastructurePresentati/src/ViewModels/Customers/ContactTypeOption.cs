@@ -15,7 +15,7 @@ public sealed record ContactTypeOption(ContactType Value, string Label)
         new ContactTypeOption(ContactType.Phone,   "Telefono"),
         new ContactTypeOption(ContactType.Mobile,  "Cellulare"),
         new ContactTypeOption(ContactType.Email,   "E-mail"),
-        new ContactTypeOption(ContactType.PEC,     "PEC"),
+        new ContactTypeOption(ContactType.Pec,     "PEC"),
         new ContactTypeOption(ContactType.Fax,     "Fax"),
         new ContactTypeOption(ContactType.Website, "Sito web"),
     };

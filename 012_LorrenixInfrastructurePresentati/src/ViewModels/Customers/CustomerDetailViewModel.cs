@@ -16,7 +16,6 @@ using Lorrenix.Application.Privacy.Queries.GetConsentHistory;
 using Lorrenix.Domain.Customers;
 using Lorrenix.Domain.Modules;
 using Lorrenix.Domain.Privacy;
-using Lorrenix.Domain.Privacy.ValueObjects;
 using Lorrenix.Infrastructure.Invoice.Folder;
 using Lorrenix.Infrastructure.Presentation.Services;
 using Lorrenix.Infrastructure.Presentation.ViewModels.PatientFiles;
@@ -469,7 +468,7 @@ public partial class CustomerDetailViewModel : ViewModelBase
         ConsentForm = new CollectConsentViewModel(
             _sender,
             _lastDto,
-            onCollected: async _ =>
+            onCompleted: async _ =>
             {
                 IsCollectingConsent = false;
                 ConsentForm = null;
@@ -525,7 +524,7 @@ public partial class CustomerDetailViewModel : ViewModelBase
                 .FirstOrDefault();
 
             var hasClinical = record is not null &&
-                record.Decisions.Any(d => d.Category == ConsentTreatmentCategory.ClinicalTreatment && d.Granted);
+                record.Decisions.Any(d => d.Category == ConsentTreatmentCategory.ClinicalFile && d.Granted);
 
             // Versione del record precedente all'ultima modifica dell'informativa?
             var stale = hasClinical && informativaVersionDate is not null

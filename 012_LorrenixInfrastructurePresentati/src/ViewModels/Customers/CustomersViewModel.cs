@@ -161,7 +161,7 @@ public partial class CustomersViewModel : ViewModelBase
         CreateForm = new CreateCustomerFormViewModel(
             _sender,
             _municipalityLookup,
-            onCreated: async (newId) =>
+            onSaved: async (newId) =>
             {
                 IsCreatingCustomer = false;
                 CreateForm = null;
@@ -172,7 +172,7 @@ public partial class CustomersViewModel : ViewModelBase
                 // unchanged.
                 if (created is not null) SelectedCustomer = created;
             },
-            onCancelled: () =>
+            onCancel: () =>
             {
                 IsCreatingCustomer = false;
                 CreateForm = null;

@@ -53,7 +53,7 @@ public partial class HelpViewModel : ViewModelBase, IDisposable
     public bool HasNoResults => !IsSearching && !HasError && _hasSearched && Results.Count == 0;
     public bool HasError => !string.IsNullOrEmpty(ErrorMessage);
 
-    public bool IsAiPanelVisible => LlmStatus != LlmAvailability.Disabled;
+    public bool IsAiPanelVisible => LlmStatus != LlmAvailability.NotSupported;
     public bool IsAiBannerVisible => IsDownloading
         || LlmStatus == LlmAvailability.ModelMissing
         || LlmStatus == LlmAvailability.Loading

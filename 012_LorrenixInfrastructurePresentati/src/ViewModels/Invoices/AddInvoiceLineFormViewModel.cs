@@ -21,7 +21,7 @@ public partial class AddInvoiceLineFormViewModel : ViewModelBase
     private readonly Func<Task> _onSaved;
     private readonly Action _onCancel;
 
-    public bool IsProductPickerVisible => _modules.IsEnabled(LorrenixModule.CatalogoProdotti);
+    public bool IsProductPickerVisible => _modules.IsEnabled(LorrenixModule.ProductCatalog);
 
     [ObservableProperty] private int _lineNumber;
     [ObservableProperty] private string _lineDescription = string.Empty;

@@ -215,13 +215,13 @@ public partial class CreateInvoiceFormViewModel : ViewModelBase
                 var paymentCommand = new AddInvoicePaymentCommand(
                     invoiceId,
                     PaidMethodCode,
-                    AmountExpected: 1m,
-                    ExpectedDate: paidDate,
+                    Amount: 1m,
+                    DueDate: paidDate,
                     Iban: null,
-                    CustomerBankName: null,
+                    BankName: null,
                     PaidDate: paidDate,
-                    PaidDetails: PaidDetails,
-                    PaidCashRegister: PaidCashRegister);
+                    PaymentDetails: PaidDetails,
+                    CashRegister: PaidCashRegister);
                 var paymentResult = await _sender.Send(paymentCommand, ct);
                 if (paymentResult.IsError)
                 {
@@ -278,11 +278,8 @@ public partial class CreateInvoiceFormViewModel : ViewModelBase
             var created = await _sender.Send(new CreatePersonCustomerCommand(
                 TempFirstName ?? string.Empty,
                 TempLastName ?? string.Empty,
-                MiddleName: null,
-                BirthDate: null, BirthPlace: null, Nationality: null,
                 FiscalCode: TempFiscalCode,
-                VatNumber: TempVatId,
-                AtecoCode: null, Notes: null), ct);
+                VatNumber: TempVatId), ct);
             if (created.IsError) { ErrorMessage = created.FirstError.Description; return null; }
             customerId = created.Value.Id;
         }
@@ -297,8 +294,7 @@ public partial class CreateInvoiceFormViewModel : ViewModelBase
             var created = await _sender.Send(new CreateCompanyCustomerCommand(
                 TempCompanyName!,
                 VatNumber: TempVatId,
-                FiscalCode: TempFiscalCode,
-                AtecoCode: null, Notes: null), ct);
+                FiscalCode: TempFiscalCode), ct);
             if (created.IsError) { ErrorMessage = created.FirstError.Description; return null; }
             customerId = created.Value.Id;
         }

@@ -221,7 +221,7 @@ public partial class InvoiceDetailViewModel : ViewModelBase
                 TempFirstName ?? string.Empty,
                 TempLastName ?? string.Empty,
                 FiscalCode: TempFiscalCode,
-                VatId: TempVatId), ct);
+                VatNumber: TempVatId), ct);
             if (r.IsError) { ErrorMessage = r.FirstError.Description; return null; }
             customerId = r.Value.Id;
         }
@@ -232,7 +232,7 @@ public partial class InvoiceDetailViewModel : ViewModelBase
                 ErrorMessage = "Per registrare un'azienda inserisci la ragione sociale.";
                 return null;
             }
-            var r = await _sender.Send(new CreateCompanyCustomerCommand(TempCompanyName, TempVatId, TempFiscalCode), ct);
+            var r = await _sender.Send(new CreateCompanyCustomerCommand(TempCompanyName, TempFiscalCode, TempVatId), ct);
             if (r.IsError) { ErrorMessage = r.FirstError.Description; return null; }
             customerId = r.Value.Id;
         }
@@ -317,8 +317,8 @@ public partial class InvoiceDetailViewModel : ViewModelBase
             DueDate: dueDate,
             Iban: NewPaymentIban,
             BankName: NewPaymentBankName,
-            ActualPaymentDate: actualPaymentDate,
-            Details: NewPaymentDetails,
+            PaidDate: actualPaymentDate,
+            PaymentDetails: NewPaymentDetails,
             CashRegister: NewPaymentCashRegister), ct);
 
         if (addResult.IsError)
@@ -381,7 +381,7 @@ public partial class InvoiceDetailViewModel : ViewModelBase
         AddLineForm = new AddInvoiceLineFormViewModel(
             _sender, _modules, Id, nextLineNumber,
             onCancel: () => { IsAddingLine = false; AddLineForm = null; },
-            onSuccess: async () =>
+            onSaved: async () =>
             {
                 IsAddingLine = false;
                 AddLineForm = null;
@@ -398,7 +398,7 @@ public partial class InvoiceDetailViewModel : ViewModelBase
         EditLineForm = new EditInvoiceLineFormViewModel(
             _sender, Id, row.Dto,
             onCancel: () => { IsEditingLine = false; EditLineForm = null; },
-            onSuccess: async () =>
+            onSaved: async () =>
             {
                 IsEditingLine = false;
                 EditLineForm = null;
@@ -650,5 +650,8 @@ public partial class InvoiceDetailViewModel : ViewModelBase
         StampBreakdownDisplay = dto.Stamp is not null ? $"+{dto.Stamp.Amount:N2} {dto.Stamp.Currency}" : null;
         WithholdingBreakdownDisplay = dto.WithholdingTax is not null ? $"−{dto.WithholdingTax.Amount.Amount:N2} {dto.WithholdingTax.Amount.Currency}" : null;
         RivalsaBreakdownDisplay = dto.Rivalsa is not null ? $"+{dto.Rivalsa.Amount.Amount:N2} {dto.Rivalsa.Amount.Currency}" : null;
+        // The VAT line for rivalsa is shown only when that VAT amount is non-zero.
+        RivalsaVatBreakdownDisplay = dto.Rivalsa is { VatAmount.Amount: not 0m } rvat
+            ? $"+{rvat.VatAmount.Amount:N2} {rvat.VatAmount.Currency}" : null;
     }
 }

@@ -14,10 +14,8 @@ using Lorrenix.Application.Invoices;
 using Lorrenix.Application.Invoices.Commands;
 using Lorrenix.Application.Invoices.DTOs;
 using Lorrenix.Application.Invoices.Pdf;
-using Lorrenix.Application.Invoices.Preview;
 using Lorrenix.Application.Invoices.Services;
 using Lorrenix.Domain.Invoices;
-using Lorrenix.Domain.Wording;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Companies;
 using Synaptrix;
 
@@ -25,30 +23,6 @@ namespace Lorrenix.Infrastructure.Presentation.ViewModels.Invoices;
 
 public partial class InvoiceDetailViewModel : ViewModelBase
 {
-    [ObservableProperty]
-    private string _id = string.Empty;
-
-    [ObservableProperty]
-    private string _number = string.Empty;
-
-    [ObservableProperty]
-    private InvoiceType _type;
-
-    [ObservableProperty]
-    private InvoiceStatus _status;
-
-    [ObservableProperty]
-    private string _customerId = string.Empty;
-
-    [ObservableProperty]
-    private string _issueDate = string.Empty;
-
-    [ObservableProperty]
-    private string _currency = string.Empty;
-
-    [ObservableProperty]
-    private string? _description;
-
     [RelayCommand]
     private async Task AcceptAsync(CancellationToken ct)
     {

@@ -9,54 +9,6 @@ namespace Lorrenix.Infrastructure.Presentation.ViewModels.Invoices;
 
 public partial class InvoiceDetailViewModel : ViewModelBase
 {
-    // ── Withholding tax edit fields ───────────────────────────────────────
-
-    [ObservableProperty]
-    private WithholdingTypeOption? _editWithholdingType;
-
-    [ObservableProperty]
-    private string _editWithholdingRate = "";
-
-    [ObservableProperty]
-    private string _editWithholdingReason = "";
-
-    [ObservableProperty]
-    private string? _bolloRitenutaError = "";
-
-    // ── Rivalsa previdenziale edit fields ─────────────────────────────────
-
-    [ObservableProperty]
-    private bool _isEditingRivalsa;
-
-    [ObservableProperty]
-    private bool _editApplyRivalsa;
-
-    [ObservableProperty]
-    private RivalsaTipoCassaOption? _editRivalsaTipoCassa;
-
-    [ObservableProperty]
-    private string _editRivalsaRate = "";
-
-    [ObservableProperty]
-    private VatRateOption _editRivalsaVatRate;
-
-    [ObservableProperty]
-    private bool _editRivalsaSubjectToWt;
-
-    [ObservableProperty]
-    private string? _rivalsaError = "";
-
-    // ── Round-trip mode ───────────────────────────────────────────────────
-
-    [ObservableProperty]
-    private bool _isEditingFromNetPayable;
-
-    [ObservableProperty]
-    private string _editTargetNetPayable = "";
-
-    [ObservableProperty]
-    private string? _fromNetPayableError = "";
-
     /// <summary>
     /// These flags are computed from Status and raise no change notice of their own, so any new
     /// status-dependent property must be raised here too or its bindings go stale.
@@ -85,7 +37,7 @@ public partial class InvoiceDetailViewModel : ViewModelBase
         TempVatId      = dto.BillingInfo?.VatNumber;
         // The fiscal address wins; without one the first address is used, and with no addresses at
         // all every address field below falls back to empty, null or "IT".
-        var addr       = dto.Addresses.FirstOrDefault(a => a.Type == AddressType.Fiscal)
+        var addr       = dto.Addresses.FirstOrDefault(a => a.Type == AddressType.RegisteredOffice)
                       ?? dto.Addresses.FirstOrDefault();
         TempStreet        = addr?.Street ?? string.Empty;
         TempStreetNumber  = addr?.StreetNumber;

@@ -9,7 +9,6 @@ using Lorrenix.Domain;
 using Lorrenix.Domain.Invoices;
 using Lorrenix.Application.Modules;
 using Lorrenix.Application.Invoices.Queries;
-using Lorrenix.Application.Customers.Queries.GetCustomers;
 using Lorrenix.Infrastructure.Presentation.Services;
 using Synaptrix;
 
@@ -226,7 +225,7 @@ public partial class InvoiceDetailViewModel : ViewModelBase
     // Status-driven lifecycle command availability
     public bool CanMarkReady => Status == InvoiceStatus.Draft;
     public bool IsReadyToSend => Status == InvoiceStatus.ReadyToSend;
-    public bool CanMarkDelivered => Status == InvoiceStatus.Queued;
+    public bool CanMarkDelivered => Status == InvoiceStatus.Sent;
     public bool CanAcceptReject => Status == InvoiceStatus.Delivered;
     /// <summary>
     /// Cancelling and editing are allowed in the same two states, Draft and ReadyToSend.

@@ -148,7 +148,7 @@ public partial class InvoicesViewModel : ViewModelBase
         CreateForm = new CreateInvoiceFormViewModel(
             _sender,
             companyId: _companyId,
-            onCreated: async invoiceId =>
+            onSaved: async invoiceId =>
             {
                 // The form is closed before the reload, and the reload must finish before
                 // searching, or the new invoice is not yet in any month.

@@ -19,10 +19,8 @@ using Lorrenix.Application.Privacy.ESignature;
 using Lorrenix.Application.Privacy.Queries.GetConsentDefinition;
 using Lorrenix.Application.Privacy.Queries.GetConsentHistory;
 using Lorrenix.Application.Privacy.Queries.GetSignatureRequestsForCustomer;
-using Lorrenix.Application.Retention;
 using Lorrenix.Domain.Customers.ValueObjects;
 using Lorrenix.Infrastructure.Invoice.Folder;
-using Lorrenix.Infrastructure.Presentation.Models;
 using Lorrenix.Infrastructure.Presentation.Services;
 using QRCoder;
 using Synaptrix;
@@ -83,7 +81,7 @@ public partial class CollectConsentViewModel : ViewModelBase
         ISender sender,
         CustomerDto customer,
         Action<ConsentRecordDto>? onCompleted = null,
-        Action? onCancelled = null,
+        Action? onCancel = null,
         string? cloudCompanyId = null,
         ISignatureCreditsProvider? creditsProvider = null,
         IStorageProviderAccessor? storageAccessor = null,
@@ -93,7 +91,7 @@ public partial class CollectConsentViewModel : ViewModelBase
         _sender = sender;
         _customer = customer;
         _onCompleted = onCompleted;
-        _onCancelled = onCancelled;
+        _onCancelled = onCancel;
         _cloudCompanyId = cloudCompanyId;
         _creditsProvider = creditsProvider;
         _storageAccessor = storageAccessor;
@@ -320,7 +318,7 @@ public partial class CollectConsentViewModel : ViewModelBase
 
         SelectContactDialog = new SelectSignatureContactDialogViewModel(
             contacts,
-            onSelected: (email, phone) =>
+            onConfirmed: (email, phone) =>
             {
                 // The dialog is cleared before the result is set, so ShowSelectContactDialog is
                 // already false when the caller resumes.
@@ -541,7 +539,7 @@ public partial class CollectConsentViewModel : ViewModelBase
             _customer.Id,
             "PatientFile",
             decisions,
-            RecordedBy: null,
+            ContextReference: null,
             Notes: string.IsNullOrWhiteSpace(Notes) ? null : Notes.Trim());
 
         var result = await _sender.Send(command, ct);
@@ -615,10 +613,10 @@ public partial class CollectConsentViewModel : ViewModelBase
             CompanyCity: supplier?.City,
             CompanyEmail: supplier?.Email,
             PolicyVersionDate: _policyVersionDate,
-            PolicyText: PrivacyNoticeText,
+            PrivacyNoticeText: PrivacyNoticeText,
             Items: items,
-            CustomerDisplayName: _customer.DisplayName,
-            CollectionDate: DateOnly.FromDateTime(DateTime.Today),
+            PatientName: _customer.DisplayName,
+            ConsentDate: DateOnly.FromDateTime(DateTime.Today),
             Decisions: decisions);
     }
 

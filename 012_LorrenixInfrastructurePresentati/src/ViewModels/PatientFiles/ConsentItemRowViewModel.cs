@@ -19,10 +19,10 @@ public partial class ConsentItemRowViewModel : ObservableObject
     /// <summary>Etichetta localizzata della categoria per la UI.</summary>
     public string CategoryLabel => Category switch
     {
-        ConsentTreatmentCategory.DataProcessing => "Dati personali generali",
-        ConsentTreatmentCategory.Marketing => "Comunicazioni marketing",
-        ConsentTreatmentCategory.Profiling => "Condivisione con terzi",
-        ConsentTreatmentCategory.Sensitive => "Cartella clinica",
+        ConsentTreatmentCategory.GeneralPersonalData => "Dati personali generali",
+        ConsentTreatmentCategory.MarketingCommunications => "Comunicazioni marketing",
+        ConsentTreatmentCategory.ThirdPartyDataSharing => "Condivisione con terzi",
+        ConsentTreatmentCategory.ClinicalFile => "Cartella clinica",
         _ => "Altro"
     };
 

@@ -199,10 +199,10 @@ public partial class PatientFilesViewModel : ViewModelBase
             onCompleted: OnConsentCollected,
             onCancel: () => ConsentForm = null,
             cloudCompanyId: _cloudCompanyId,
-            dialog: null,
+            creditsProvider: _creditsProvider,
             storageAccessor: _storageAccessor,
             pdfGenerator: _pdfGenerator,
-            knownHasCredits: _cachedHasCredits);
+            hasCredits: _cachedHasCredits);
     }
 
     /// <summary>
@@ -212,7 +212,7 @@ public partial class PatientFilesViewModel : ViewModelBase
     private void OnConsentCollected(ConsentRecordDto record)
     {
         ConsentForm = null;
-        var hasClinic = record.Decisions.Any(d => d.Category == Lorrenix.Domain.Privacy.ConsentTreatmentCategory.ClinicalData && d.Granted);
+        var hasClinic = record.Decisions.Any(d => d.Category == Lorrenix.Domain.Privacy.ConsentTreatmentCategory.ClinicalFile && d.Granted);
         HasClinicalConsent = hasClinic;
         ConsentCollectedAt = record.CollectedAt;
         ConsentStatusLabel = hasClinic
@@ -308,7 +308,7 @@ public partial class PatientFilesViewModel : ViewModelBase
                 .FirstOrDefault();
 
             var granted = latest is not null && latest.Decisions.Any(
-                d => d.Category == Lorrenix.Domain.Privacy.ConsentTreatmentCategory.ClinicalData && d.Granted);
+                d => d.Category == Lorrenix.Domain.Privacy.ConsentTreatmentCategory.ClinicalFile && d.Granted);
 
             HasClinicalConsent = granted;
             ConsentCollectedAt = latest?.CollectedAt;
@@ -416,7 +416,7 @@ public partial class PatientFilesViewModel : ViewModelBase
         CreatePatientForm = new CreateCustomerFormViewModel(
             _sender,
             _municipalityLookup,
-            onCreated: async (newId) =>
+            async (newId) =>
             {
                 IsCreatingPatient = false;
                 CreatePatientForm = null;

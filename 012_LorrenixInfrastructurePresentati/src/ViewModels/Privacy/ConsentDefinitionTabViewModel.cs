@@ -104,22 +104,22 @@ public partial class ConsentDefinitionTabViewModel : ViewModelBase
         // filled when blank, so a typed title is kept.
         NewDescription = NewCategory switch
         {
-            PazConsentCat.Contract =>
+            PazConsentCat.GeneralPersonalData =>
                 "Il titolare tratta i Suoi dati anagrafici (nome, cognome, codice fiscale, recapiti) per " +
                 "l'esecuzione del contratto di prestazione professionale e per adempiere agli obblighi di legge " +
                 "(artt. 6(1)(b) e 6(1)(c) GDPR). Il conferimento è necessario e il rifiuto impedisce l'erogazione del servizio.",
 
-            PazConsentCat.Marketing =>
+            PazConsentCat.MarketingCommunications =>
                 "Il titolare potrà contattarla via e-mail o telefono per inviare comunicazioni commerciali, " +
                 "promozioni e informazioni sui propri servizi. Il consenso è facoltativo e revocabile in qualsiasi " +
                 "momento senza pregiudicare la regolarità dei servizi già resi.",
 
-            PazConsentCat.Communication =>
+            PazConsentCat.ThirdPartyDataSharing =>
                 "I Suoi dati potranno essere comunicati a soggetti terzi (es. studi di consulenza, software house, " +
                 "enti previdenziali) esclusivamente per finalità connesse all'erogazione del servizio. " +
                 "I dati non saranno diffusi. Il consenso è facoltativo.",
 
-            PazConsentCat.ClinicalData =>
+            PazConsentCat.ClinicalFile =>
                 "Il titolare tratta i Suoi dati relativi alla salute (anamnesi, diagnosi, trattamenti) " +
                 "esclusivamente per finalità di cura e terapia (art. 9(2)(h) GDPR). Il conferimento è necessario " +
                 "per l'erogazione delle prestazioni sanitarie richieste.",
@@ -133,10 +133,10 @@ public partial class ConsentDefinitionTabViewModel : ViewModelBase
         if (string.IsNullOrWhiteSpace(NewTitle))
             NewTitle = NewCategory switch
             {
-                PazConsentCat.Contract       => "Trattamento dati anagrafici",
-                PazConsentCat.Marketing      => "Comunicazioni commerciali",
-                PazConsentCat.Communication  => "Condivisione con terzi",
-                PazConsentCat.ClinicalData   => "Cartella clinica",
+                PazConsentCat.GeneralPersonalData       => "Trattamento dati anagrafici",
+                PazConsentCat.MarketingCommunications      => "Comunicazioni commerciali",
+                PazConsentCat.ThirdPartyDataSharing  => "Condivisione con terzi",
+                PazConsentCat.ClinicalFile   => "Cartella clinica",
                 _                            => "Trattamento dati personali",
             };
     }
@@ -196,21 +196,21 @@ public partial class ConsentDefinitionTabViewModel : ViewModelBase
             // consent decisions. The address here has no province, unlike the one put into the
             // notice text.
             var data = new PrivacyPolicyPdfData(
-                StudioName:           supplierInfo is not null
+                CompanyName:          supplierInfo is not null
                                           ? supplierInfo.CompanyName ?? $"{supplierInfo.FirstName} {supplierInfo.LastName}".Trim()
                                           : null,
-                StudioPiva:           supplierInfo?.VatId,
-                StudioAddress:        supplierInfo is not null
+                CompanyVatId:         supplierInfo?.VatId,
+                CompanyAddress:       supplierInfo is not null
                                           ? $"{supplierInfo.Street}, {supplierInfo.PostalCode} {supplierInfo.City}"
                                           : null,
-                StudioCity:           supplierInfo?.City,
-                StudioEmail:          supplierInfo?.Email,
+                CompanyCity:          supplierInfo?.City,
+                CompanyEmail:         supplierInfo?.Email,
                 PolicyVersionDate:    versionDate,
                 PrivacyNoticeText:    PrivacyNoticeText,
                 Items:                Items.Select(i => i.Dto).ToList(),
                 PatientName:          null,
-                InterviewDate:        null,
-                ConsentDecisions:     null);
+                ConsentDate:          null,
+                Decisions:            null);
 
             // The PDF is built before the picker opens, so cancelling throws away the generated
             // bytes. Every early return below still passes through finally and resets

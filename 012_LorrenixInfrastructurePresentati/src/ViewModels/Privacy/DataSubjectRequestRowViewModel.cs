@@ -68,7 +68,7 @@ public partial class DataSubjectRequestRowViewModel : ViewModelBase
         StatusError = null;
         // The reason code carries this request's Id, which links the pseudonymization back to the
         // erasure request that caused it.
-        var result = await _sender.Send(new PseudonymizeCustomerCommand(CustomerId, ReasonCode: $"DSR Erasure #{Id}"));
+        var result = await _sender.Send(new PseudonymizeCustomerCommand(CustomerId, Reason: $"DSR Erasure #{Id}"));
         if (result.IsError) { StatusError = result.FirstError.Description; return; }
         await _parent.LoadAsync();
     }

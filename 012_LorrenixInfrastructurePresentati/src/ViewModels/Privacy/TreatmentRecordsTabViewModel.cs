@@ -23,7 +23,7 @@ public partial class TreatmentRecordsTabViewModel : ViewModelBase
     // New record form
     [ObservableProperty] private string _newName = string.Empty;
     [ObservableProperty] private string _newPurpose = string.Empty;
-    [ObservableProperty] private LegalBasis _newLegalBasis = LegalBasis.ContractualNecessity;
+    [ObservableProperty] private LegalBasis _newLegalBasis = LegalBasis.Contract;
     [ObservableProperty] private string _newDataCategories = string.Empty;
     [ObservableProperty] private string _newDataSubjectCategories = string.Empty;
     [ObservableProperty] private string? _newRecipients;
@@ -66,7 +66,7 @@ public partial class TreatmentRecordsTabViewModel : ViewModelBase
             NewDataCategories.Trim(),
             NewDataSubjectCategories.Trim(),
             NewRecipients,
-            ControllerName: null,
+            ThirdCountryTransfers: null,
             NewRetentionMonths,
             NewSecurityMeasures));
 

@@ -59,10 +59,10 @@ public sealed partial class AiSettingsViewModel : ViewModelBase, IDisposable
         {
             // Non-ready states take priority. The loaded file is only looked up once the status is
             // none of these.
-            if (LlmStatus is LlmAvailability.Unsupported) return "Non supportato su questa piattaforma.";
-            if (LlmStatus is LlmAvailability.Disabled) return "Nessun modello caricato.";
+            if (LlmStatus is LlmAvailability.NotSupported) return "Non supportato su questa piattaforma.";
+            if (LlmStatus is LlmAvailability.ModelMissing) return "Nessun modello caricato.";
             if (LlmStatus is LlmAvailability.Loading) return "Caricamento in corso…";
-            if (LlmStatus is LlmAvailability.Error) return "Errore durante il caricamento.";
+            if (LlmStatus is LlmAvailability.Faulted) return "Errore durante il caricamento.";
 
             var info = _llmGenerator.ModelInfo;
             if (info is not null)

@@ -20,7 +20,7 @@ public partial class ModuleItemViewModel : ViewModelBase
     [ObservableProperty] public partial bool CanToggle { get; set; }
     [ObservableProperty] public partial string? BlockedReason { get; set; }
     [ObservableProperty] public partial string? CascadeWarning { get; set; }
-    public bool IsDesktopOnly => Descriptor.Module == LorrenixModule.LorrenixDesktop;
+    public bool IsDesktopOnly => Descriptor.Module == LorrenixModule.RemoteAccess;
     public IAsyncRelayCommand ToggleCommand { get; }
 
     public ModuleItemViewModel(

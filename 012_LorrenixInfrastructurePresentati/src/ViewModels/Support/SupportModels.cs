@@ -32,3 +32,34 @@ public sealed record SupportNotificationDto(
     [property: JsonPropertyName("body")] string Body,
     [property: JsonPropertyName("isRead")] bool IsRead,
     [property: JsonPropertyName("createdAt")] DateTimeOffset CreatedAt);
+
+public sealed record SupportTicketCreatedDto(
+    [property: JsonPropertyName("id")] Guid Id,
+    [property: JsonPropertyName("subject")] string Subject,
+    [property: JsonPropertyName("status")] string Status,
+    [property: JsonPropertyName("createdAt")] DateTimeOffset CreatedAt);
+
+public sealed record SupportTicketSummaryDto(
+    [property: JsonPropertyName("id")] Guid Id,
+    [property: JsonPropertyName("subject")] string Subject,
+    [property: JsonPropertyName("category")] string Category,
+    [property: JsonPropertyName("status")] string Status,
+    [property: JsonPropertyName("createdAt")] DateTimeOffset CreatedAt,
+    [property: JsonPropertyName("updatedAt")] DateTimeOffset UpdatedAt,
+    [property: JsonPropertyName("messageCount")] int MessageCount);
+
+/// <summary>
+/// One page of the user's tickets; Total counts all of them, not only this page.
+/// </summary>
+public sealed record SupportTicketPageDto(
+    [property: JsonPropertyName("items")] IReadOnlyList<SupportTicketSummaryDto> Items,
+    [property: JsonPropertyName("total")] int Total);
+
+public sealed record SupportTicketDetailDto(
+    [property: JsonPropertyName("id")] Guid Id,
+    [property: JsonPropertyName("subject")] string Subject,
+    [property: JsonPropertyName("category")] string Category,
+    [property: JsonPropertyName("status")] string Status,
+    [property: JsonPropertyName("createdAt")] DateTimeOffset CreatedAt,
+    [property: JsonPropertyName("updatedAt")] DateTimeOffset UpdatedAt,
+    [property: JsonPropertyName("messages")] IReadOnlyList<SupportMessageDto> Messages);

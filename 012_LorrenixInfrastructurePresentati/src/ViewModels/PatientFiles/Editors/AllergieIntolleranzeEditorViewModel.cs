@@ -25,10 +25,10 @@ public sealed partial class AllergieIntolleranzeEditorViewModel : ClinicalCompon
     public IReadOnlyList<AllergyCategory?> CategoryOptions { get; } = new AllergyCategory?[]
     {
         null,
-        AllergyCategory.FarmacoSostanzaMedicinale,
-        AllergyCategory.AlimentoBevande,
-        AllergyCategory.Allergeni,
-        AllergyCategory.Altro,
+        AllergyCategory.Drug,
+        AllergyCategory.Food,
+        AllergyCategory.Environmental,
+        AllergyCategory.Other,
     };
 
     /// <inheritdoc />
@@ -79,7 +79,7 @@ public sealed partial class AllergieIntolleranzeEditorViewModel : ClinicalCompon
         // Only rows with an allergen are kept; a row without a category is saved as Altro.
         var items = this.Allergies
             .Where(a => Trim(a.Allergen) is not null)
-            .Select(a => new AllergyItem(Trim(a.Allergen)!, a.Category ?? AllergyCategory.Altro, Trim(a.Severity), Trim(a.Reaction)))
+            .Select(a => new AllergyItem(Trim(a.Allergen)!, a.Category ?? AllergyCategory.Other, Trim(a.Severity), Trim(a.Reaction)))
             .ToList();
         // An empty list yields null, so no allergy section is built from blank rows.
         return items.Count == 0 ? null : new AllergieIntolleranze(items);

@@ -13,7 +13,7 @@ namespace Lorrenix.Infrastructure.Presentation.ViewModels.PatientFiles.Editors;
 ///     trauma — più uno sottocampo separato per gli esami strumentali
 ///     correlati.
 /// </summary>
-public sealed class AnamnesiLocomotoreEditorViewModel : ClinicalComponentEditor
+public sealed partial class AnamnesiLocomotoreEditorViewModel : ClinicalComponentEditor
 {
     public ObservableCollection<LocomotorEpisodeRowViewModel> PreviousEpisodes { get; } = [];
 
@@ -26,7 +26,7 @@ public sealed class AnamnesiLocomotoreEditorViewModel : ClinicalComponentEditor
     [ObservableProperty] private string? _postOpProtocolNotes;
 
     public AnamnesiLocomotoreEditorViewModel()
-       : base(AnamnesisComponentCode.Locomotore, "Anamnesi locomotore")
+       : base(AnamnesisComponentCode.AnamnesiLocomotore, "Anamnesi locomotore")
     {
     }
 

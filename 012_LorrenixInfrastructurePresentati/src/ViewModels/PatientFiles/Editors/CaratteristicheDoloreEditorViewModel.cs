@@ -9,7 +9,7 @@ public sealed partial class CaratteristicheDoloreEditorViewModel : ClinicalCompo
     public CaratteristicheDoloreEditorViewModel() : base(
         AnamnesisComponentCode.CaratteristicheDolore,
         "Caratteristiche del dolore",
-        required: false)
+        isCritical: false)
     {
     }
 

@@ -21,9 +21,9 @@ public static class ClinicalComponentEditorFactory
         List<ClinicalComponentEditor> editors = new(codes.Count);
         foreach (AnamnesisComponentCode code in codes)
         {
-            // IdentificativiCliente never gets an editor here, whatever Create would return for
+            // DatiPaziente never gets an editor here, whatever Create would return for
             // it.
-            if (code == AnamnesisComponentCode.IdentificativiCliente)
+            if (code == AnamnesisComponentCode.DatiPaziente)
             {
                 continue;
             }

@@ -1,6 +1,5 @@
 using System;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Lorrenix.Application.Patients;
 using Lorrenix.Domain.PatientFiles;
 using Lorrenix.Domain.PatientFiles.Components;
 

@@ -8,7 +8,7 @@ public sealed partial class MotivoConsultoEditorViewModel : ClinicalComponentEdi
 {
     /// <summary>Scelte del campo "insorgenza": null (non specificata) o valore esplicito.</summary>
     public IReadOnlyList<OnsetKind?> OnsetOptions { get; } =
-        new OnsetKind?[] { null, OnsetKind.Sudden, OnsetKind.Progressive, OnsetKind.Unknown };
+        new OnsetKind?[] { null, OnsetKind.Traumatic, OnsetKind.Gradual, OnsetKind.Other };
 
     public MotivoConsultoEditorViewModel()
         : base(AnamnesisComponentCode.MotivoConsulto, "Motivo del consulto") { }

@@ -26,7 +26,7 @@ public sealed partial class ValutazioneBiomeccanicaEditorViewModel : ClinicalCom
     /// The leading null lets the user clear a previously chosen dominance.
     /// </summary>
     public IReadOnlyList<Handedness?> DominanceOptions { get; } =
-        [null, Handedness.Right, Handedness.Left, Handedness.Ambidextrous];
+        [null, Handedness.RightHanded, Handedness.LeftHanded, Handedness.Ambidextrous];
 
     public override void LoadFrom(ClinicalComponents c)
     {

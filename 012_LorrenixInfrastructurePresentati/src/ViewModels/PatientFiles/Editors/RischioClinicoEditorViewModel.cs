@@ -8,10 +8,10 @@ public sealed partial class RischioClinicoEditorViewModel : ClinicalComponentEdi
 {
     /// <summary>Scelte del campo a 4 livelli (ideazione / autolesionismo / etero-aggressività).</summary>
     public IReadOnlyList<RiskLevel?> RiskOptions { get; } =
-        new RiskLevel?[] { null, RiskLevel.None, RiskLevel.Low, RiskLevel.Moderate, RiskLevel.High };
+        new RiskLevel?[] { null, RiskLevel.None, RiskLevel.Passive, RiskLevel.Active, RiskLevel.Imminent };
 
     public RischioClinicoEditorViewModel()
-        : base(AnamnesisComponentCode.RischioClinico, "Rischio clinico", whole: true) { }
+        : base(AnamnesisComponentCode.RischioClinico, "Rischio clinico", isCritical: true) { }
 
     public override void LoadFrom(ClinicalComponents c)
     {
