@@ -15,6 +15,9 @@ public sealed class StandInServer : IAsyncLifetime
     /// <summary>http://127.0.0.1:port, no trailing slash.</summary>
     public string BaseUrl { get; private set; } = "";
 
+    /// <summary>The folder whose files the stand-in serves under /models/ (with their .sha256).</summary>
+    public string ModelsDir { get; } = Directory.CreateTempSubdirectory("lorrenix-models-").FullName;
+
     public async Task InitializeAsync()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -34,6 +37,8 @@ public sealed class StandInServer : IAsyncLifetime
         start.ArgumentList.Add(dll);
         start.ArgumentList.Add("--urls");
         start.ArgumentList.Add(BaseUrl);
+        start.ArgumentList.Add("--models-dir");
+        start.ArgumentList.Add(ModelsDir);
         _process = Process.Start(start)!;
         _process.OutputDataReceived += (_, _) => { };
         _process.ErrorDataReceived += (_, _) => { };
