@@ -34,6 +34,7 @@ using Lorrenix.Infrastructure.Help;
 using Lorrenix.Infrastructure.RemoteAccess;
 using Lorrenix.Infrastructure.Port.GoogleCalendar;
 using Lorrenix.Infrastructure.Port.FattureInCloud;
+using Lorrenix.Infrastructure.Port.FatturaElettronicaApi;
 using Lorrenix.Infrastructure.TesseraSanitaria;
 using Lorrenix.Domain.Companies;
 using Lorrenix.Application.Invoices.Pdf;
@@ -232,7 +233,7 @@ public class App : Avalonia.Application
 
         var moduleRegistry = _services!.GetRequiredService<Application.Modules.IModuleRegistry>();
 
-        if (moduleRegistry.IsEnabled(Lorrenix.Domain.Modules.LorrenixModule.Authentication))
+        if (moduleRegistry.IsEnabled(Lorrenix.Domain.Modules.LorrenixModule.Operators))
             OpenOperatorLoginWindow(desktop);
         else
             OpenMainWindow(desktop);
@@ -288,13 +289,13 @@ public class App : Avalonia.Application
         var moduleRegistry = _services!.GetRequiredService<Application.Modules.IModuleRegistry>();
         // Without the Authentication module, no watchdog or operator handlers are attached.
         // Instead the code waits for the module to be enabled at runtime.
-        if (!moduleRegistry.IsEnabled(Lorrenix.Domain.Modules.LorrenixModule.Authentication))
+        if (!moduleRegistry.IsEnabled(Lorrenix.Domain.Modules.LorrenixModule.Operators))
         {
             // Il modulo è stato abilitato a runtime: mostra il login operatore
             void OnModuleChanged(Lorrenix.Domain.Modules.LorrenixModule module)
             {
-                if (module != Lorrenix.Domain.Modules.LorrenixModule.Authentication) return;
-                if (!moduleRegistry.IsEnabled(Lorrenix.Domain.Modules.LorrenixModule.Authentication)) return;
+                if (module != Lorrenix.Domain.Modules.LorrenixModule.Operators) return;
+                if (!moduleRegistry.IsEnabled(Lorrenix.Domain.Modules.LorrenixModule.Operators)) return;
                 // The handler unsubscribes itself on the first relevant enable, so only one
                 // operator login window is opened. Post moves the window change onto the UI
                 // thread, whatever thread raised the event.
@@ -488,7 +489,7 @@ public class App : Avalonia.Application
     /// <summary>
     /// Provider DI completo post-login, inizializzato con la chiave DB derivata dall'identità utente.
     /// </summary>
-    private static IServiceProvider BuildPostLoginServices(TokenSession session, IMachineIdProvider machineIdProvider)
+    internal static IServiceProvider BuildPostLoginServices(TokenSession session, IMachineIdProvider machineIdProvider)
     {
         var sc = new ServiceCollection();
 
@@ -530,8 +531,8 @@ public class App : Avalonia.Application
             companyContextFactory: companyId => new Lorrenix.Infrastructure.Persistence.Context.LorrenixDbContext(
                 GetCompanyDatabasePath(userId, companyId.Value.ToString()),
                 DeriveCompanyDbKey(userId, machineId, companyId.Value.ToString())),
-            masterEncryption:      dbKey,
-            runMigration:          false);
+            masterCrypto:          dbKey,
+            multiProcess:          false);
 
         sc.AddSingleton<Lorrenix.Infrastructure.Presentation.Services.IAppInfoService>(
             new Lorrenix.Infrastructure.Presentation.Services.AppInfoService(masterPath));
@@ -596,6 +597,18 @@ public class App : Avalonia.Application
         // Impostazioni API fattura elettronica
         var apiSettingsStore = new Lorrenix.Services.JsonFatturaElettronicaApiSettingsStore();
         sc.AddSingleton<Lorrenix.Application.Settings.IFatturaElettronicaApiSettingsStore>(apiSettingsStore);
+
+        // Invio/ricezione fatture via FatturaElettronicaApi, dalle impostazioni API salvate
+        // (URL base sostituibile con LORRENIX_FES_BASE_URL); senza URL il canale non è registrato.
+        var apiSettings = apiSettingsStore.GetSettings();
+        var fesBaseUrl  = Environment.GetEnvironmentVariable("LORRENIX_FES_BASE_URL") ?? apiSettings?.BaseUrl;
+        if (!string.IsNullOrWhiteSpace(fesBaseUrl))
+            sc.AddFatturaElettronicaApi(opts =>
+            {
+                opts.BaseUrl  = fesBaseUrl;
+                opts.Username = apiSettings?.Username ?? string.Empty;
+                opts.Password = apiSettings?.Password ?? string.Empty;
+            });
 
         // Registra TokenSession pre-popolato col token di login
         sc.AddSingleton(session);

@@ -157,22 +157,21 @@ public sealed class FatturaLorrenixInvoiceSender : IInvoiceSender
             ? json.SdiIdentificativo!
             : json.ExternalId.ToString();
 
-        // AlreadyExisted is always true on this path and the send date is left null; format and
-        // system code are fixed values for every send.
+        // ShouldMarkSent is always true on this path; format and destination code are fixed values
+        // for every send.
         return new InvoiceSendOutcome(
-            AlreadyExisted: true,
-            RemoteExternalId: remoteExternalId,
-            FatturazioneElettronicaFormato: "FPR12",
-            FatturazioneElettronicaSistema: "0000000",
-            FatturazioneElettronicaDataInvio: null,
-            InvoiceSenderKey: Key,
+            ShouldMarkSent: true,
+            ProgressiveId: remoteExternalId,
+            Format: "FPR12",
+            DestinationCode: "0000000",
+            SenderKey: Key,
             SdiIdentificativo: json.SdiIdentificativo,
             SdiStato: json.SdiStato,
-            SdiNomeFile: json.SdiNomeFile,
-            SdiMessaggio: json.SdiMessaggio,
-            SdiDataAggiornamento: json.SdiDataAggiornamento,
-            IsSdiTerminal: json.IsTerminal,
-            SdiSignedXml: json.SignedXml);
+            SdiFileName: json.SdiNomeFile,
+            SdiMessage: json.SdiMessaggio,
+            SdiUpdatedAt: json.SdiDataAggiornamento,
+            IsTerminal: json.IsTerminal,
+            SignedXml: json.SignedXml);
     }
 
     private static string? TryExtractError(string body)

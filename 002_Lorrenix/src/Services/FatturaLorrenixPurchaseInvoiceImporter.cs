@@ -126,13 +126,13 @@ public sealed class FatturaLorrenixPurchaseInvoiceImporter : IPurchaseInvoiceImp
             // Currency is always EUR and counterparty and lines are left empty; only the raw XML
             // carries full detail.
             result.Add(new PurchaseInvoiceDto(
-                ExternalId: document,
+                SupplierDocumentNumber: document,
                 IssueDate: issueDate,
-                DueDate: null,
-                CurrencyCode: "EUR",
-                RawXml: item.Xml,
-                ImporterKey: Key,
-                Counterparty: null,
+                ReceiptDate: null,
+                Currency: "EUR",
+                XmlContent: item.Xml,
+                ImportSource: Key,
+                Supplier: null!,
                 Lines: Array.Empty<PurchaseInvoiceLineDto>()));
         }
 

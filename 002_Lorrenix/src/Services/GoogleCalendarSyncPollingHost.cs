@@ -105,7 +105,7 @@ public sealed class GoogleCalendarSyncPollingHost : IDisposable
 
             // Salta il tick se il modulo è disabilitato.
             var moduleRegistry = scope.ServiceProvider.GetRequiredService<IModuleRegistry>();
-            if (!moduleRegistry.IsEnabled(LorrenixModule.GoogleCalendarIntegration)) return;
+            if (!moduleRegistry.IsEnabled(LorrenixModule.GoogleCalendarSync)) return;
 
             var mappingRepo = scope.ServiceProvider.GetRequiredService<IGoogleCalendarEventMappingRepository>();
             var sender = scope.ServiceProvider.GetRequiredService<ISender>();

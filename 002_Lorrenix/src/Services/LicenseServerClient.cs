@@ -37,7 +37,7 @@ public sealed class LicenseServerClient : IAuthService
 
     public bool HasSavedRefreshToken => _session.RefreshToken is not null;
 
-    public async Task<(bool Success, string? Error)> LoginAsync(string email, string password, CancellationToken ct = default)
+    public async Task<(bool Ok, string? ErrorMessage)> LoginAsync(string email, string password, CancellationToken ct = default)
     {
         var form = new FormUrlEncodedContent(new Dictionary<string, string>
         {

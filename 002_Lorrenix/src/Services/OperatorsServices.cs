@@ -136,7 +136,7 @@ internal sealed class LorrenixServerPrivacySignatureClient : IPrivacySignatureSe
         _http = new HttpClient(handler) { BaseAddress = new Uri(settings.ServerUrl) };
     }
 
-    public async Task<(bool Success, string? Error, string? SignerUrl, Guid? RequestId)> InitiateAsync(
+    public async Task<(bool Success, string? Message, string? RequestUrl, Guid? RequestId)> InitiateAsync(
         Guid companyId,
         string customerId,
         string customerName,
@@ -189,7 +189,7 @@ internal sealed class LorrenixServerPrivacySignatureClient : IPrivacySignatureSe
         }
     }
 
-    public async Task<(bool Success, string? Error, PrivacySignatureStatusDto? Status)> GetStatusAsync(
+    public async Task<(bool Success, string? Message, PrivacySignatureStatusDto? Dto)> GetStatusAsync(
         Guid requestId,
         CancellationToken ct = default)
     {
@@ -215,7 +215,7 @@ internal sealed class LorrenixServerPrivacySignatureClient : IPrivacySignatureSe
         }
     }
 
-    public async Task<(bool Success, string? Error, Stream? Stream)> DownloadDocumentAsync(
+    public async Task<(bool Success, string? Message, Stream? Stream)> DownloadDocumentAsync(
         Guid requestId,
         CancellationToken ct = default)
     {

@@ -14,8 +14,8 @@ namespace Lorrenix.Services;
 /// callback legacy di FiC.
 ///
 /// Algoritmo per ogni tick:
-/// 1. Carica le fatture locali in stato <see cref="InvoiceStatus.Transmitted"/> o
-///    <see cref="InvoiceStatus.Complete"/> con <c>TransmissionData</c> valorizzato.
+/// 1. Carica le fatture locali in stato <see cref="InvoiceStatus.Sent"/> o
+///    <see cref="InvoiceStatus.Delivered"/> con <c>TransmissionData</c> valorizzato.
 /// 2. Interroga LicenseServerApp in batch; per ogni DTO, cerca la corrispondente fattura
 ///    locale e — se presente — applica lo stato via <see cref="SdiStateApplier"/>.
 /// 3. Salva eventuali cambi.
@@ -48,8 +48,8 @@ public sealed class SdiStatusSyncService
     /// </summary>
     public async Task<int> SyncOnceAsync(CancellationToken ct = default)
     {
-        var sent = await _invoices.GetByStatusAsync(InvoiceStatus.Transmitted, ct);
-        var complete = await _invoices.GetByStatusAsync(InvoiceStatus.Complete, ct);
+        var sent = await _invoices.GetByStatusAsync(InvoiceStatus.Sent, ct);
+        var complete = await _invoices.GetByStatusAsync(InvoiceStatus.Delivered, ct);
         // Both lists must load. If either fails, the whole tick is skipped rather than syncing
         // against a partial set.
         if (sent.IsError || complete.IsError)
@@ -110,10 +110,10 @@ public sealed class SdiStatusSyncService
 
             // Aggiorna i campi tecnici SDI (anche se lo stato non cambia).
             var tracking = SdiTracking.Create(
-                sdiStato: dto.SdiStato,
-                sdiMessaggio: dto.SdiMessaggio,
-                sdiNomeFile: dto.SdiNomeFile,
-                sdiDataAggiornamento: dto.SdiDataAggiornamento,
+                lastStato: dto.SdiStato,
+                lastMessage: dto.SdiMessaggio,
+                sdiFileName: dto.SdiNomeFile,
+                lastUpdatedAt: dto.SdiDataAggiornamento,
                 null);
             var trackingResult = invoice.RecordSdiUpdate(tracking, dto.Xml);
             // On failure nothing from this status is persisted, including a state change already

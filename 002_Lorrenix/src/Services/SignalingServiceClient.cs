@@ -33,7 +33,7 @@ public sealed class SignalingServiceClient : ISignalingServiceClient
         catch { /* best-effort */ }
     }
 
-    public async Task<(string PublicIp, int? ExternalPort)> GetEndpointAsync(Guid appKey, CancellationToken ct = default)
+    public async Task<(string PublicIp, int? Port)> GetEndpointAsync(Guid appKey, CancellationToken ct = default)
     {
         try
         {

@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using ErrorOr;
 using Lorrenix.Infrastructure.Presentation.ViewModels;
-using Lorrenix.Infrastructure.Presentation.ViewModels.Base;
 
 namespace Lorrenix.Infrastructure.Presentation.Views;
 

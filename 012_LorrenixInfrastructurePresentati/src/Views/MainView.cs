@@ -9,12 +9,9 @@ using Lorrenix.Infrastructure.Presentation.Views.Help;
 
 namespace Lorrenix.Infrastructure.Presentation.Views;
 
-public class MainView : UserControl
+public partial class MainView : UserControl
 {
     private MainViewModel? _subscribedVm;
-
-    [System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.2.0")]
-    internal global::Avalonia.Controls.Border? HelpDrawerScrim;
 
     public MainView()
     {
@@ -57,17 +54,5 @@ public class MainView : UserControl
         {
             vm.IsHelpDrawerOpen = false;
         }
-    }
-
-    [System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.2.0")]
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-        }
-        var nameScope = this.FindNameScope();
-        HelpDrawerScrim = nameScope!=null ? nameScope.Find<global::Avalonia.Controls.Border>("HelpDrawerScrim") : (global::Avalonia.Controls.Border?)default;
     }
 }

@@ -34,15 +34,6 @@ public partial class ResourceManagementView : UserControl
         new FuncDataTemplate<object>((_, _) => BuildResourceName());
 
     /// <summary>
-    /// Default ctor of the type Lorrenix.Infrastructure.Presentation.Views.Appointments.ResourceManagementView.
-    /// Initializes the type.
-    /// <see href="https://learn.microsoft.com/it-it/dotnet/api/system.windows.controls.usercontrol?view=windowsdesktop-9.0#remarks">Documentation</see>
-    /// </summary>
-    public ResourceManagementView()
-    {
-    }
-
-    /// <summary>
     /// Builds a row with the resource name, the archived label and the edit, archive and restore buttons.
     /// </summary>
     private static Control BuildResourceRow()

@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Input;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Catalog;
-using Lorrenix.Infrastructure.Presentation.ViewModels.Catalog.Forms;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.Catalog;
 

@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
+using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Layout;
 using Avalonia.Markup.Xaml.MarkupExtensions;
@@ -25,11 +26,6 @@ public partial class CustomersView : UserControl
     private const Symbol SaveIcon = (Symbol)249;
     private const Symbol CancelIcon = (Symbol)112;
 
-    public CustomersView()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Builds the whole new-client form in code. Every binding path names a view model property or
     /// command and resolves through the inherited DataContext, so a renamed view model member fails
@@ -47,7 +43,7 @@ public partial class CustomersView : UserControl
         });
 
         var kindSelector = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
-        kindSelector.Children.Add(CreateKindToggle("IsIndividual", "SelectIndividualCommand", IndividualIcon, "Persona fisica"));
+        kindSelector.Children.Add(CreateKindToggle("IsPerson", "SelectPersonCommand", IndividualIcon, "Persona fisica"));
         kindSelector.Children.Add(CreateKindToggle("IsCompany", "SelectCompanyCommand", CompanyIcon, "Azienda"));
         form.Children.Add(kindSelector);
 
@@ -56,7 +52,7 @@ public partial class CustomersView : UserControl
         // The person and birth sections show only when IsIndividual is true, and the company
         // section only when IsCompany is true; the billing section has no binding and always
         // shows.
-        personSection.Bind(Visual.IsVisibleProperty, new Binding("IsIndividual"));
+        personSection.Bind(Visual.IsVisibleProperty, new Binding("IsPerson"));
         var personGrid = CreateFieldGrid(2);
         // Each field except the last in a grid gets a 6-pixel bottom margin to space the rows; the
         // last passes default for no margin.
@@ -67,15 +63,15 @@ public partial class CustomersView : UserControl
 
         // Private person: birth data
         var birthSection = CreateSection("Dati di nascita (opzionale)");
-        birthSection.Bind(Visual.IsVisibleProperty, new Binding("IsIndividual"));
+        birthSection.Bind(Visual.IsVisibleProperty, new Binding("IsPerson"));
 
         var genderGrid = CreateFieldGrid(0);
         genderGrid.Children.Add(CreateFieldLabel("Sesso", 0));
         var genderSelector = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 6 };
         // The selector sits in column 1 next to the label built for row 0 of this row-less grid.
         Grid.SetColumn(genderSelector, 1);
-        genderSelector.Children.Add(CreateGenderToggle("IsMale", "SelectMaleCommand", "Maschio"));
-        genderSelector.Children.Add(CreateGenderToggle("IsFemale", "SelectFemaleCommand", "Femmina"));
+        genderSelector.Children.Add(CreateGenderToggle("GenderIsMale", "SelectMaleCommand", "Maschio"));
+        genderSelector.Children.Add(CreateGenderToggle("GenderIsFemale", "SelectFemaleCommand", "Femmina"));
         genderGrid.Children.Add(genderSelector);
         birthSection.Children.Add(genderGrid);
 
@@ -83,12 +79,12 @@ public partial class CustomersView : UserControl
         birthDateGrid.Children.Add(CreateFieldLabel("Data di nascita", 0));
         var birthDatePicker = new DatePicker { HorizontalAlignment = HorizontalAlignment.Stretch };
         Grid.SetColumn(birthDatePicker, 1);
-        birthDatePicker.Bind(DatePicker.SelectedDateProperty, new Binding("BirthDate"));
+        birthDatePicker.Bind(DatePicker.SelectedDateProperty, new Binding("DateOfBirth"));
         birthDateGrid.Children.Add(birthDatePicker);
         birthSection.Children.Add(birthDateGrid);
 
         var birthPlaceGrid = CreateFieldGrid(0);
-        AddTextField(birthPlaceGrid, 0, "Comune di nascita", "BirthPlace", "es. Roma", default);
+        AddTextField(birthPlaceGrid, 0, "Comune di nascita", "PlaceOfBirth", "es. Roma", default);
         birthSection.Children.Add(birthPlaceGrid);
 
         var belfioreGrid = CreateFieldGrid(0);
@@ -111,7 +107,7 @@ public partial class CustomersView : UserControl
         AddTextField(billingGrid, 0, "Codice fiscale", "FiscalCode", "RSSMRA80A01H501Z", new Thickness(0, 0, 0, 6));
         AddTextField(billingGrid, 1, "Partita IVA", "VatNumber", "12345678901", new Thickness(0, 0, 0, 6));
         AddTextField(billingGrid, 2, "Codice SDI", "SdiCode", "M5UXCR1", new Thickness(0, 0, 0, 6));
-        AddTextField(billingGrid, 3, "PEC", "Pec", "nome@pec.it", default);
+        AddTextField(billingGrid, 3, "PEC", "PecAddress", "nome@pec.it", default);
         billingSection.Children.Add(billingGrid);
         form.Children.Add(billingSection);
 

@@ -11,5 +11,6 @@ public partial class CustomersView : UserControl
     {
         // Builds the markup-defined controls; must run before any named control is used.
         InitializeComponent();
+        NewCustomerFormHost.Content = BuildNewCustomerForm();
     }
 }

@@ -5,7 +5,6 @@ using Avalonia.Data;
 using Avalonia.Media;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Help;
 using Markdown.Avalonia;
-using Markdown.Avalonia.Full;
 using ColorTextBlock.Avalonia;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.Help;

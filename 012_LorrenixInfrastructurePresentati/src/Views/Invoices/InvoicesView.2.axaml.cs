@@ -21,6 +21,9 @@ public partial class InvoicesView : UserControl
     /// CanExecute on each close command acts as the "is it open" test, so nothing happens unless a
     /// popup is shown.
     /// </summary>
+    // The payment popup and row menu this closes exist in no version of InvoicesViewModel or of
+    // this view: kept out of the build.
+#if false
     protected override void OnPointerPressed(PointerPressedEventArgs e)
     {
         // The view can be created before a view model is attached. Until then there is nothing to
@@ -54,13 +57,14 @@ public partial class InvoicesView : UserControl
             }
         }
     }
+#endif
 
     /// <summary>
     /// Builds the new-invoice form entirely in code. Every field is bound by a property-name
     /// string, so renaming a view model property breaks the binding silently at runtime rather than
     /// at compile time.
     /// </summary>
-    private static Control CreateInvoiceForm()
+    private static Control BuildCreateInvoiceForm()
     {
         var root = new StackPanel { MaxWidth = 390, Spacing = 16 };
 
@@ -106,8 +110,8 @@ public partial class InvoicesView : UserControl
             Margin = new Thickness(0, 0, 0, 8),
             ItemTemplate = new FuncDataTemplate<InvoiceTypeOption>((_, _) => BuildInvoiceTypeOptionItem())
         };
-        invoiceTypeComboBox.Bind(ComboBox.SelectedItemProperty, new Binding("SelectedInvoiceType"));
-        invoiceTypeComboBox.Bind(ComboBox.ItemsSourceProperty, new Binding("InvoiceTypeOptions"));
+        invoiceTypeComboBox.Bind(ComboBox.SelectedItemProperty, new Binding("InvoiceType"));
+        invoiceTypeComboBox.Bind(ComboBox.ItemsSourceProperty, new Binding("InvoiceTypes"));
         PlaceInGrid(invoiceTypeComboBox, 0, 1);
         documentGrid.Children.Add(invoiceTypeComboBox);
 
@@ -151,7 +155,7 @@ public partial class InvoicesView : UserControl
             PlaceholderText = "Cerca anagrafica...",
             ItemTemplate = new FuncDataTemplate<CustomerPickerItem>((_, _) => BuildCustomerPickerItem())
         };
-        customerPicker.Bind(AutoCompleteBox.ItemsSourceProperty, new Binding("CustomerSuggestions"));
+        customerPicker.Bind(AutoCompleteBox.ItemsSourceProperty, new Binding("Customers"));
         customerPicker.Bind(AutoCompleteBox.SelectedItemProperty, new Binding("SelectedCustomer"));
         customerPicker.Bind(AutoCompleteBox.TextProperty, new Binding("CustomerSearchText"));
         content.Children.Add(customerPicker);
@@ -273,7 +277,7 @@ public partial class InvoicesView : UserControl
         // Bound through a resource observable rather than a one-time lookup, so the brush follows
         // theme changes at runtime.
         BindResource(banner, Border.BackgroundProperty, "SystemFillColorCriticalBackgroundBrush");
-        banner.Bind(Visual.IsVisibleProperty, new Binding("InvoiceFormError")
+        banner.Bind(Visual.IsVisibleProperty, new Binding("ErrorMessage")
         {
             Converter = StringConverters.IsNotNullOrEmpty
         });
@@ -291,7 +295,7 @@ public partial class InvoicesView : UserControl
             FontWeight = FontWeight.Medium,
             VerticalAlignment = VerticalAlignment.Center
         };
-        message.Bind(TextBlock.TextProperty, new Binding("InvoiceFormError"));
+        message.Bind(TextBlock.TextProperty, new Binding("ErrorMessage"));
         content.Children.Add(message);
 
         banner.Child = content;
@@ -326,12 +330,12 @@ public partial class InvoicesView : UserControl
         // object itself. SelectedPaymentMethod must therefore hold an option's Value.
         var methodComboBox = new ComboBox
         {
-            SelectedValueBinding = new Binding("Value"),
+            SelectedValueBinding = new Binding("Code"),
             HorizontalAlignment = HorizontalAlignment.Stretch,
             ItemTemplate = new FuncDataTemplate<PaymentMethodOption>((_, _) => BuildPaymentMethodOptionItem())
         };
-        methodComboBox.Bind(ComboBox.ItemsSourceProperty, new Binding("PaymentMethodOptions"));
-        methodComboBox.Bind(ComboBox.SelectedValueProperty, new Binding("SelectedPaymentMethod"));
+        methodComboBox.Bind(ComboBox.ItemsSourceProperty, new Binding("PaymentMethods"));
+        methodComboBox.Bind(ComboBox.SelectedValueProperty, new Binding("PaidMethodCode"));
         PlaceInGrid(methodComboBox, 1, 0);
         paymentGrid.Children.Add(methodComboBox);
 
@@ -356,7 +360,7 @@ public partial class InvoicesView : UserControl
         var actions = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
         // Disabling the panel disables all three buttons while a save runs. This blocks a second
         // create or a cancel in the middle of a save, on top of any CanExecute in the commands.
-        actions.Bind(InputElement.IsEnabledProperty, new Binding("!IsSavingInvoice"));
+        actions.Bind(InputElement.IsEnabledProperty, new Binding("!IsSaving"));
 
         var createButton = new Button
         {
@@ -364,7 +368,7 @@ public partial class InvoicesView : UserControl
             Padding = new Thickness(16, 8, 16, 8),
             Content = CreateButtonContent(Symbol.DocumentAdd, "Crea fattura", FontWeight.SemiBold)
         };
-        createButton.Bind(Button.CommandProperty, new Binding("CreateInvoiceCommand"));
+        createButton.Bind(Button.CommandProperty, new Binding("SaveCommand"));
         actions.Children.Add(createButton);
 
         var createAndRegisterButton = new Button
@@ -372,7 +376,7 @@ public partial class InvoicesView : UserControl
             Padding = new Thickness(16, 8, 16, 8),
             Content = CreateButtonContent(Symbol.PersonAdd, "Crea fattura e registra cliente", null)
         };
-        createAndRegisterButton.Bind(Button.CommandProperty, new Binding("CreateInvoiceAndRegisterCustomerCommand"));
+        createAndRegisterButton.Bind(Button.CommandProperty, new Binding("SaveAndRegisterCommand"));
         actions.Children.Add(createAndRegisterButton);
 
         var cancelButton = new Button
@@ -380,7 +384,7 @@ public partial class InvoicesView : UserControl
             Padding = new Thickness(16, 8, 16, 8),
             Content = new TextBlock { Text = "Annulla" }
         };
-        cancelButton.Bind(Button.CommandProperty, new Binding("CancelInvoiceFormCommand"));
+        cancelButton.Bind(Button.CommandProperty, new Binding("CancelCommand"));
         actions.Children.Add(cancelButton);
 
         return actions;

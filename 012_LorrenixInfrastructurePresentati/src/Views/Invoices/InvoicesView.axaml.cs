@@ -28,7 +28,7 @@ public partial class InvoicesView : UserControl
         var listToolbar = new Grid
         {
             ColumnDefinitions = new ColumnDefinitions("Auto,*,Auto"),
-            [!Visual.IsVisibleProperty] = new Binding("!IsDetailOpen"),
+            [!Visual.IsVisibleProperty] = new Binding("!ShowDetailPanel"),
             Children =
             {
                 new TextBlock
@@ -107,7 +107,7 @@ public partial class InvoicesView : UserControl
                         },
                         new Button
                         {
-                            [!Button.CommandProperty] = new Binding("RefreshCommand"),
+                            [!Button.CommandProperty] = new Binding("LoadByYearCommand"),
                             Padding = new Thickness(12, 6),
                             Content = new StackPanel
                             {
@@ -136,8 +136,8 @@ public partial class InvoicesView : UserControl
 
         var backButton = new Button
         {
-            [!Button.CommandProperty] = new Binding("BackToListCommand"),
-            [!Visual.IsVisibleProperty] = new Binding("IsDetailOpen"),
+            [!Button.CommandProperty] = new Binding("GoBackCommand"),
+            [!Visual.IsVisibleProperty] = new Binding("ShowDetailPanel"),
             Padding = new Thickness(10, 6),
             Content = new StackPanel
             {
@@ -254,14 +254,14 @@ public partial class InvoicesView : UserControl
 
         var listArea = new Grid
         {
-            [!Visual.IsVisibleProperty] = new Binding("!IsDetailOpen"),
+            [!Visual.IsVisibleProperty] = new Binding("!ShowDetailPanel"),
             RowDefinitions = new RowDefinitions("Auto,*"),
             Children = { loadingBanner, monthTabs }
         };
 
         var detailArea = new Panel
         {
-            [!Visual.IsVisibleProperty] = new Binding("IsDetailOpen"),
+            [!Visual.IsVisibleProperty] = new Binding("ShowDetailPanel"),
             Children =
             {
                 new ScrollViewer
@@ -269,7 +269,7 @@ public partial class InvoicesView : UserControl
                     [!Visual.IsVisibleProperty] = new Binding("IsCreatingInvoice"),
                     Content = new ContentControl
                     {
-                        [!ContentControl.ContentProperty] = new Binding("CreateInvoiceForm"),
+                        [!ContentControl.ContentProperty] = new Binding("CreateForm"),
                         Margin = new Thickness(24),
                         ContentTemplate = new FuncDataTemplate<CreateInvoiceFormViewModel>((_, _) => BuildCreateInvoiceForm())
                     }

@@ -16,7 +16,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Invoices
 {
     public partial class InvoicesView : UserControl
     {
-        private Grid BuildInvoicesList()
+        private Grid BuildMonthTabContent()
         {
             // The column widths here must match the ones used by the row template, or the headers
             // drift away from their values.
@@ -50,7 +50,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Invoices
                 HorizontalAlignment = HorizontalAlignment.Center,
                 Spacing = 10,
                 Margin = new Thickness(0, 48, 0, 48),
-                [!Visual.IsVisibleProperty] = new Binding("!" + nameof(InvoicesViewModel.HasVoices)),
+                [!Visual.IsVisibleProperty] = new Binding("!" + nameof(InvoiceMonthViewModel.HasInvoices)),
                 Children =
                 {
                     WithResource(
@@ -68,9 +68,9 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Invoices
             // pointer input over empty areas while the surface behind it shows through.
             var invoiceList = new ListBox
             {
-                [!ItemsControl.ItemsSourceProperty] = new Binding(nameof(InvoicesViewModel.Invoices)),
-                [!SelectingItemsControl.SelectedItemProperty] = new Binding(nameof(InvoicesViewModel.SelectedInvoice)),
-                [!Visual.IsVisibleProperty] = new Binding(nameof(InvoicesViewModel.HasVoices)),
+                [!ItemsControl.ItemsSourceProperty] = new Binding(nameof(InvoiceMonthViewModel.Invoices)),
+                [!SelectingItemsControl.SelectedItemProperty] = new Binding(nameof(InvoiceMonthViewModel.SelectedInvoice)),
+                [!Visual.IsVisibleProperty] = new Binding(nameof(InvoiceMonthViewModel.HasInvoices)),
                 Background = new ImmutableSolidColorBrush(0x00FFFFFFu),
                 Padding = new Thickness(0, 0, 0, 0),
                 ItemContainerTheme = new ControlTheme(typeof(ListBoxItem))

@@ -7,21 +7,11 @@ using Avalonia.Markup.Xaml;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.Operators
 {
-    public class ChangePinWindow : Window
+    public partial class ChangePinWindow : Window
     {
         public ChangePinWindow()
         {
             InitializeComponent();
-        }
-
-        [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.2.0")]
-        [ExcludeFromCodeCoverage]
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-            }
         }
     }
 }

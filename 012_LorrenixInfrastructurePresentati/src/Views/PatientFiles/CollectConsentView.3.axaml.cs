@@ -11,8 +11,6 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
 public partial class CollectConsentView : UserControl
 {
-    private void InitializeComponent() => AvaloniaXamlLoader.Load(this);
-
     /// <summary>
     /// Every binding is relative to the card's DataContext. That context must expose IsAccepted,
     /// IsRequired, Title, TypeLabel and Description.

@@ -49,7 +49,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
                 Margin = new Thickness(6, 0, 0, 0),
             };
             Grid.SetColumn(outcomeBox, 1);
-            outcomeBox.Bind(TextBox.TextProperty, new Binding("Outcome"));
+            outcomeBox.Bind(TextBox.TextProperty, new Binding("Findings"));
             grid.Children.Add(outcomeBox);
 
             var removeButton = new Button
@@ -60,11 +60,11 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
             Grid.SetColumn(removeButton, 2);
             // The row's DataContext is the exam itself, so the remove command is looked up on an
             // ancestor of type AnamnesiPatologicaProssimaEditorViewModel rather than on the row.
-            removeButton.Bind(Button.CommandProperty, new Binding("RemoveExamCommand")
+            removeButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveExamCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
                 {
-                    AncestorType = typeof(AnamnesiPatologicaProssimaEditorViewModel),
+                    AncestorType = typeof(ItemsControl),
                     AncestorLevel = 1,
                 },
             });
@@ -78,7 +78,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
 
         // Anamnesi familiare: elenco dei familiari, malattie ereditarie,
         // riferimento al genogramma e note.
-        private static Control BuildFamilyHistoryEditor()
+        private static Control BuildAnamnesiFamiliareEditor()
         {
             var panel = new StackPanel { Spacing = 10 };
 
@@ -90,7 +90,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
 
             var relatives = new ItemsControl
             {
-                ItemTemplate = new FuncDataTemplate<RelativeHealthRowViewModel>((_, _) => BuildRelativeHealthRow()),
+                ItemTemplate = new FuncDataTemplate<RelativeHealthRowViewModel>((_, _) => BuildFamilyHistoryRow()),
             };
             relatives.Bind(ItemsControl.ItemsSourceProperty, new Binding("Relatives"));
             panel.Children.Add(relatives);
@@ -112,13 +112,13 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
                 AcceptsReturn = true,
                 Height = 60,
             };
-            diseasesBox.Bind(TextBox.TextProperty, new Binding("HereditaryDiseasesText"));
+            diseasesBox.Bind(TextBox.TextProperty, new Binding("HereditaryText"));
             panel.Children.Add(diseasesBox);
 
             panel.Children.Add(new TextBlock { Text = "Riferimento genogramma" });
 
             var genogramBox = new TextBox { PlaceholderText = "Es. GENO-20260517-001" };
-            genogramBox.Bind(TextBox.TextProperty, new Binding("GenogramReference"));
+            genogramBox.Bind(TextBox.TextProperty, new Binding("GenogrammaReference"));
             panel.Children.Add(genogramBox);
 
             panel.Children.Add(new TextBlock { Text = "Note" });
@@ -132,6 +132,40 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
             };
             notesBox.Bind(TextBox.TextProperty, new Binding("Notes"));
             panel.Children.Add(notesBox);
+
+            return panel;
+        }
+
+        private static Control BuildAnamnesiPatologicaProssimaEditor()
+        {
+            var panel = new StackPanel { Spacing = 10 };
+
+            panel.Children.Add(new TextBlock { Text = "Evoluzione" });
+            var progression = new TextBox { AcceptsReturn = true, Height = 80 };
+            progression.Bind(TextBox.TextProperty, new Binding("Progression"));
+            panel.Children.Add(progression);
+
+            panel.Children.Add(new TextBlock { Text = "Esami eseguiti", FontWeight = FontWeight.SemiBold });
+            var exams = new ItemsControl
+            {
+                ItemTemplate = new FuncDataTemplate<InstrumentalExamRowViewModel>((_, _) => BuildExamRow()),
+            };
+            exams.Bind(ItemsControl.ItemsSourceProperty, new Binding("Exams"));
+            panel.Children.Add(exams);
+
+            var addButton = new Button { Content = "Aggiungi esame", HorizontalAlignment = HorizontalAlignment.Left };
+            addButton.Bind(Button.CommandProperty, new Binding("AddExamCommand"));
+            panel.Children.Add(addButton);
+
+            panel.Children.Add(new TextBlock { Text = "Trattamenti tentati" });
+            var treatments = new TextBox { AcceptsReturn = true, Height = 60 };
+            treatments.Bind(TextBox.TextProperty, new Binding("TreatmentsTried"));
+            panel.Children.Add(treatments);
+
+            panel.Children.Add(new TextBlock { Text = "Esiti" });
+            var outcomes = new TextBox { AcceptsReturn = true, Height = 60 };
+            outcomes.Bind(TextBox.TextProperty, new Binding("Outcomes"));
+            panel.Children.Add(outcomes);
 
             return panel;
         }

@@ -32,13 +32,13 @@ public partial class PatientFileDetailView : UserControl
         var relazione = new TextBox();
         grid.Children.Add(relazione);
         Grid.SetColumn(relazione, 0);
-        relazione.Bind(TextBox.TextProperty, new Binding("Relazione"));
+        relazione.Bind(TextBox.TextProperty, new Binding("Relationship"));
         relazione.PlaceholderText = "Relazione";
 
         var statoSalute = new TextBox();
         grid.Children.Add(statoSalute);
         Grid.SetColumn(statoSalute, 1);
-        statoSalute.Bind(TextBox.TextProperty, new Binding("StatoSalute"));
+        statoSalute.Bind(TextBox.TextProperty, new Binding("HealthStatus"));
         statoSalute.PlaceholderText = "Stato di salute";
         // A left margin only, so the first column stays flush with the padding and the gaps sit
         // between the fields.
@@ -47,7 +47,7 @@ public partial class PatientFileDetailView : UserControl
         var causaDecesso = new TextBox();
         grid.Children.Add(causaDecesso);
         Grid.SetColumn(causaDecesso, 2);
-        causaDecesso.Bind(TextBox.TextProperty, new Binding("CausaDecesso"));
+        causaDecesso.Bind(TextBox.TextProperty, new Binding("CauseOfDeath"));
         causaDecesso.PlaceholderText = "Causa decesso";
         causaDecesso.Margin = new Thickness(6, 0, 0, 0);
 
@@ -56,11 +56,11 @@ public partial class PatientFileDetailView : UserControl
         Grid.SetColumn(rimuovi, 3);
         rimuovi.Content = "Rimuovi";
         rimuovi.Margin = new Thickness(6, 0, 0, 0);
-        rimuovi.Bind(Button.CommandProperty, new Binding("Rimuovi")
+        rimuovi.Bind(Button.CommandProperty, new Binding("DataContext.RemoveRelativeCommand")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
             {
-                AncestorType = typeof(AnamnesiFamiliareEditorViewModel)
+                AncestorType = typeof(ItemsControl)
             }
         });
         // An empty binding passes the row's own DataContext, the family history entry itself, as
@@ -70,7 +70,7 @@ public partial class PatientFileDetailView : UserControl
         return border;
     }
 
-    private static Control BuildAllergiesSection()
+    private Control BuildAllergieIntolleranzeEditor()
     {
         var panel = new StackPanel { Spacing = 10 };
 
@@ -83,7 +83,7 @@ public partial class PatientFileDetailView : UserControl
 
         var allergie = new ItemsControl();
         panel.Children.Add(allergie);
-        allergie.Bind(ItemsControl.ItemsSourceProperty, new Binding("Allergie"));
+        allergie.Bind(ItemsControl.ItemsSourceProperty, new Binding("Allergies"));
         // The row is built without the item argument; its bindings take the values from the
         // DataContext that the ItemsControl sets on each generated row.
         allergie.ItemTemplate = new FuncDataTemplate<AllergyRowViewModel>((_, _) => BuildAllergyRow());
@@ -91,7 +91,7 @@ public partial class PatientFileDetailView : UserControl
         var aggiungi = new Button();
         panel.Children.Add(aggiungi);
         aggiungi.Content = "Aggiungi allergia/intolleranza";
-        aggiungi.Bind(Button.CommandProperty, new Binding("AggiungiAllergia"));
+        aggiungi.Bind(Button.CommandProperty, new Binding("AddAllergyCommand"));
         aggiungi.HorizontalAlignment = HorizontalAlignment.Left;
 
         return panel;

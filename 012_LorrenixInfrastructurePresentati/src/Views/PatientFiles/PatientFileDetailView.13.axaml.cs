@@ -51,14 +51,14 @@ public partial class PatientFileDetailView : UserControl
         // The type list is shared by every row and bound from the editor, while the selection
         // binds to the row's own Type, so the selected value must be one of the items in
         // AllergyTypes or the combo shows no selection.
-        typeCombo.Bind(ItemsControl.ItemsSourceProperty, new Binding("AllergyTypes")
+        typeCombo.Bind(ItemsControl.ItemsSourceProperty, new Binding("DataContext.CategoryOptions")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
             {
-                AncestorType = typeof(AllergieIntolleranzeEditorViewModel)
+                AncestorType = typeof(ItemsControl)
             }
         });
-        typeCombo.Bind(ComboBox.SelectedItemProperty, new Binding("Type"));
+        typeCombo.Bind(ComboBox.SelectedItemProperty, new Binding("Category"));
         grid.Children.Add(typeCombo);
 
         var severityBox = new TextBox
@@ -88,11 +88,11 @@ public partial class PatientFileDetailView : UserControl
         // Remove and the type list are bound through the ancestor editor view model because the
         // row's data context is the row item, which holds neither; the row item itself is passed
         // as the command parameter.
-        removeButton.Bind(Button.CommandProperty, new Binding("RemoveCommand")
+        removeButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveAllergyCommand")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
             {
-                AncestorType = typeof(AllergieIntolleranzeEditorViewModel)
+                AncestorType = typeof(ItemsControl)
             }
         });
         removeButton.Bind(Button.CommandParameterProperty, new Binding());
@@ -113,7 +113,7 @@ public partial class PatientFileDetailView : UserControl
         return textBlock;
     }
 
-    private Control BuildMedicationsSection()
+    private Control BuildTerapiaFarmacologicaEditor()
     {
         var stackPanel = new StackPanel
         {
@@ -143,5 +143,47 @@ public partial class PatientFileDetailView : UserControl
         stackPanel.Children.Add(addButton);
 
         return stackPanel;
+    }
+
+    private static Control BuildMedicationRow()
+    {
+        var grid = new Grid
+        {
+            ColumnDefinitions = new ColumnDefinitions("*,*,*,Auto,Auto"),
+            Margin = new Thickness(0.0, 0.0, 0.0, 6.0)
+        };
+
+        var drugBox = new TextBox { PlaceholderText = "Farmaco" };
+        drugBox.Bind(TextBox.TextProperty, new Binding("Drug"));
+        grid.Children.Add(drugBox);
+
+        var dosageBox = new TextBox { PlaceholderText = "Dosaggio", Margin = new Thickness(6.0, 0.0, 0.0, 0.0) };
+        Grid.SetColumn(dosageBox, 1);
+        dosageBox.Bind(TextBox.TextProperty, new Binding("Dosage"));
+        grid.Children.Add(dosageBox);
+
+        var posologyBox = new TextBox { PlaceholderText = "Posologia", Margin = new Thickness(6.0, 0.0, 0.0, 0.0) };
+        Grid.SetColumn(posologyBox, 2);
+        posologyBox.Bind(TextBox.TextProperty, new Binding("Posology"));
+        grid.Children.Add(posologyBox);
+
+        var supplementBox = new CheckBox { Content = "Integratore", Margin = new Thickness(6.0, 0.0, 0.0, 0.0) };
+        Grid.SetColumn(supplementBox, 3);
+        supplementBox.Bind(CheckBox.IsCheckedProperty, new Binding("IsSupplement"));
+        grid.Children.Add(supplementBox);
+
+        var removeButton = new Button { Content = "Rimuovi", Margin = new Thickness(6.0, 0.0, 0.0, 0.0) };
+        Grid.SetColumn(removeButton, 4);
+        removeButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveMedicationCommand")
+        {
+            RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
+            {
+                AncestorType = typeof(ItemsControl)
+            }
+        });
+        removeButton.Bind(Button.CommandParameterProperty, new Binding());
+        grid.Children.Add(removeButton);
+
+        return grid;
     }
 }

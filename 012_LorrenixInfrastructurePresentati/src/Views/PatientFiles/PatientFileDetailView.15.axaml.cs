@@ -16,23 +16,18 @@ using System.Diagnostics.CodeAnalysis;
 
 public partial class PatientFileDetailView : UserControl
 {
-    public PatientFileDetailView()
-    {
-        AvaloniaXamlLoader.Load(this);
-    }
-
     /// <summary>
     /// Rows appear in the order added; each label doubles as its check box binding path.
     /// </summary>
-    private static StackPanel BuildSystemsReviewPanel()
+    private static StackPanel BuildRevisioneSistemiOsteopaticaEditor()
     {
         var panel = new StackPanel { Spacing = 8 };
-        panel.Children.Add(BuildSystemRow("Respiratorio", "Respiratorio", "RespiratorioNote"));
-        panel.Children.Add(BuildSystemRow("Cardiovascolare", "Cardiovascolare", "CardiovascolareNote"));
-        panel.Children.Add(BuildSystemRow("Gastrointestinale", "Gastrointestinale", "GastrointestinaleNote"));
-        panel.Children.Add(BuildSystemRow("Genitourinario", "Genitourinario", "GenitourinarioNote"));
-        panel.Children.Add(BuildSystemRow("Visivo", "Visivo", "VisivoNote"));
-        panel.Children.Add(BuildSystemRow("Stomatognatico", "Stomatognatico", "StomatognaticoNote"));
+        panel.Children.Add(BuildSystemRow("Respiratorio", "RespiratoryIssue", "RespiratoryNotes"));
+        panel.Children.Add(BuildSystemRow("Cardiovascolare", "CardiovascularIssue", "CardiovascularNotes"));
+        panel.Children.Add(BuildSystemRow("Gastrointestinale", "GastrointestinalIssue", "GastrointestinalNotes"));
+        panel.Children.Add(BuildSystemRow("Genitourinario", "GenitourinaryIssue", "GenitourinaryNotes"));
+        panel.Children.Add(BuildSystemRow("Visivo", "VisualIssue", "VisualNotes"));
+        panel.Children.Add(BuildSystemRow("Stomatognatico", "StomatognathicIssue", "StomatognathicNotes"));
         return panel;
     }
 

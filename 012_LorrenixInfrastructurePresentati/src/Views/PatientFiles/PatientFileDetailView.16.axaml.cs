@@ -8,13 +8,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
 public partial class PatientFileDetailView : UserControl
 {
-    public PatientFileDetailView()
-    {
-        this.WithDataContext();
-        this.InitializeComponent();
-    }
-
-    private Control BuildMobilitySection()
+    private Control BuildValutazioneBiomeccanicaEditor()
     {
         var panel = new StackPanel { Spacing = 10d };
 
@@ -31,7 +25,7 @@ public partial class PatientFileDetailView : UserControl
         panel.Children.Add(dominance);
 
         panel.Children.Add(CreateLabel("Ausili (uno per riga)"));
-        panel.Children.Add(CreateMultilineTextBox("Aids", 60d));
+        panel.Children.Add(CreateMultilineTextBox("AssistiveDevicesText", 60d));
 
         panel.Children.Add(CreateLabel("Cambi recenti di attrezzatura"));
         panel.Children.Add(CreateMultilineTextBox("RecentEquipmentChanges", 60d));
@@ -42,17 +36,7 @@ public partial class PatientFileDetailView : UserControl
         return panel;
     }
 
-    private Control BuildEnumItemText()
-    {
-        var text = new TextBlock();
-        text.Bind(TextBlock.TextProperty, new Binding
-        {
-            Converter = this.FindResource("EnumConverter") as IValueConverter,
-        });
-        return text;
-    }
-
-    private Control BuildRedFlagsSection()
+    private Control BuildRedFlagsEditor()
     {
         var panel = new StackPanel { Spacing = 10d };
 
@@ -69,11 +53,11 @@ public partial class PatientFileDetailView : UserControl
         panel.Children.Add(CreateCheckBox("UnexplainedWeightLoss", "Perdita di peso inspiegata"));
         panel.Children.Add(CreateCheckBox("ConstantNightPain", "Dolore notturno costante"));
         panel.Children.Add(CreateCheckBox("Fever", "Febbre"));
-        panel.Children.Add(CreateCheckBox("RecentTraumaInElderly", "Trauma recente in paziente anziano"));
+        panel.Children.Add(CreateCheckBox("RecentTraumaElderly", "Trauma recente in paziente anziano"));
         panel.Children.Add(CreateCheckBox("ProlongedCorticosteroidUse", "Uso prolungato di corticosteroidi"));
 
         panel.Children.Add(CreateLabel("Altri red flags"));
-        panel.Children.Add(CreateMultilineTextBox("OtherRedFlags", 80d));
+        panel.Children.Add(CreateMultilineTextBox("OtherFlags", 80d));
 
         return panel;
     }

@@ -15,7 +15,7 @@ public partial class PatientFileDetailView : UserControl
     /// member; a missing or renamed path fails silently and leaves the list empty or the button
     /// inert.
     /// </summary>
-    private static Control BuildOrthopedicHistoryPanel()
+    private Control BuildAnamnesiLocomotoreEditor()
     {
         var panel = new StackPanel { Spacing = 10.0 };
 
@@ -29,15 +29,15 @@ public partial class PatientFileDetailView : UserControl
         // DataContext.
         panel.Children.Add(new ItemsControl
         {
-            [!ItemsControl.ItemsSourceProperty] = new Binding("AggregateEditor.LocomotorOrthopedics.EpisodeViewModels"),
-            ItemTemplate = new FuncDataTemplate<LocomotorEpisodeRowViewModel>((_, _) => BuildLocomotorEpisodeRow())
+            [!ItemsControl.ItemsSourceProperty] = new Binding("PreviousEpisodes"),
+            ItemTemplate = new FuncDataTemplate<LocomotorEpisodeRowViewModel>((_, _) => BuildEpisodioRow())
         });
         // The add command sits on the aggregate editor, not on LocomotorOrthopedics, so its path
         // differs from the list path above.
         panel.Children.Add(new Button
         {
             Content = "Aggiungi episodio",
-            [!Button.CommandProperty] = new Binding("AggregateEditor.AddLocomotorEpisodeCommand"),
+            [!Button.CommandProperty] = new Binding("AddPreviousEpisodeCommand"),
             HorizontalAlignment = HorizontalAlignment.Left
         });
 
@@ -48,13 +48,13 @@ public partial class PatientFileDetailView : UserControl
         });
         panel.Children.Add(new ItemsControl
         {
-            [!ItemsControl.ItemsSourceProperty] = new Binding("AggregateEditor.SurgicalHistory.InterventionViewModels"),
-            ItemTemplate = new FuncDataTemplate<SurgicalHistoryRowViewModel>((_, _) => BuildSurgicalHistoryRow())
+            [!ItemsControl.ItemsSourceProperty] = new Binding("OrthopedicSurgeries"),
+            ItemTemplate = new FuncDataTemplate<SurgicalHistoryRowViewModel>((_, _) => BuildVoceLocomotoreItem())
         });
         panel.Children.Add(new Button
         {
             Content = "Aggiungi intervento ortopedico",
-            [!Button.CommandProperty] = new Binding("AggregateEditor.AddSurgicalInterventionCommand"),
+            [!Button.CommandProperty] = new Binding("AddOrthopedicSurgeryCommand"),
             HorizontalAlignment = HorizontalAlignment.Left
         });
 
@@ -65,13 +65,13 @@ public partial class PatientFileDetailView : UserControl
         });
         panel.Children.Add(new ItemsControl
         {
-            [!ItemsControl.ItemsSourceProperty] = new Binding("AggregateEditor.TraumaHistory.TraumaViewModels"),
-            ItemTemplate = new FuncDataTemplate<TraumaHistoryRowViewModel>((_, _) => BuildTraumaHistoryRow())
+            [!ItemsControl.ItemsSourceProperty] = new Binding("TraumaHistory"),
+            ItemTemplate = new FuncDataTemplate<TraumaHistoryRowViewModel>((_, _) => (Control)ItemTemplates.BuildStudioItem(null!))
         });
         panel.Children.Add(new Button
         {
             Content = "Aggiungi trauma",
-            [!Button.CommandProperty] = new Binding("AggregateEditor.AddTraumaCommand"),
+            [!Button.CommandProperty] = new Binding("AddTraumaCommand"),
             HorizontalAlignment = HorizontalAlignment.Left
         });
 
@@ -84,13 +84,13 @@ public partial class PatientFileDetailView : UserControl
         // sub-editors like the other three lists.
         panel.Children.Add(new ItemsControl
         {
-            [!ItemsControl.ItemsSourceProperty] = new Binding("AggregateEditor.InstrumentalExamViewModels"),
-            ItemTemplate = new FuncDataTemplate<InstrumentalExamRowViewModel>((_, _) => BuildInstrumentalExamRow())
+            [!ItemsControl.ItemsSourceProperty] = new Binding("RelatedExams"),
+            ItemTemplate = new FuncDataTemplate<InstrumentalExamRowViewModel>((_, _) => (Control)ItemTemplates.BuildVisitaItem(null!))
         });
         panel.Children.Add(new Button
         {
             Content = "Aggiungi esame correlato",
-            [!Button.CommandProperty] = new Binding("AggregateEditor.AddInstrumentalExamCommand"),
+            [!Button.CommandProperty] = new Binding("AddRelatedExamCommand"),
             HorizontalAlignment = HorizontalAlignment.Left
         });
 
@@ -103,7 +103,7 @@ public partial class PatientFileDetailView : UserControl
         // box instead of growing the panel.
         panel.Children.Add(new TextBox
         {
-            [!TextBox.TextProperty] = new Binding("AggregateEditor.SurgicalHistory.PostoperativeProtocolNotes"),
+            [!TextBox.TextProperty] = new Binding("PostOpProtocolNotes"),
             AcceptsReturn = true,
             Height = 60.0
         });

@@ -26,7 +26,7 @@ public partial class PatientFileDetailView : UserControl
         TextBox descrizioneBox = new TextBox
         {
             PlaceholderText = "Descrizione episodio",
-            [!TextBox.TextProperty] = new Binding("Descrizione")
+            [!TextBox.TextProperty] = new Binding("Description")
         };
         Grid.SetColumn(descrizioneBox, 0);
         righe.Children.Add(descrizioneBox);
@@ -37,11 +37,11 @@ public partial class PatientFileDetailView : UserControl
         {
             Content = "Rimuovi",
             Margin = new Thickness(6, 0, 0, 0),
-            [!Button.CommandProperty] = new Binding("RemoveEventoCommand")
+            [!Button.CommandProperty] = new Binding("DataContext.RemovePreviousEpisodeCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
                 {
-                    AncestorType = typeof(AnamnesiLocomotoreEditorViewModel)
+                    AncestorType = typeof(ItemsControl)
                 }
             },
             [!Button.CommandParameterProperty] = new Binding()
@@ -69,7 +69,7 @@ public partial class PatientFileDetailView : UserControl
         TextBox tipoBox = new TextBox
         {
             PlaceholderText = "Tipo",
-            [!TextBox.TextProperty] = new Binding("Tipo")
+            [!TextBox.TextProperty] = new Binding("Type")
         };
         Grid.SetColumn(tipoBox, 0);
         riga.Children.Add(tipoBox);
@@ -77,7 +77,7 @@ public partial class PatientFileDetailView : UserControl
         {
             PlaceholderText = "Complicanze",
             Margin = new Thickness(6, 0, 0, 0),
-            [!TextBox.TextProperty] = new Binding("Complicanze")
+            [!TextBox.TextProperty] = new Binding("Complications")
         };
         Grid.SetColumn(complicanzeBox, 1);
         riga.Children.Add(complicanzeBox);
@@ -87,11 +87,11 @@ public partial class PatientFileDetailView : UserControl
         {
             Content = "Rimuovi",
             Margin = new Thickness(6, 0, 0, 0),
-            [!Button.CommandProperty] = new Binding("RemoveVoceCommand")
+            [!Button.CommandProperty] = new Binding("DataContext.RemoveOrthopedicSurgeryCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
                 {
-                    AncestorType = typeof(AnamnesiLocomotoreEditorViewModel)
+                    AncestorType = typeof(ItemsControl)
                 }
             },
             [!Button.CommandParameterProperty] = new Binding()
@@ -116,7 +116,7 @@ public partial class PatientFileDetailView : UserControl
                     {
                         // Data is bound to SelectedDate, which is nullable, so an entry without a
                         // date shows an empty picker instead of failing.
-                        [!DatePicker.SelectedDateProperty] = new Binding("Data")
+                        [!DatePicker.SelectedDateProperty] = new Binding("Date")
                     },
                     riga
                 }

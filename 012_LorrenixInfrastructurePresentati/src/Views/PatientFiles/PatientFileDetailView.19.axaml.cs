@@ -30,7 +30,7 @@ public partial class PatientFileDetailView: UserControl
             panel.Children.Add(datePicker);
             // Paths are resolved against the item bound to the card, so the entry type must expose
             // Data, Descrizione and Meccanica.
-            datePicker.Bind(DatePicker.SelectedDateProperty, new Binding("Data"));
+            datePicker.Bind(DatePicker.SelectedDateProperty, new Binding("Date"));
 
             // The two text fields share the remaining width equally, and the button takes only the
             // width it needs.
@@ -40,13 +40,13 @@ public partial class PatientFileDetailView: UserControl
             var descrizioneBox = new TextBox();
             grid.Children.Add(descrizioneBox);
             Grid.SetColumn(descrizioneBox, 0);
-            descrizioneBox.Bind(TextBox.TextProperty, new Binding("Descrizione"));
+            descrizioneBox.Bind(TextBox.TextProperty, new Binding("Description"));
             descrizioneBox.PlaceholderText = "Descrizione";
 
             var meccanicaBox = new TextBox();
             grid.Children.Add(meccanicaBox);
             Grid.SetColumn(meccanicaBox, 1);
-            meccanicaBox.Bind(TextBox.TextProperty, new Binding("Meccanica"));
+            meccanicaBox.Bind(TextBox.TextProperty, new Binding("Mechanism"));
             meccanicaBox.PlaceholderText = "Meccanica";
             // The grid has no column spacing, so each column after the first adds its own 6-pixel
             // left margin.
@@ -59,11 +59,11 @@ public partial class PatientFileDetailView: UserControl
             rimuoviButton.Margin = new Thickness(6, 0, 0, 0);
             // The remove command lives on the editor rather than on the item, so it is looked up
             // on an ancestor instead of the card's own DataContext.
-            rimuoviButton.Bind(Button.CommandProperty, new Binding("RimuoviStudioCommand")
+            rimuoviButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveTraumaCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
                 {
-                    AncestorType = typeof(AnamnesiLocomotoreEditorViewModel),
+                    AncestorType = typeof(ItemsControl),
                     Tree = TreeType.Logical
                 }
             });
@@ -91,7 +91,7 @@ public partial class PatientFileDetailView: UserControl
             var datePicker = new DatePicker();
             panel.Children.Add(datePicker);
             // The visit entry type must expose Data, Tipo and Esito for these bindings to resolve.
-            datePicker.Bind(DatePicker.SelectedDateProperty, new Binding("Data"));
+            datePicker.Bind(DatePicker.SelectedDateProperty, new Binding("Date"));
 
             var grid = new Grid { ColumnDefinitions = new ColumnDefinitions("*,*,Auto") };
             panel.Children.Add(grid);
@@ -99,13 +99,13 @@ public partial class PatientFileDetailView: UserControl
             var tipoBox = new TextBox();
             grid.Children.Add(tipoBox);
             Grid.SetColumn(tipoBox, 0);
-            tipoBox.Bind(TextBox.TextProperty, new Binding("Tipo"));
+            tipoBox.Bind(TextBox.TextProperty, new Binding("Type"));
             tipoBox.PlaceholderText = "Tipo";
 
             var esitoBox = new TextBox();
             grid.Children.Add(esitoBox);
             Grid.SetColumn(esitoBox, 1);
-            esitoBox.Bind(TextBox.TextProperty, new Binding("Esito"));
+            esitoBox.Bind(TextBox.TextProperty, new Binding("Findings"));
             esitoBox.PlaceholderText = "Esito";
             esitoBox.Margin = new Thickness(6, 0, 0, 0);
 
@@ -116,11 +116,11 @@ public partial class PatientFileDetailView: UserControl
             rimuoviButton.Margin = new Thickness(6, 0, 0, 0);
             // The remove command comes from the editor ancestor, as for studies, so every visit
             // card uses the same command instance.
-            rimuoviButton.Bind(Button.CommandProperty, new Binding("RimuoviVisitaCommand")
+            rimuoviButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveRelatedExamCommand")
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
                 {
-                    AncestorType = typeof(AnamnesiLocomotoreEditorViewModel),
+                    AncestorType = typeof(ItemsControl),
                     Tree = TreeType.Logical
                 }
             });

@@ -18,11 +18,6 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
 public partial class PatientFileDetailView : UserControl
 {
-    public PatientFileDetailView()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// The layout is built in code, so the converter and editor templates are registered before any
     /// child is created. Bindings such as ActiveEditor then resolve against this control's
@@ -30,7 +25,7 @@ public partial class PatientFileDetailView : UserControl
     /// </summary>
     private void InitializeComponent()
     {
-        Resources.Add("EnumConverter", CreateEnumConverter());
+        Resources.Add("EnumConverter", EmergencyContactsLayout.BuildEnumConverter());
         AddEditorTemplates();
 
         var root = new Grid { RowDefinitions = new RowDefinitions("Auto,Auto,*,Auto") };
@@ -97,16 +92,16 @@ public partial class PatientFileDetailView : UserControl
             FontWeight = FontWeight.SemiBold,
             VerticalAlignment = VerticalAlignment.Center
         };
-        title.Bind(TextBlock.TextProperty, new Binding("PatientName"));
+        title.Bind(TextBlock.TextProperty, new Binding("PatientDisplayName"));
         titleRow.Children.Add(title);
-        titleRow.Children.Add(CreateBadge("AccentFillColorSubtleBrush", "TemplateName"));
-        titleRow.Children.Add(CreateBadge("SystemFillColorSuccessBackgroundBrush", "StatusLabel"));
+        titleRow.Children.Add(CreateBadge("AccentFillColorSubtleBrush", "Profile"));
+        titleRow.Children.Add(CreateBadge("SystemFillColorSuccessBackgroundBrush", "Status"));
 
         var updatedAt = new TextBlock { FontSize = 11 };
         BindResource(updatedAt, TextBlock.ForegroundProperty, "TextFillColorSecondaryBrush");
         // OneWay keeps the formatted timestamp display-only. The format renders, for instance, 5
         // March 2024 14:07 as "05/03/2024 14:07".
-        updatedAt.Bind(TextBlock.TextProperty, new Binding("UpdatedAt")
+        updatedAt.Bind(TextBlock.TextProperty, new Binding("LastUpdatedAt")
         {
             StringFormat = "Ultimo aggiornamento: {0:dd/MM/yyyy HH:mm}",
             Mode = BindingMode.OneWay
@@ -117,12 +112,12 @@ public partial class PatientFileDetailView : UserControl
         info.Children.Add(titleRow);
         info.Children.Add(updatedAt);
 
-        var exportButton = CreateActionButton((Symbol)496, "Esporta PDF", "ExportPdfCommand");
+        var exportButton = CreateActionButton((Symbol)496, "Esporta PDF", "ExportClinicalProfileCommand");
         // Export and access log are both disabled while IsExporting is true, so neither can start
         // during an export. Reload and Save are not gated here.
         exportButton.Bind(IsEnabledProperty, new Binding("!IsExporting"));
 
-        var accessLogButton = CreateActionButton((Symbol)1268, "Log accessi", "ShowAccessLogCommand");
+        var accessLogButton = CreateActionButton((Symbol)1268, "Log accessi", "ExportAuditLogCommand");
         accessLogButton.Bind(IsEnabledProperty, new Binding("!IsExporting"));
 
         var reloadButton = CreateActionButton((Symbol)447, "Ricarica", "ReloadCommand");
@@ -137,7 +132,7 @@ public partial class PatientFileDetailView : UserControl
         actions.Children.Add(CreateBusyIndicator("IsExporting"));
         actions.Children.Add(exportButton);
         actions.Children.Add(accessLogButton);
-        actions.Children.Add(CreateBusyIndicator("IsBusy"));
+        actions.Children.Add(CreateBusyIndicator("IsSaving"));
         actions.Children.Add(reloadButton);
         actions.Children.Add(saveButton);
 
@@ -164,9 +159,9 @@ public partial class PatientFileDetailView : UserControl
     {
         var alerts = new StackPanel { Spacing = 2 };
         Grid.SetRow(alerts, 1);
-        alerts.Children.Add(CreateAlert("HasRedFlagAlert", "RedFlagAlertText"));
-        alerts.Children.Add(CreateAlert("HasAllergyAlert", "AllergyAlertText"));
-        alerts.Children.Add(CreateAlert("HasClinicalRiskAlert", "ClinicalRiskAlertText"));
+        alerts.Children.Add(CreateAlert("HasRedFlagsAlert", "RedFlagsAlert"));
+        alerts.Children.Add(CreateAlert("HasAllergiesAlert", "AllergiesAlert"));
+        alerts.Children.Add(CreateAlert("HasClinicalRiskAlert", "ClinicalRiskAlert"));
         return alerts;
     }
 
@@ -174,9 +169,9 @@ public partial class PatientFileDetailView : UserControl
     {
         var sidebar = new ListBox
         {
-            ItemTemplate = new FuncDataTemplate<ComponentSidebarItemViewModel>((_, _) => BuildSidebarItem())
+            ItemTemplate = new FuncDataTemplate<ComponentSidebarItemViewModel>((_, _) => BuildComponentItem())
         };
-        sidebar.Bind(ItemsControl.ItemsSourceProperty, new Binding("SidebarItems"));
+        sidebar.Bind(ItemsControl.ItemsSourceProperty, new Binding("Sidebar"));
         sidebar.SelectionChanged += OnSidebarSelectionChanged;
 
         var sidebarBorder = new Border
@@ -196,7 +191,7 @@ public partial class PatientFileDetailView : UserControl
             Setters =
             {
                 new Setter(TemplatedControl.TemplateProperty,
-                    new FuncControlTemplate<ContentControl>((_, _) => BuildEmptyEditorPlaceholder()))
+                    new FuncControlTemplate<ContentControl>((_, _) => BuildEmptySelection()))
             }
         });
 
@@ -317,18 +312,5 @@ public partial class PatientFileDetailView : UserControl
         // brush when the resource changes, for example on a theme switch. It also resolves once
         // the control joins a tree that holds the key.
         target.Bind(property, target.GetResourceObservable(key));
-    }
-
-    private void OnSidebarSelectionChanged(object? sender, SelectionChangedEventArgs e)
-    {
-        // Only the first added item is used, so a single selection is assumed. A deselection (no
-        // added items) leaves ActiveComponent unchanged rather than clearing it.
-        if (e.AddedItems.Count > 0 && e.AddedItems[0] is ComponentSidebarItemViewModel item)
-        {
-            // The view model is reached through DataContext at event time. If DataContext is not a
-            // PatientFileViewModel, the selection is silently ignored.
-            if (DataContext is PatientFileViewModel vm)
-                vm.ActiveComponent = item;
-        }
     }
 }

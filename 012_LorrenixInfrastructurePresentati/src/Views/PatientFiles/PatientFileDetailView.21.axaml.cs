@@ -6,17 +6,12 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
 public partial class PatientFileDetailView : UserControl
 {
-    public PatientFileDetailView()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Builds the lifestyle and history form in code; every field binds by path name to the current
     /// DataContext, so a renamed view-model property silently leaves its field empty rather than
     /// failing to compile.
     /// </summary>
-    private static StackPanel BuildLifestyleSection()
+    private static StackPanel BuildAnamnesiFisiologicaMedicaEditor()
     {
         var panel = new StackPanel { Spacing = 8 };
 
@@ -27,7 +22,7 @@ public partial class PatientFileDetailView : UserControl
         AddMultilineTextBox(panel, "Diet", 60);
 
         AddLabel(panel, "Variazioni di peso recenti");
-        AddTextBox(panel, "RecentWeightChanges");
+        AddTextBox(panel, "WeightChanges");
 
         AddLabel(panel, "Attività fisica");
         AddMultilineTextBox(panel, "PhysicalActivity", 60);
@@ -49,13 +44,13 @@ public partial class PatientFileDetailView : UserControl
         packYears.PlaceholderText = "es. 10";
 
         AddLabel(panel, "Alcol (quantità e frequenza)");
-        AddTextBox(panel, "Alcohol");
+        AddTextBox(panel, "AlcoholQuantity");
 
         AddLabel(panel, "Uso di sostanze");
-        AddMultilineTextBox(panel, "SubstanceUse", 60);
+        AddMultilineTextBox(panel, "DrugUse", 60);
 
         AddLabel(panel, "Alvo e diuresi");
-        AddMultilineTextBox(panel, "BowelAndUrinaryHabits", 60);
+        AddMultilineTextBox(panel, "BowelDiuresisHabits", 60);
 
         AddLabel(panel, "Anamnesi ginecologica/andrologica");
         // Given more height than the other multiline fields, 80 against 60.

@@ -8,22 +8,22 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 public partial class PatientFileDetailView : UserControl
 {
     // Una riga per categoria clinica: nome, stato a tre valori e note.
-    private static StackPanel BuildClinicalCategoriesPanel()
+    private static StackPanel BuildRevisioneSistemiMedicaEditor()
     {
         var panel = new StackPanel { Spacing = 8D };
 
         // Call order sets the on-screen row order. Each path pair must name properties on the
         // view's data context, because a path that matches nothing shows an empty control and
         // raises no exception.
-        AddCategoryRow(panel, "Cardiovascolare", "ItemCardiovascolare", "ItemNoteCardiovascolare");
-        AddCategoryRow(panel, "Respiratorio", "ItemRespiratorio", "ItemNoteRespiratorio");
-        AddCategoryRow(panel, "Gastrointestinale", "ItemGastrointestinale", "ItemNoteGastrointestinale");
-        AddCategoryRow(panel, "Genitourinario", "ItemGenitourinario", "ItemNoteGenitourinario");
-        AddCategoryRow(panel, "Neurologico", "ItemNeurologico", "ItemNoteNeurologico");
-        AddCategoryRow(panel, "Endocrino", "ItemEndocrino", "ItemNoteEndocrino");
-        AddCategoryRow(panel, "Emolinfopoietico", "ItemEmolinfopoietico", "ItemNoteEmolinfopoietico");
-        AddCategoryRow(panel, "Osteoarticolare", "ItemOsteoarticolare", "ItemNoteOsteoarticolare");
-        AddCategoryRow(panel, "Tegumentario", "ItemTegumentario", "ItemNoteTegumentario");
+        AddCategoryRow(panel, "Cardiovascolare", "CardiovascularIssue", "CardiovascularNotes");
+        AddCategoryRow(panel, "Respiratorio", "RespiratoryIssue", "RespiratoryNotes");
+        AddCategoryRow(panel, "Gastrointestinale", "GastrointestinalIssue", "GastrointestinalNotes");
+        AddCategoryRow(panel, "Genitourinario", "GenitourinaryIssue", "GenitourinaryNotes");
+        AddCategoryRow(panel, "Neurologico", "NeurologicalIssue", "NeurologicalNotes");
+        AddCategoryRow(panel, "Endocrino", "EndocrineIssue", "EndocrineNotes");
+        AddCategoryRow(panel, "Emolinfopoietico", "HematopoieticIssue", "HematopoieticNotes");
+        AddCategoryRow(panel, "Osteoarticolare", "OsteoarticularIssue", "OsteoarticularNotes");
+        AddCategoryRow(panel, "Tegumentario", "IntegumentaryIssue", "IntegumentaryNotes");
 
         return panel;
     }

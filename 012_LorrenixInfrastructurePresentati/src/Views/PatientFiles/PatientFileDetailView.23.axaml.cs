@@ -8,21 +8,12 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
 public partial class PatientFileDetailView : UserControl
 {
-    public PatientFileDetailView()
-    {
-        InitializeComponent();
-    }
-    private void InitializeComponent()
-    {
-        AvaloniaXamlLoader.Load(this);
-    }
-
     /// <summary>
     /// Builds the obstetric history form in code. Every binding is a path with no explicit source,
     /// so each control resolves it against the DataContext it inherits once the panel is attached;
     /// until then the fields stay unbound.
     /// </summary>
-    private static Control BuildObstetricHistoryPanel()
+    private static Control BuildAnamnesiGinecologicaEditor()
     {
         var panel = new StackPanel { Spacing = 10 };
 
@@ -55,7 +46,7 @@ public partial class PatientFileDetailView : UserControl
         panel.Children.Add(new TextBlock { Text = "Dettagli parti (eutocici, cesarei, episiotomie)" });
         panel.Children.Add(new TextBox
         {
-            [!TextBox.TextProperty] = new Binding("BirthDetails"),
+            [!TextBox.TextProperty] = new Binding("BirthsDetails"),
             AcceptsReturn = true,
             Height = 60
         });
@@ -78,7 +69,7 @@ public partial class PatientFileDetailView : UserControl
         panel.Children.Add(new TextBlock { Text = "Note" });
         panel.Children.Add(new TextBox
         {
-            [!TextBox.TextProperty] = new Binding("ObstetricNotes"),
+            [!TextBox.TextProperty] = new Binding("Notes"),
             AcceptsReturn = true,
             Height = 60
         });

@@ -6,15 +6,10 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
 {
     public partial class PatientFileDetailView : UserControl
     {
-        public PatientFileDetailView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Labels and boxes alternate, so each label must stay directly above its box.
         /// </summary>
-        private static Control BuildOccupationSection()
+        private static Control BuildAnamnesiLavorativaEditor()
         {
             var panel = new StackPanel { Spacing = 10 };
 
@@ -26,7 +21,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
 
             // The "one per line" hint relies on the multiline box below accepting Return.
             panel.Children.Add(new TextBlock { Text = "Fattori di rischio professionale (uno per riga)" });
-            panel.Children.Add(CreateBoundTextBox("OccupationalRiskFactors", 80));
+            panel.Children.Add(CreateBoundTextBox("RiskFactorsText", 80));
 
             panel.Children.Add(new TextBlock { Text = "Cambiamenti recenti" });
             panel.Children.Add(CreateBoundTextBox("RecentChanges", 60));
@@ -37,7 +32,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
             return panel;
         }
 
-        private static Control BuildPresentingProblemSection()
+        private static Control BuildMotivoConsultazionePsicologicaEditor()
         {
             var panel = new StackPanel { Spacing = 10 };
 
@@ -46,13 +41,13 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
                 Text = "Problema presentato",
                 FontWeight = FontWeight.SemiBold
             });
-            panel.Children.Add(CreateBoundTextBox("PresentingProblem", 120));
+            panel.Children.Add(CreateBoundTextBox("PresentedProblem", 120));
 
             panel.Children.Add(new TextBlock { Text = "Aspettative rispetto al percorso" });
             panel.Children.Add(CreateBoundTextBox("Expectations", 80));
 
             panel.Children.Add(new TextBlock { Text = "Evento scatenante (se presente)" });
-            panel.Children.Add(CreateBoundTextBox("TriggeringEvent", 80));
+            panel.Children.Add(CreateBoundTextBox("TriggerEvent", 80));
 
             return panel;
         }

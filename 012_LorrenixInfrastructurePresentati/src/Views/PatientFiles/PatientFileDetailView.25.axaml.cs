@@ -14,18 +14,18 @@ public partial class PatientFileDetailView : UserControl
     /// the inherited DataContext, so a renamed view-model property silently leaves its box empty
     /// rather than failing to build.
     /// </summary>
-    private static StackPanel BuildProblemHistoryPanel()
+    private static StackPanel BuildStoriaProblemaPsicologicoEditor()
     {
         var panel = new StackPanel { Spacing = 10 };
 
         AddNoteField(panel, "Esordio", "Onset", 60);
         AddNoteField(panel, "Frequenza, intensità, durata", "FrequencyIntensityDuration", 60);
         AddNoteField(panel, "Impatto su lavoro/scuola", "WorkSchoolImpact", 60);
-        AddNoteField(panel, "Impatto sulla vita sociale", "SocialLifeImpact", 60);
-        AddNoteField(panel, "Impatto sulla vita affettiva", "AffectiveLifeImpact", 60);
-        AddNoteField(panel, "Impatto sulla vita familiare", "FamilyLifeImpact", 60);
+        AddNoteField(panel, "Impatto sulla vita sociale", "SocialImpact", 60);
+        AddNoteField(panel, "Impatto sulla vita affettiva", "AffectiveImpact", 60);
+        AddNoteField(panel, "Impatto sulla vita familiare", "FamilyImpact", 60);
         // Taller than the others.
-        AddNoteField(panel, "Tentativi di soluzione pregressi", "PreviousSolutionAttempts", 80);
+        AddNoteField(panel, "Tentativi di soluzione pregressi", "PreviousAttempts", 80);
 
         return panel;
     }

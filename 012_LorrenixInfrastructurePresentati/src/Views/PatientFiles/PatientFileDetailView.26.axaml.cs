@@ -11,6 +11,10 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
 public partial class PatientFileDetailView : UserControl
 {
+    private static Control BuildStoriaPersonaleSviluppoEditor() => (Control)XamlClosure_32.Build_43(null!);
+
+    private static Control BuildProfiloPersonalitaEditor() => (Control)XamlClosure_32.Build_44(null!);
+
     private partial class XamlClosure_32
     {
         /// <summary>
@@ -19,7 +23,7 @@ public partial class PatientFileDetailView : UserControl
         /// </summary>
         public static object Build_43(IServiceProvider serviceProvider)
         {
-            TextBox CreateMultilineTextBox(IPropertyInfo property, double height)
+            TextBox CreateMultilineTextBox(string path, double height)
             {
                 // AcceptsReturn keeps Enter inside the field as a new line. The fixed height lets
                 // long text scroll inside the box instead of growing the panel.
@@ -28,15 +32,7 @@ public partial class PatientFileDetailView : UserControl
                     AcceptsReturn = true,
                     Height = height
                 };
-                // The INPC accessor lets the text box refresh when the bound property raises
-                // PropertyChanged; otherwise it would show only the first value read.
-                var binding = new CompiledBindingExtension(new CompiledBindingPathBuilder()
-                    .Property(property, PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
-                    .Build());
-                // ProvideValue needs the service provider passed to Build_43 so the binding
-                // resolves against the surrounding data context; the helper therefore stays a
-                // local function capturing it.
-                textBox.Bind(TextBox.TextProperty, binding.ProvideValue(serviceProvider));
+                textBox.Bind(TextBox.TextProperty, new Binding(path));
                 return textBox;
             }
 
@@ -47,22 +43,22 @@ public partial class PatientFileDetailView : UserControl
                 Text = "Infanzia e adolescenza",
                 FontWeight = FontWeight.SemiBold
             });
-            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.ChildhoodAndAdolescencePropertyInfo(), 100));
+            panel.Children.Add(CreateMultilineTextBox("ChildhoodAdolescence", 100));
 
             panel.Children.Add(new TextBlock { Text = "Istruzione e formazione" });
-            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.EducationAndTrainingPropertyInfo(), 60));
+            panel.Children.Add(CreateMultilineTextBox("Education", 60));
 
             panel.Children.Add(new TextBlock { Text = "Carriera" });
-            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.CareerPropertyInfo(), 60));
+            panel.Children.Add(CreateMultilineTextBox("Career", 60));
 
             panel.Children.Add(new TextBlock { Text = "Vita affettiva e relazionale" });
-            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.RelationshipsPropertyInfo(), 80));
+            panel.Children.Add(CreateMultilineTextBox("AffectiveLife", 80));
 
             panel.Children.Add(new TextBlock { Text = "Famiglia di origine" });
-            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.FamilyOfOriginPropertyInfo(), 80));
+            panel.Children.Add(CreateMultilineTextBox("FamilyOfOrigin", 80));
 
             panel.Children.Add(new TextBlock { Text = "Famiglia attuale" });
-            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.CurrentFamilyPropertyInfo(), 80));
+            panel.Children.Add(CreateMultilineTextBox("CurrentFamily", 80));
 
             var genogramHint = new TextBlock
             {
@@ -84,17 +80,14 @@ public partial class PatientFileDetailView : UserControl
         /// </summary>
         public static object Build_44(IServiceProvider serviceProvider)
         {
-            TextBox CreateMultilineTextBox(IPropertyInfo property, double height)
+            TextBox CreateMultilineTextBox(string path, double height)
             {
                 var textBox = new TextBox
                 {
                     AcceptsReturn = true,
                     Height = height
                 };
-                var binding = new CompiledBindingExtension(new CompiledBindingPathBuilder()
-                    .Property(property, PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)
-                    .Build());
-                textBox.Bind(TextBox.TextProperty, binding.ProvideValue(serviceProvider));
+                textBox.Bind(TextBox.TextProperty, new Binding(path));
                 return textBox;
             }
 
@@ -107,13 +100,13 @@ public partial class PatientFileDetailView : UserControl
             });
             // The caption asks for one trait per line, so these text boxes keep AcceptsReturn for
             // entering several lines.
-            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.CharacterTraitsPropertyInfo(), 100));
+            panel.Children.Add(CreateMultilineTextBox("TraitsText", 100));
 
             panel.Children.Add(new TextBlock { Text = "Meccanismi di coping (uno per riga)" });
-            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.CopingMechanismsPropertyInfo(), 100));
+            panel.Children.Add(CreateMultilineTextBox("CopingMechanismsText", 100));
 
             panel.Children.Add(new TextBlock { Text = "Risorse personali e interessi" });
-            panel.Children.Add(CreateMultilineTextBox(global::CompiledAvaloniaXaml.XamlIlHelpers.PersonalResourcesPropertyInfo(), 80));
+            panel.Children.Add(CreateMultilineTextBox("StrengthsAndInterests", 80));
 
             return panel;
         }

@@ -7,12 +7,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
 public partial class PatientFileDetailView : UserControl
 {
-    public PatientFileDetailView()
-    {
-        InitializeComponent();
-    }
-
-    private static Control BuildClinicalHistoryPanel()
+    private static Control BuildAnamnesiPsichiatricaEditor()
     {
         var panel = new StackPanel { Spacing = 10d };
 
@@ -21,16 +16,16 @@ public partial class PatientFileDetailView : UserControl
             Text = "Condizioni fisiche che influenzano il benessere psicologico",
             FontWeight = FontWeight.SemiBold
         });
-        panel.Children.Add(CreateNotesBox("PhysicalConditions", 80d));
+        panel.Children.Add(CreateNotesBox("PhysicalConditionsImpacting", 80d));
 
         panel.Children.Add(new TextBlock { Text = "Percorsi psicologici/psicoterapeutici precedenti" });
-        panel.Children.Add(CreateNotesBox("PreviousTherapies", 80d));
+        panel.Children.Add(CreateNotesBox("PreviousPsychologicalPaths", 80d));
 
         panel.Children.Add(new TextBlock { Text = "Consulti psichiatrici" });
-        panel.Children.Add(CreateNotesBox("PsychiatricConsultations", 60d));
+        panel.Children.Add(CreateNotesBox("PsychiatricConsults", 60d));
 
         panel.Children.Add(new TextBlock { Text = "Psicofarmaci in uso (uno per riga: farmaco | dose | posologia)" });
-        var medicationsBox = CreateNotesBox("PsychotropicMedications", 100d);
+        var medicationsBox = CreateNotesBox("PsychopharmaceuticalsText", 100d);
         // Monospace font keeps the "farmaco | dose | posologia" columns of each line aligned; the
         // list is a fallback chain, so a machine without the first families still renders with the
         // generic monospace.

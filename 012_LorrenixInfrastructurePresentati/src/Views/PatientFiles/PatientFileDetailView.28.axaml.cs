@@ -10,7 +10,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
 public partial class PatientFileDetailView : UserControl
 {
-    private Control BuildClinicalRiskPanel()
+    private Control BuildRischioClinicoEditor()
     {
         var panel = new StackPanel { Spacing = 12 };
 
@@ -25,13 +25,13 @@ public partial class PatientFileDetailView : UserControl
         panel.Children.Add(title);
 
         panel.Children.Add(new TextBlock { Text = "Ideazione suicidaria" });
-        panel.Children.Add(CreateRiskLevelComboBox("Score.SuicidalIdeation"));
+        panel.Children.Add(CreateRiskLevelComboBox("SuicidalIdeation"));
 
         panel.Children.Add(new TextBlock { Text = "Rischio autolesivo" });
-        panel.Children.Add(CreateRiskLevelComboBox("Score.SelfHarmRisk"));
+        panel.Children.Add(CreateRiskLevelComboBox("SelfHarmRisk"));
 
         panel.Children.Add(new TextBlock { Text = "Rischio etero-aggressivo" });
-        panel.Children.Add(CreateRiskLevelComboBox("Score.AggressionRisk"));
+        panel.Children.Add(CreateRiskLevelComboBox("HeteroAggressionRisk"));
 
         panel.Children.Add(new TextBlock
         {
@@ -39,10 +39,10 @@ public partial class PatientFileDetailView : UserControl
             FontWeight = FontWeight.SemiBold
         });
         // The safety plan box is taller than the notes box (100 vs 80).
-        panel.Children.Add(CreateMultilineTextBox("Score.SafetyPlan", 100));
+        panel.Children.Add(CreateMultilineTextBox("SafetyPlan", 100));
 
         panel.Children.Add(new TextBlock { Text = "Note di valutazione" });
-        panel.Children.Add(CreateMultilineTextBox("Score.Notes", 80));
+        panel.Children.Add(CreateMultilineTextBox("AssessmentNotes", 80));
 
         return panel;
     }
@@ -63,20 +63,9 @@ public partial class PatientFileDetailView : UserControl
         };
         // Items come from the inherited DataContext, so every risk combo offers the same
         // AllowedRiskLevels list from the record being edited.
-        comboBox.Bind(ItemsControl.ItemsSourceProperty, new Binding("AllowedRiskLevels"));
+        comboBox.Bind(ItemsControl.ItemsSourceProperty, new Binding("RiskOptions"));
         comboBox.Bind(SelectingItemsControl.SelectedItemProperty, new Binding(selectedItemPath));
         return comboBox;
-    }
-
-    private static TextBox CreateMultilineTextBox(string textPath, double height)
-    {
-        var textBox = new TextBox
-        {
-            AcceptsReturn = true,
-            Height = height
-        };
-        textBox.Bind(TextBox.TextProperty, new Binding(textPath));
-        return textBox;
     }
 
     private IValueConverter? FindEnumConverter()
@@ -86,6 +75,6 @@ public partial class PatientFileDetailView : UserControl
         if (this.TryFindResource("EnumConverter", out var resource) && resource is IValueConverter converter)
             return converter;
 
-        return Application.Current?.FindResource("EnumConverter") as IValueConverter;
+        return Avalonia.Application.Current?.FindResource("EnumConverter") as IValueConverter;
     }
 }

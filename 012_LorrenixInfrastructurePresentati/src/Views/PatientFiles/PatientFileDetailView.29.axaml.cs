@@ -39,7 +39,7 @@ public partial class PatientFileDetailView : UserControl
         errorDot.Bind(Border.BackgroundProperty, errorDot.GetResourceObservable("SystemFillColorCriticalBrush"));
         // The dot is hidden unless HasErrors is true, and its Auto column then collapses to zero
         // width, so the title starts flush.
-        errorDot.Bind(Visual.IsVisibleProperty, new Binding("HasErrors"));
+        errorDot.Bind(Visual.IsVisibleProperty, new Binding("IsCritical"));
         grid.Children.Add(errorDot);
 
         var title = new TextBlock
@@ -60,7 +60,7 @@ public partial class PatientFileDetailView : UserControl
         };
         Grid.SetColumn(completedIcon, 2);
         completedIcon.Bind(TemplatedControl.ForegroundProperty, completedIcon.GetResourceObservable("SystemFillColorSuccessBrush"));
-        completedIcon.Bind(Visual.IsVisibleProperty, new Binding("IsComplete"));
+        completedIcon.Bind(Visual.IsVisibleProperty, new Binding("HasContent"));
         grid.Children.Add(completedIcon);
 
         return grid;

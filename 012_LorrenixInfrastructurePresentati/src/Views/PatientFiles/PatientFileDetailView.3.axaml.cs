@@ -11,6 +11,8 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
 {
     public partial class PatientFileDetailView : UserControl
     {
+        private static Control BuildContattiEmergenzaEditor() => EmergencyContactsLayout.BuildEmergencyContactsEditor();
+
         private static partial class EmergencyContactsLayout
         {
             public static EnumConverter BuildEnumConverter()
@@ -90,11 +92,11 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
                 Grid.SetColumn(removeButton, 1);
                 // Each row's DataContext is its own contact, so the remove command is looked up on
                 // an ancestor in the logical tree rather than on the row.
-                removeButton.Bind(Button.CommandProperty, new Binding("RemoveContactCommand")
+                removeButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveContactCommand")
                 {
                     RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
                     {
-                        AncestorType = typeof(ContattiEmergenzaEditorViewModel),
+                        AncestorType = typeof(ItemsControl),
                         Tree = TreeType.Logical
                     }
                 });

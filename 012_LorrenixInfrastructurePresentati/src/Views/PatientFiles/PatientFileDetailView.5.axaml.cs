@@ -11,17 +11,10 @@ using Avalonia.Threading;
 
 using ColorTextBlock.Avalonia;
 
-using Lorrenix.Application.Features.Documents;
-using Lorrenix.Application.Features.MedicalPhotos;
-using Lorrenix.Application.Features.PatientFiles;
-using Lorrenix.Domain.Enumerations;
 using Lorrenix.Infrastructure.Presentation.Services;
 using Lorrenix.Infrastructure.Presentation.ViewModels.PatientFiles;
 
 using QRCoder;
-
-
-using PatientFileViewModel = Lorrenix.Application.Features.PatientFiles.PatientFileViewModel;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
@@ -33,23 +26,23 @@ public partial class PatientFileDetailView : UserControl
     /// Builds the pain form. Every binding names only a path, so the values come from whatever
     /// DataContext this panel inherits, and a misspelled property name stays silently empty.
     /// </summary>
-    private Control BuildPainAssessmentPanel()
+    private Control BuildCaratteristicheDoloreEditor()
     {
         var panel = new StackPanel { Spacing = 10 };
 
         panel.Children.Add(new TextBlock { Text = "Sede" });
-        panel.Children.Add(new TextBox { [!TextBox.TextProperty] = new Binding("PainLocation") });
+        panel.Children.Add(new TextBox { [!TextBox.TextProperty] = new Binding("Location") });
 
         panel.Children.Add(new TextBlock { Text = "Irradiazione" });
-        panel.Children.Add(new TextBox { [!TextBox.TextProperty] = new Binding("PainRadiation") });
+        panel.Children.Add(new TextBox { [!TextBox.TextProperty] = new Binding("Irradiation") });
 
         panel.Children.Add(new TextBlock { Text = "Qualità" });
         // Items come from PainQualities and the choice goes to SelectedPainQuality. Each item is
         // shown through BuildEnumItemText rather than its default string.
         panel.Children.Add(new ComboBox
         {
-            [!ComboBox.ItemsSourceProperty] = new Binding("PainQualities"),
-            [!ComboBox.SelectedItemProperty] = new Binding("SelectedPainQuality"),
+            [!ComboBox.ItemsSourceProperty] = new Binding("QualityOptions"),
+            [!ComboBox.SelectedItemProperty] = new Binding("Quality"),
             ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildEnumItemText())
         });
 
@@ -60,7 +53,7 @@ public partial class PatientFileDetailView : UserControl
         {
             Minimum = 0,
             Maximum = 10,
-            [!NumericUpDown.ValueProperty] = new Binding("PainIntensity")
+            [!NumericUpDown.ValueProperty] = new Binding("VasIntensity")
         });
 
         panel.Children.Add(new TextBlock { Text = "Fattori aggravanti" });
@@ -97,7 +90,7 @@ public partial class PatientFileDetailView : UserControl
 
         panel.Children.Add(new CheckBox
         {
-            [!CheckBox.IsCheckedProperty] = new Binding("EveningWorsening"),
+            [!CheckBox.IsCheckedProperty] = new Binding("WorseAtEnd"),
             Content = "Peggioramento serale"
         });
 
@@ -119,7 +112,7 @@ public partial class PatientFileDetailView : UserControl
         };
     }
 
-    private static Control BuildBodyChart()
+    private static Control BuildBodyChartEditor()
     {
         return new BodyChartView();
     }

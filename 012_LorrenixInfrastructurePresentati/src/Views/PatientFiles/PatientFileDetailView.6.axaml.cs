@@ -6,10 +6,7 @@ using Avalonia.Data;
 using Avalonia.Data.Converters;
 using Avalonia.Interactivity;
 using Avalonia.Media;
-using Lorrenix.Domain.Entities;
 using Lorrenix.Infrastructure.Presentation.ViewModels.PatientFiles;
-using Lorrenix.Infrastructure.Presentation.Views.PatientAssessments;
-using Lorrenix.Infrastructure.Presentation.Views.Therapies;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
@@ -21,13 +18,13 @@ public partial class PatientFileDetailView : UserControl
     /// Bindings here carry no source, so they resolve against the DataContext inherited wherever
     /// the returned panel is placed; that context must expose these paths.
     /// </summary>
-    internal static Control BuildSymptomsPanel()
+    internal static Control BuildSintomiAssociatiEditor()
     {
         var panel = new StackPanel { Spacing = 10 };
 
-        panel.Children.Add(CreateSymptomCheckBox("Parestesie", "HasParesthesia"));
-        panel.Children.Add(CreateSymptomCheckBox("Nausea", "HasNausea"));
-        panel.Children.Add(CreateSymptomCheckBox("Vertigine", "HasVertigo"));
+        panel.Children.Add(CreateSymptomCheckBox("Parestesie", "Paresthesias"));
+        panel.Children.Add(CreateSymptomCheckBox("Nausea", "Nausea"));
+        panel.Children.Add(CreateSymptomCheckBox("Vertigine", "Vertigo"));
 
         panel.Children.Add(new TextBlock { Text = "Altri sintomi" });
         panel.Children.Add(CreateNoteTextBox("OtherSymptoms", 60));
@@ -38,7 +35,7 @@ public partial class PatientFileDetailView : UserControl
         return panel;
     }
 
-    internal static Control BuildLimitationsPanel()
+    internal static Control BuildLimitazioniFunzionaliEditor()
     {
         var panel = new StackPanel { Spacing = 10 };
 
@@ -53,13 +50,13 @@ public partial class PatientFileDetailView : UserControl
             FontSize = 11,
             FontStyle = FontStyle.Italic
         };
-        hint.Bind(TextBlock.TextProperty, new Binding("LimitationsNote"));
+        hint.Bind(TextBlock.TextProperty, new Binding("AdlNotes"));
         // Looking the brush up as a resource observable keeps the hint colour in step with theme
         // changes; the lookup only succeeds once the hint sits in a tree that holds that key.
         hint.Bind(TextBlock.ForegroundProperty, hint.GetResourceObservable("TextFillColorTertiaryBrush"));
         // The hint stays hidden while LimitationsNote is null or empty, so no blank italic line
         // takes up space in the panel.
-        hint.Bind(Visual.IsVisibleProperty, new Binding("LimitationsNote")
+        hint.Bind(Visual.IsVisibleProperty, new Binding("AdlNotes")
         {
             Converter = StringConverters.IsNotNullOrEmpty
         });

@@ -1,17 +1,10 @@
 using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Controls.WebView;
 using Avalonia.Data;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Styling;
-using Lorrenix.Domain.Common.Enums;
-using Lorrenix.Infrastructure.Presentation.Mapping;
-using Lorrenix.Infrastructure.Presentation.ViewModels.Consents;
-using Lorrenix.Infrastructure.Presentation.ViewModels.Diagnoses;
 using Lorrenix.Infrastructure.Presentation.ViewModels.PatientFiles;
-using Lorrenix.Infrastructure.Presentation.ViewModels.Referrals;
-using Lorrenix.Infrastructure.Presentation.ViewModels.Reminders;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
@@ -22,7 +15,7 @@ public partial class PatientFileDetailView : UserControl
     /// only shows values once a DataContext exposing those property names is inherited from the
     /// parent.
     /// </summary>
-    private static StackPanel BuildLifestyleSection()
+    private static StackPanel BuildStileDiVitaEditor()
     {
         var panel = new StackPanel { Spacing = 8 };
 
@@ -31,7 +24,7 @@ public partial class PatientFileDetailView : UserControl
         // the box, so the panel does not grow as text is added.
         panel.Children.Add(new TextBox
         {
-            [!TextBox.TextProperty] = new Binding("Diet"),
+            [!TextBox.TextProperty] = new Binding("Nutrition"),
             AcceptsReturn = true,
             Height = 50
         });
@@ -73,7 +66,7 @@ public partial class PatientFileDetailView : UserControl
         // distinct from "no". The bound property must accept a nullable bool.
         panel.Children.Add(new CheckBox
         {
-            [!CheckBox.IsCheckedProperty] = new Binding("IsSmoker"),
+            [!CheckBox.IsCheckedProperty] = new Binding("Smoking"),
             Content = "Fumatore",
             IsThreeState = true
         });
@@ -87,7 +80,7 @@ public partial class PatientFileDetailView : UserControl
 
         panel.Children.Add(new CheckBox
         {
-            [!CheckBox.IsCheckedProperty] = new Binding("ConsumesAlcohol"),
+            [!CheckBox.IsCheckedProperty] = new Binding("Alcohol"),
             Content = "Consumo di alcol",
             IsThreeState = true
         });

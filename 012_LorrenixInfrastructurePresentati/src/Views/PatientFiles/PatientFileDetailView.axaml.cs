@@ -15,7 +15,7 @@ public partial class PatientFileDetailView : UserControl
     /// Forwards a sidebar pick to SelectComponentCommand so the view model decides what opens in
     /// the main area.
     /// </summary>
-    private void OnSidebarSelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void OnSidebarSelectionChanged(object? sender, SelectionChangedEventArgs e)
     {
         if (DataContext is not PatientFileDetailViewModel viewModel) return;
         if (sender is not ListBox lb) return;

@@ -2,6 +2,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
+using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Layout;
 using Avalonia.Media;
@@ -71,7 +72,7 @@ public partial class PrivacyHubView : UserControl
         Grid.SetRow(tabs, 1);
         // The index is two-way bound, so the order the tabs are added below fixes which index
         // means which tab. Reordering or inserting a tab changes what SelectedTabIndex selects.
-        tabs.Bind(TabControl.SelectedIndexProperty, new Binding("SelectedTabIndex") { Mode = BindingMode.TwoWay });
+        tabs.Bind(TabControl.SelectedIndexProperty, new Binding("SelectedTab") { Mode = BindingMode.TwoWay });
         tabs.Items.Add(new TabItem { Header = "Audit Log", Content = BuildAuditTab() });
         tabs.Items.Add(new TabItem { Header = "Richieste interessati", Content = BuildRequestsTab() });
         tabs.Items.Add(new TabItem { Header = "Registro trattamenti", Content = BuildTreatmentsTab() });
@@ -102,7 +103,7 @@ public partial class PrivacyHubView : UserControl
             Margin = new Thickness(14, 10),
             Children =
             {
-                CommandButton("Aggiorna", "RefreshCommand"),
+                CommandButton("Aggiorna", "LoadCommand"),
                 totalText,
                 ErrorText("ErrorMessage", VerticalAlignment.Center)
             }
@@ -162,7 +163,7 @@ public partial class PrivacyHubView : UserControl
     /// </summary>
     private Control BuildRequestsTab()
     {
-        var registerButton = CommandButton("Registra", "RegisterCommand");
+        var registerButton = CommandButton("Registra", "CreateCommand");
         // Bottom alignment puts the button level with the inputs of the neighbouring fields rather
         // than their labels.
         registerButton.VerticalAlignment = VerticalAlignment.Bottom;
@@ -172,7 +173,7 @@ public partial class PrivacyHubView : UserControl
         registerButton.Height = 32;
 
         var receivedAt = new DatePicker();
-        receivedAt.Bind(DatePicker.SelectedDateProperty, new Binding("NewReceivedAt"));
+        receivedAt.Bind(DatePicker.SelectedDateProperty, new Binding("NewReceivedOn"));
 
         var form = new Grid
         {
@@ -181,7 +182,7 @@ public partial class PrivacyHubView : UserControl
             Children =
             {
                 Place(Field("CustomerId (ULID)", BoundTextBox("NewCustomerId", "01H..."), new Thickness(0, 0, 8, 4)), 0, 0),
-                Place(Field("Tipo", BoundComboBox("RequestTypes", "SelectedRequestType"), new Thickness(0, 0, 8, 4)), 0, 1),
+                Place(Field("Tipo", BoundComboBox("RequestTypes", "NewRequestType"), new Thickness(0, 0, 8, 4)), 0, 1),
                 Place(Field("Ricevuta il", receivedAt, new Thickness(0, 0, 8, 4)), 0, 2),
                 Place(registerButton, 0, 3),
                 Place(Field("Ricevuta via", BoundTextBox("NewReceivedVia", "Email, raccomandata, ..."), new Thickness(0, 0, 8, 0)), 1, 0, 2),
@@ -196,12 +197,12 @@ public partial class PrivacyHubView : UserControl
             {
                 new TextBlock { Text = "Registra nuova richiesta (Art. 15–21)", FontWeight = FontWeight.SemiBold },
                 form,
-                ErrorText("ValidationMessage")
+                ErrorText("CreateError")
             }
         });
 
         var overdueOnly = new CheckBox { Content = "Mostra solo scadute" };
-        overdueOnly.Bind(CheckBox.IsCheckedProperty, new Binding("ShowOnlyOverdue"));
+        overdueOnly.Bind(CheckBox.IsCheckedProperty, new Binding("OverdueOnly"));
 
         var toolbar = new StackPanel
         {
@@ -209,7 +210,7 @@ public partial class PrivacyHubView : UserControl
             Spacing = 10,
             Children =
             {
-                CommandButton("Aggiorna", "RefreshCommand"),
+                CommandButton("Aggiorna", "LoadCommand"),
                 overdueOnly,
                 ErrorText("ErrorMessage", VerticalAlignment.Center)
             }
@@ -225,7 +226,7 @@ public partial class PrivacyHubView : UserControl
                 {
                     card,
                     toolbar,
-                    BoundItems("Items", new FuncDataTemplate<DataSubjectRequestRowViewModel>((_, _) => BuildDataSubjectRequestRow()))
+                    BoundItems("Requests", new FuncDataTemplate<DataSubjectRequestRowViewModel>((_, _) => BuildDataSubjectRequestRow()))
                 }
             }
         };
@@ -253,16 +254,16 @@ public partial class PrivacyHubView : UserControl
             Children =
             {
                 Place(Field("Nome", BoundTextBox("NewName", "Es. Gestione anagrafica"), new Thickness(0, 0, 8, 4)), 0, 0),
-                Place(Field("Base giuridica", BoundComboBox("LegalBases", "SelectedLegalBasis"), new Thickness(0, 0, 0, 4)), 0, 1),
+                Place(Field("Base giuridica", BoundComboBox("LegalBases", "NewLegalBasis"), new Thickness(0, 0, 0, 4)), 0, 1),
                 Place(Field("Finalità", BoundTextBox("NewPurpose", "Es. Emissione fatture e gestione contatti."), new Thickness(0, 0, 0, 4)), 1, 0, 2),
                 Place(Field("Categorie dati", BoundTextBox("NewDataCategories", "Anagrafica, contatti, ..."), new Thickness(0, 0, 8, 4)), 2, 0),
-                Place(Field("Categorie interessati", BoundTextBox("NewSubjectCategories", "Clienti, fornitori, ..."), new Thickness(0, 0, 0, 4)), 2, 1),
+                Place(Field("Categorie interessati", BoundTextBox("NewDataSubjectCategories", "Clienti, fornitori, ..."), new Thickness(0, 0, 0, 4)), 2, 1),
                 Place(Field("Destinatari (facoltativo)", BoundTextBox("NewRecipients"), new Thickness(0, 0, 8, 0)), 3, 0),
                 Place(Field("Conservazione (mesi)", retention, new Thickness(0)), 3, 1)
             }
         };
 
-        var addButton = CommandButton("Aggiungi trattamento", "AddCommand");
+        var addButton = CommandButton("Aggiungi trattamento", "CreateCommand");
         addButton.HorizontalAlignment = HorizontalAlignment.Left;
         addButton.Background = AccentBrush;
         addButton.Foreground = WhiteBrush;
@@ -275,7 +276,7 @@ public partial class PrivacyHubView : UserControl
                 new TextBlock { Text = "Nuovo trattamento (Art. 30 GDPR)", FontWeight = FontWeight.SemiBold },
                 form,
                 addButton,
-                ErrorText("ValidationMessage")
+                ErrorText("CreateError")
             }
         });
 
@@ -285,7 +286,7 @@ public partial class PrivacyHubView : UserControl
             Spacing = 10,
             Children =
             {
-                CommandButton("Aggiorna", "RefreshCommand"),
+                CommandButton("Aggiorna", "LoadCommand"),
                 ErrorText("ErrorMessage", VerticalAlignment.Center)
             }
         };
@@ -300,11 +301,11 @@ public partial class PrivacyHubView : UserControl
                 {
                     card,
                     toolbar,
-                    BoundItems("Items", new FuncDataTemplate<TreatmentRecordRowViewModel>((_, _) => BuildTreatmentRecordRow()))
+                    BoundItems("Records", new FuncDataTemplate<TreatmentRecordRowViewModel>((_, _) => BuildTreatmentRecordRow()))
                 }
             }
         };
-        scroll.Bind(StyledElement.DataContextProperty, new Binding("Treatments"));
+        scroll.Bind(StyledElement.DataContextProperty, new Binding("TreatmentRecords"));
         return scroll;
     }
 
@@ -314,7 +315,7 @@ public partial class PrivacyHubView : UserControl
     /// </summary>
     private Control BuildConsentTab()
     {
-        var policyText = BoundTextBox("PolicyText", "Testo del documento informativa da presentare al paziente…");
+        var policyText = BoundTextBox("PrivacyNoticeText", "Testo del documento informativa da presentare al paziente…");
         policyText.AcceptsReturn = true;
         policyText.TextWrapping = TextWrapping.Wrap;
         policyText.Height = 160;
@@ -331,12 +332,12 @@ public partial class PrivacyHubView : UserControl
             ColumnDefinitions = new ColumnDefinitions("*,Auto"),
             Children =
             {
-                Place(Field("URL informativa (opzionale)", BoundTextBox("PolicyUrl", "https://…"), new Thickness(0, 0, 12, 0)), 0, 0),
+                Place(Field("URL informativa (opzionale)", BoundTextBox("PrivacyNoticeUrl", "https://…"), new Thickness(0, 0, 12, 0)), 0, 0),
                 Place(new StackPanel { MinWidth = 180, Children = { FieldLabel("Data versione policy"), versionDate } }, 0, 1)
             }
         };
 
-        var saveButton = CommandButton("Salva informativa", "SavePolicyCommand");
+        var saveButton = CommandButton("Salva informativa", "SaveNoticeCommand");
         saveButton.Background = AccentBrush;
         saveButton.Foreground = WhiteBrush;
 
@@ -361,7 +362,7 @@ public partial class PrivacyHubView : UserControl
         progressText.Bind(Visual.IsVisibleProperty, new Binding("IsGeneratingPdf"));
 
         var statusText = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Foreground = AccentBrush };
-        statusText.Bind(TextBlock.TextProperty, new Binding("PdfStatusMessage"));
+        statusText.Bind(TextBlock.TextProperty, new Binding("SaveInfo"));
 
         var policyActions = new StackPanel
         {
@@ -374,7 +375,7 @@ public partial class PrivacyHubView : UserControl
                 pdfButton,
                 progressText,
                 statusText,
-                ErrorText("PolicyErrorMessage", VerticalAlignment.Center)
+                ErrorText("ErrorMessage", VerticalAlignment.Center)
             }
         };
 
@@ -392,7 +393,7 @@ public partial class PrivacyHubView : UserControl
             }
         });
 
-        var categoryBox = BoundComboBox("Categories", "SelectedCategory");
+        var categoryBox = BoundComboBox("Categories", "NewCategory");
         // The categories are enum values, so a template renders each one instead of its raw enum
         // name.
         categoryBox.ItemTemplate = new FuncDataTemplate<ConsentTreatmentCategory>((_, _) => BuildConsentCategoryItem());
@@ -410,7 +411,7 @@ public partial class PrivacyHubView : UserControl
         description.TextWrapping = TextWrapping.Wrap;
         description.Height = 80;
 
-        var defaultTextButton = CommandButton("Usa testo predefinito per questa categoria", "UseDefaultTextCommand");
+        var defaultTextButton = CommandButton("Usa testo predefinito per questa categoria", "ApplyDefaultTextCommand");
         defaultTextButton.HorizontalAlignment = HorizontalAlignment.Left;
         defaultTextButton.FontSize = 12;
         defaultTextButton.Margin = new Thickness(0, 0, 0, 6);
@@ -442,7 +443,7 @@ public partial class PrivacyHubView : UserControl
             {
                 new TextBlock { Text = "Aggiungi voce di consenso", FontWeight = FontWeight.SemiBold },
                 itemForm,
-                ErrorText("ItemValidationMessage")
+                ErrorText("AddError")
             }
         });
 

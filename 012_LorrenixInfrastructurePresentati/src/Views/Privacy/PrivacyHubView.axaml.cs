@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.Privacy;
 
@@ -11,10 +10,10 @@ public partial class PrivacyHubView : UserControl
     }
 
     /// <summary>
-    /// Loads the matching .axaml layout into this control at runtime.
+    /// The view has no .axaml: its layout is built in code.
     /// </summary>
     private void InitializeComponent()
     {
-        AvaloniaXamlLoader.Load(this);
+        BuildLayout();
     }
 }

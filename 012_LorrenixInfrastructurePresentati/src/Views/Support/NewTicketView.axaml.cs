@@ -4,18 +4,7 @@ using Avalonia.Controls;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.Support
 {
-    public class NewTicketView : UserControl {
+    public partial class NewTicketView : UserControl {
         public NewTicketView() { InitializeComponent(true); }
-
-        [System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", 
-            "12.0.2.0")]
-        [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
-        }
     }
 }

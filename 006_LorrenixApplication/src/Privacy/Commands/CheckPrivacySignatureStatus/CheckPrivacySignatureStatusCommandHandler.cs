@@ -45,6 +45,7 @@ internal sealed class CheckPrivacySignatureStatusCommandHandler
             && status.Status == "Expired")
         {
             signatureRequest.MarkExpired();
+            await _repository.UpdateAsync(signatureRequest, cancellationToken);
         }
 
         // The caller always gets the server's status, not the local one.

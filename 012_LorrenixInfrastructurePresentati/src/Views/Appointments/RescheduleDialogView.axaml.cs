@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace Lorrenix.Infrastructure.Presentation.Views.Appointments;
+
+public partial class RescheduleDialogView : UserControl
+{
+    public RescheduleDialogView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace Lorrenix.Infrastructure.Presentation.Views.Support;
+
+public partial class TicketDetailView : UserControl
+{
+    public TicketDetailView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace Lorrenix.Infrastructure.Presentation.Views.TesseraSanitaria;
+
+public partial class TesseraSanitariaSettingsView : UserControl
+{
+    public TesseraSanitariaSettingsView()
+    {
+        InitializeComponent();
+    }
+}
