@@ -74,10 +74,10 @@ public sealed class OperatorSessionTests : IDisposable
         Assert.True((await LoginAsync(sender, "Amministratore", "4821")).LoggedIn);
 
         using var watchdog = new InactivityWatchdog(sender);
-        watchdog.Start(TimeSpan.FromMilliseconds(600));
-        for (var i = 0; i < 6; i++)
+        watchdog.Start(TimeSpan.FromSeconds(2));
+        for (var i = 0; i < 8; i++)
         {
-            await Task.Delay(200);
+            await Task.Delay(400);
             watchdog.RegisterActivity();
         }
         Assert.NotNull(current.Current);

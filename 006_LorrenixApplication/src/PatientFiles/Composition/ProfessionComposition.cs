@@ -11,29 +11,69 @@ namespace Lorrenix.Application.PatientFiles.Composition;
 public static class ProfessionComposition
 {
     /// <summary>
-    /// Callers receive the codes in this order.
+    /// Callers receive the codes in this order. Every profile starts with the mandatory, per-episode
+    /// and common sections (the first groups of <see cref="AnamnesisComponentCode" />), then its own
+    /// discipline's group.
     /// </summary>
+    private static readonly AnamnesisComponentCode[] _base =
+    [
+        AnamnesisComponentCode.DatiPaziente,
+        AnamnesisComponentCode.ContattiEmergenza,
+        AnamnesisComponentCode.MedicoCurante,
+        AnamnesisComponentCode.Consensi,
+        AnamnesisComponentCode.MotivoConsulto,
+        AnamnesisComponentCode.CaratteristicheDolore,
+        AnamnesisComponentCode.BodyChart,
+        AnamnesisComponentCode.SintomiAssociati,
+        AnamnesisComponentCode.LimitazioniFunzionali,
+        AnamnesisComponentCode.StileDiVita,
+        AnamnesisComponentCode.AnamnesiGinecologica,
+        AnamnesisComponentCode.AnamnesiLavorativa
+    ];
+
     private static readonly IReadOnlyList<AnamnesisComponentCode> _osteopata =
     [
-        AnamnesisComponentCode.RevisioneSistemiOsteopatica
+        .. _base,
+        AnamnesisComponentCode.RevisioneSistemiOsteopatica,
+        AnamnesisComponentCode.ValutazioneBiomeccanica,
+        AnamnesisComponentCode.RedFlags,
+        AnamnesisComponentCode.AnamnesiLocomotore
     ];
 
     private static readonly IReadOnlyList<AnamnesisComponentCode> _fisioterapista =
     [
-        AnamnesisComponentCode.RevisioneSistemiMedica
+        .. _base,
+        AnamnesisComponentCode.RevisioneSistemiMedica,
+        AnamnesisComponentCode.ValutazioneBiomeccanica,
+        AnamnesisComponentCode.RedFlags,
+        AnamnesisComponentCode.AnamnesiLocomotore
     ];
 
-    /// <summary>
-    /// An empty list means no history-taking component applies to this profile.
-    /// </summary>
     private static readonly IReadOnlyList<AnamnesisComponentCode> _medico =
-        Array.Empty<AnamnesisComponentCode>();
+    [
+        .. _base,
+        AnamnesisComponentCode.AnamnesiPatologicaRemota,
+        AnamnesisComponentCode.AnamnesiPatologicaRemotaMedica,
+        AnamnesisComponentCode.AnamnesiPatologicaProssima,
+        AnamnesisComponentCode.AnamnesiPatologicaProssimaMedica,
+        AnamnesisComponentCode.AnamnesiFamiliare,
+        AnamnesisComponentCode.AnamnesiFisiologicaMedica,
+        AnamnesisComponentCode.AllergieIntolleranze,
+        AnamnesisComponentCode.TerapiaFarmacologica
+    ];
 
     private static readonly IReadOnlyList<AnamnesisComponentCode> _psicologo =
-        Array.Empty<AnamnesisComponentCode>();
+    [
+        .. _base,
+        AnamnesisComponentCode.MotivoConsultazionePsicologica,
+        AnamnesisComponentCode.StoriaProblemaPsicologico,
+        AnamnesisComponentCode.StoriaPersonaleSviluppo,
+        AnamnesisComponentCode.ProfiloPersonalita,
+        AnamnesisComponentCode.AnamnesiPsichiatrica,
+        AnamnesisComponentCode.RischioClinico
+    ];
 
-    private static readonly IReadOnlyList<AnamnesisComponentCode> _nutrizionista =
-        Array.Empty<AnamnesisComponentCode>();
+    private static readonly IReadOnlyList<AnamnesisComponentCode> _nutrizionista = _base;
 
     /// <summary>
     /// Every call returns the same static list for a profile, so all callers share one instance.
@@ -55,7 +95,6 @@ public static class ProfessionComposition
 
     public static bool IsApplicable(ProfessionalProfile profile, AnamnesisComponentCode code)
     {
-        // This scans at most six codes per call.
         return For(profile).Contains(code);
     }
 }
