@@ -5,6 +5,7 @@ using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Lorrenix.Application.Companies.Commands;
 using Lorrenix.Application.Customers.Commands;
+using Lorrenix.Application.Invoices.Queries;
 using Lorrenix.Domain.Modules;
 using Lorrenix.Infrastructure.Presentation.Generated;
 using Lorrenix.Infrastructure.Presentation.ViewModels;
@@ -130,10 +131,18 @@ public sealed class MainWindowViewTests : IDisposable
         return true;
     });
 
-    [Fact]
-    public Task The_invoice_detail_shows_a_line_added_through_its_form() => ViewsTestApp.Run(async () =>
+    private static T Named<T>(Window window, string name) where T : Control =>
+        window.GetVisualDescendants().OfType<T>().Single(c => c.Name == name);
+
+    private static void Click(Window window, string content) =>
+        window.GetVisualDescendants().OfType<Button>().Single(b => Equals(b.Content, content)).Command!.Execute(null);
+
+    /// <summary>
+    /// The main window on the invoices page, showing the detail of a draft saved through the
+    /// new-invoice form.
+    /// </summary>
+    private async Task<(MainWindow Window, InvoiceDetailViewModel Detail)> OpenNewInvoiceAsync(IServiceProvider sp)
     {
-        await using var sp = await _host.OpenAsync();
         var sender = sp.GetRequiredService<ISender>();
         Assert.False((await sender.Send(new SaveSupplierInfoCommand(
             _host.CompanyId.ToString(), "IT", "01234567897", "01234567897", "Studio Bianchi", "", "", "Ordinary",
@@ -157,20 +166,52 @@ public sealed class MainWindowViewTests : IDisposable
         await form.SaveCommand.ExecuteAsync(null);
         var detail = invoices.InvoiceDetail!;
         await Until(() => detail.Number == "7/2025");
+        return (window, detail);
+    }
+
+    [Fact]
+    public Task The_invoice_detail_shows_a_line_added_through_its_form() => ViewsTestApp.Run(async () =>
+    {
+        await using var sp = await _host.OpenAsync();
+        var (window, detail) = await OpenNewInvoiceAsync(sp);
 
         // The line is entered through the detail's controls, as a user does.
-        T Named<T>(string name) where T : Control =>
-            window.GetVisualDescendants().OfType<T>().Single(c => c.Name == name);
-        window.GetVisualDescendants().OfType<Button>().Single(b => Equals(b.Content, "Aggiungi riga")).Command!.Execute(null);
+        Click(window, "Aggiungi riga");
         await Until(() => window.GetVisualDescendants().OfType<TextBox>().Any(c => c.Name == "LineDescriptionBox"));
-        Named<TextBox>("LineDescriptionBox").Text = "Seduta di osteopatia";
-        Named<NumericUpDown>("LineQuantityBox").Value = 2;
-        Named<NumericUpDown>("LineUnitPriceBox").Value = 45;
-        Named<Button>("SaveLineButton").Command!.Execute(null);
+        Named<TextBox>(window, "LineDescriptionBox").Text = "Seduta di osteopatia";
+        Named<NumericUpDown>(window, "LineQuantityBox").Value = 2;
+        Named<NumericUpDown>(window, "LineUnitPriceBox").Value = 45;
+        Named<Button>(window, "SaveLineButton").Command!.Execute(null);
 
-        await Until(() => Named<ItemsControl>("InvoiceLines").GetVisualDescendants().OfType<TextBlock>()
+        await Until(() => Named<ItemsControl>(window, "InvoiceLines").GetVisualDescendants().OfType<TextBlock>()
             .Any(t => t.Text == "Seduta di osteopatia"));
         Assert.Equal("Seduta di osteopatia", Assert.Single(detail.Lines).Description);
+        window.Close();
+        return true;
+    });
+
+    [Fact]
+    public Task The_invoice_detail_saves_a_stamp_and_a_payment_set_through_its_controls() => ViewsTestApp.Run(async () =>
+    {
+        await using var sp = await _host.OpenAsync();
+        var (window, detail) = await OpenNewInvoiceAsync(sp);
+
+        Click(window, "Bollo e ritenuta");
+        await Until(() => Named<CheckBox>(window, "ApplyStampBox").IsEffectivelyVisible);
+        Named<CheckBox>(window, "ApplyStampBox").IsChecked = true;
+        Named<Button>(window, "SaveBolloRitenutaButton").Command!.Execute(null);
+        await Until(() => detail.HasStamp && !detail.IsEditingBolloRitenuta);
+
+        Click(window, "Aggiungi pagamento");
+        await Until(() => Named<TextBox>(window, "PaymentAmountBox").IsEffectivelyVisible);
+        Named<TextBox>(window, "PaymentAmountBox").Text = "90";
+        Named<Button>(window, "SavePaymentButton").Command!.Execute(null);
+        await Until(() => Named<ItemsControl>(window, "PaymentRows").GetVisualDescendants().OfType<TextBlock>()
+            .Any(t => t.Text == "Bonifico"));
+
+        var saved = (await sp.GetRequiredService<ISender>().Send(new GetInvoiceByIdQuery(detail.Id))).Value;
+        Assert.Equal(2.00m, saved.Stamp.Amount);
+        Assert.Equal(90m, Assert.Single(saved.Payments).Amount.Amount);
         window.Close();
         return true;
     });

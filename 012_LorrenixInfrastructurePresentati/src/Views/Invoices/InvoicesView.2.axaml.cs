@@ -119,21 +119,21 @@ public partial class InvoicesView : UserControl
 
         // The placeholder tells the user that an empty number is allowed and is filled in
         // automatically. The form itself never requires it.
-        var numberTextBox = CreateTextBox("NewInvoiceNumber", "Lascia vuoto per generare automaticamente");
+        var numberTextBox = CreateTextBox("Number", "Lascia vuoto per generare automaticamente");
         numberTextBox.Margin = new Thickness(0, 0, 0, 8);
         PlaceInGrid(numberTextBox, 1, 1);
         documentGrid.Children.Add(numberTextBox);
 
         documentGrid.Children.Add(CreateFormLabel("Data emissione *", 2));
 
-        var issueDateTextBox = CreateTextBox("NewInvoiceIssueDate", "gg/mm/aaaa");
+        var issueDateTextBox = CreateTextBox("IssueDateText", "gg/mm/aaaa");
         issueDateTextBox.Margin = new Thickness(0, 0, 0, 8);
         PlaceInGrid(issueDateTextBox, 2, 1);
         documentGrid.Children.Add(issueDateTextBox);
 
         documentGrid.Children.Add(CreateFormLabel("Valuta", 3));
 
-        var currencyTextBox = CreateTextBox("NewInvoiceCurrency", "EUR");
+        var currencyTextBox = CreateTextBox("Currency", "EUR");
         // MaxLength only limits typing to three characters. It does not check that the text is a
         // valid currency code.
         currencyTextBox.MaxLength = 3;
@@ -181,34 +181,34 @@ public partial class InvoicesView : UserControl
         // model.
         personNameGrid.Bind(Visual.IsVisibleProperty, new Binding("!IsCompany"));
 
-        var firstNameTextBox = CreateTextBox("CustomerFirstName", "Nome");
+        var firstNameTextBox = CreateTextBox("TempFirstName", "Nome");
         firstNameTextBox.Margin = new Thickness(0, 0, 4, 0);
         Grid.SetColumn(firstNameTextBox, 0);
         personNameGrid.Children.Add(firstNameTextBox);
 
-        var lastNameTextBox = CreateTextBox("CustomerLastName", "Cognome");
+        var lastNameTextBox = CreateTextBox("TempLastName", "Cognome");
         Grid.SetColumn(lastNameTextBox, 1);
         personNameGrid.Children.Add(lastNameTextBox);
 
         content.Children.Add(personNameGrid);
 
-        var companyNameTextBox = CreateTextBox("CustomerCompanyName", "Ragione sociale");
+        var companyNameTextBox = CreateTextBox("TempCompanyName", "Ragione sociale");
         companyNameTextBox.Bind(Visual.IsVisibleProperty, new Binding("IsCompany"));
         content.Children.Add(companyNameTextBox);
 
         var taxGrid = new Grid { ColumnDefinitions = new ColumnDefinitions("*,*") };
 
-        var fiscalCodeTextBox = CreateTextBox("CustomerFiscalCode", "Cod. Fiscale");
+        var fiscalCodeTextBox = CreateTextBox("TempFiscalCode", "Cod. Fiscale");
         fiscalCodeTextBox.Margin = new Thickness(0, 0, 4, 0);
         Grid.SetColumn(fiscalCodeTextBox, 0);
         taxGrid.Children.Add(fiscalCodeTextBox);
 
-        var vatNumberTextBox = CreateTextBox("CustomerVatNumber", "P.IVA");
+        var vatNumberTextBox = CreateTextBox("TempVatId", "P.IVA");
         Grid.SetColumn(vatNumberTextBox, 1);
         taxGrid.Children.Add(vatNumberTextBox);
 
         content.Children.Add(taxGrid);
-        content.Children.Add(CreateTextBox("CustomerAddress", "Via / Piazza..."));
+        content.Children.Add(CreateTextBox("TempStreet", "Via / Piazza..."));
 
         // Columns of 65, star and 50 keep the postal code and province narrow and give the
         // remaining width to the city.
@@ -218,17 +218,17 @@ public partial class InvoicesView : UserControl
             HorizontalAlignment = HorizontalAlignment.Stretch
         };
 
-        var postalCodeTextBox = CreateTextBox("CustomerPostalCode", "CAP");
+        var postalCodeTextBox = CreateTextBox("TempPostalCode", "CAP");
         postalCodeTextBox.Margin = new Thickness(0, 0, 4, 0);
         Grid.SetColumn(postalCodeTextBox, 0);
         cityGrid.Children.Add(postalCodeTextBox);
 
-        var cityTextBox = CreateTextBox("CustomerCity", "Città");
+        var cityTextBox = CreateTextBox("TempCity", "Città");
         cityTextBox.Margin = new Thickness(0, 0, 4, 0);
         Grid.SetColumn(cityTextBox, 1);
         cityGrid.Children.Add(cityTextBox);
 
-        var provinceTextBox = CreateTextBox("CustomerProvince", "Pr.");
+        var provinceTextBox = CreateTextBox("TempProvince", "Pr.");
         // Province codes are limited to two characters and the SDI code below to seven. These are
         // input caps only, and no format is checked here.
         provinceTextBox.MaxLength = 2;
@@ -236,7 +236,7 @@ public partial class InvoicesView : UserControl
         cityGrid.Children.Add(provinceTextBox);
 
         content.Children.Add(cityGrid);
-        content.Children.Add(CreateTextBox("CustomerEmail", "E-mail (opzionale)"));
+        content.Children.Add(CreateTextBox("TempEmail", "E-mail (opzionale)"));
 
         var deliveryGrid = new Grid
         {
@@ -244,13 +244,13 @@ public partial class InvoicesView : UserControl
             HorizontalAlignment = HorizontalAlignment.Stretch
         };
 
-        var sdiCodeTextBox = CreateTextBox("CustomerSdiCode", "Codice SDI (opz.)");
+        var sdiCodeTextBox = CreateTextBox("TempSdiCode", "Codice SDI (opz.)");
         sdiCodeTextBox.MaxLength = 7;
         sdiCodeTextBox.Margin = new Thickness(0, 0, 4, 0);
         Grid.SetColumn(sdiCodeTextBox, 0);
         deliveryGrid.Children.Add(sdiCodeTextBox);
 
-        var pecTextBox = CreateTextBox("CustomerPec", "PEC destinatario (opz.)");
+        var pecTextBox = CreateTextBox("TempPecAddress", "PEC destinatario (opz.)");
         Grid.SetColumn(pecTextBox, 1);
         deliveryGrid.Children.Add(pecTextBox);
 
@@ -343,13 +343,13 @@ public partial class InvoicesView : UserControl
         PlaceInGrid(dateLabel, 0, 2);
         paymentGrid.Children.Add(dateLabel);
 
-        var paymentDateTextBox = CreateTextBox("PaymentDate", "gg/mm/aaaa");
+        var paymentDateTextBox = CreateTextBox("PaidDateText", "gg/mm/aaaa");
         PlaceInGrid(paymentDateTextBox, 1, 2);
         paymentGrid.Children.Add(paymentDateTextBox);
 
         content.Children.Add(paymentGrid);
-        content.Children.Add(CreateTextBox("PaymentCashRegister", "Cassa (opzionale, es. Cassa principale)..."));
-        content.Children.Add(CreateTextBox("PaymentDetails", "Dettagli pagamento (opzionale)..."));
+        content.Children.Add(CreateTextBox("PaidCashRegister", "Cassa (opzionale, es. Cassa principale)..."));
+        content.Children.Add(CreateTextBox("PaidDetails", "Dettagli pagamento (opzionale)..."));
 
         card.Child = content;
         return card;

@@ -58,6 +58,7 @@ public partial class InvoicesView
             },
         });
         root.Children.Add(Bound(new TextBlock(), TextBlock.TextProperty, "CustomerDisplayName"));
+        root.Children.Add(BuildHeaderEditors());
 
         var error = Bound(new TextBlock { Foreground = Brushes.Firebrick, TextWrapping = TextWrapping.Wrap }, TextBlock.TextProperty, "ErrorMessage");
         error.Bind(Visual.IsVisibleProperty, new Binding("ErrorMessage") { Converter = StringConverters.IsNotNullOrEmpty });
@@ -70,7 +71,7 @@ public partial class InvoicesView
             [!ItemsControl.ItemsSourceProperty] = new Binding("Lines"),
             ItemTemplate = new FuncDataTemplate<InvoiceLineRowViewModel>((_, _) => new Grid
             {
-                ColumnDefinitions = new ColumnDefinitions("40,*,80,100,70,110"),
+                ColumnDefinitions = new ColumnDefinitions("40,*,80,100,70,110,Auto"),
                 Children =
                 {
                     Cell("LineNumber", 0),
@@ -79,6 +80,7 @@ public partial class InvoicesView
                     Cell("UnitPrice", 3, HorizontalAlignment.Right),
                     Cell("VatRate", 4, HorizontalAlignment.Right),
                     Cell("LineTotal", 5, HorizontalAlignment.Right),
+                    Placed(BuildLineRowActions(), 6),
                 },
             }),
         });
@@ -91,7 +93,13 @@ public partial class InvoicesView
         {
             [!Visual.IsVisibleProperty] = new Binding("IsAddingLine"),
             [!ContentControl.ContentProperty] = new Binding("AddLineForm"),
-            ContentTemplate = new FuncDataTemplate<AddInvoiceLineFormViewModel>((_, _) => BuildAddLineForm()),
+            ContentTemplate = new FuncDataTemplate<AddInvoiceLineFormViewModel>((_, _) => BuildAddLineForm("Nuova riga")),
+        });
+        root.Children.Add(new ContentControl
+        {
+            [!Visual.IsVisibleProperty] = new Binding("IsEditingLine"),
+            [!ContentControl.ContentProperty] = new Binding("EditLineForm"),
+            ContentTemplate = new FuncDataTemplate<EditInvoiceLineFormViewModel>((_, _) => BuildAddLineForm("Modifica riga")),
         });
 
         var totals = new Grid { ColumnDefinitions = new ColumnDefinitions("*,Auto"), RowDefinitions = new RowDefinitions("Auto,Auto,Auto,Auto") };
@@ -100,6 +108,8 @@ public partial class InvoicesView
         AddTotal(totals, 2, "Totale lordo", "GrossTotal");
         AddTotal(totals, 3, "Netto a pagare", "NetPayable");
         root.Children.Add(totals);
+        root.Children.Add(BuildTaxEditors());
+        root.Children.Add(BuildPayments());
 
         var actions = new WrapPanel();
         actions.Children.Add(Action("Pronta per l'invio", "MarkReadyToSendCommand", "CanMarkReady"));
@@ -116,10 +126,14 @@ public partial class InvoicesView
         return root;
     }
 
-    private static Control BuildAddLineForm()
+    /// <summary>
+    /// The line form of both AddInvoiceLineFormViewModel and EditInvoiceLineFormViewModel, which
+    /// share these names.
+    /// </summary>
+    private static Control BuildAddLineForm(string title)
     {
         var form = new StackPanel { Spacing = 8, MaxWidth = 520 };
-        form.Children.Add(new TextBlock { Text = "Nuova riga", FontWeight = FontWeight.SemiBold });
+        form.Children.Add(new TextBlock { Text = title, FontWeight = FontWeight.SemiBold });
         form.Children.Add(Bound(new TextBox { Name = "LineDescriptionBox", Watermark = "Descrizione" }, TextBox.TextProperty, "LineDescription"));
         form.Children.Add(Bound(new NumericUpDown { Name = "LineQuantityBox", Minimum = 0 }, NumericUpDown.ValueProperty, "Quantity"));
         form.Children.Add(Bound(new NumericUpDown { Name = "LineUnitPriceBox", Minimum = 0, FormatString = "0.00" }, NumericUpDown.ValueProperty, "UnitPrice"));
@@ -160,6 +174,12 @@ public partial class InvoicesView
 
     private static TextBlock Cell(string path, int column, HorizontalAlignment alignment = HorizontalAlignment.Left) =>
         Bound(new TextBlock { [Grid.ColumnProperty] = column, HorizontalAlignment = alignment, VerticalAlignment = VerticalAlignment.Center }, TextBlock.TextProperty, path);
+
+    private static Control Placed(Control control, int column)
+    {
+        Grid.SetColumn(control, column);
+        return control;
+    }
 
     private static T Bound<T>(T control, AvaloniaProperty property, string path) where T : Control
     {
