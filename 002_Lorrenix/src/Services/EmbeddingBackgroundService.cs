@@ -94,43 +94,44 @@ public sealed class EmbeddingBackgroundService : IDisposable
             var nowTicks = DateTimeOffset.UtcNow.Ticks;
 
             var customers = await ctx.Customers.AsQueryable().ToListAsync(ct);
-            // Whole collections are loaded and filtered in memory by a null Embedding, so a record
-            // only comes back in a later scan while it still lacks a vector.
-            foreach (var doc in customers.Where(d => d.Embedding is null))
+            // Whole collections are loaded and filtered in memory by a missing Embedding (the mappers
+            // read a stored null back as empty), so a record only comes back in a later scan while it
+            // still lacks a vector.
+            foreach (var doc in customers.Where(d => d.Embedding is not { Length: > 0 }))
                 _queue.Enqueue(new EmbeddingQueueItem(cid, EmbeddableEntityType.Customer, doc.Id.Value.ToString()));
 
             var invoices = await ctx.Invoices.AsQueryable().ToListAsync(ct);
-            foreach (var doc in invoices.Where(d => d.Embedding is null))
+            foreach (var doc in invoices.Where(d => d.Embedding is not { Length: > 0 }))
                 _queue.Enqueue(new EmbeddingQueueItem(cid, EmbeddableEntityType.Invoice, doc.Id.Value.ToString()));
 
             var purchaseInvoices = await ctx.PurchaseInvoices.AsQueryable().ToListAsync(ct);
-            foreach (var doc in purchaseInvoices.Where(d => d.Embedding is null))
+            foreach (var doc in purchaseInvoices.Where(d => d.Embedding is not { Length: > 0 }))
                 _queue.Enqueue(new EmbeddingQueueItem(cid, EmbeddableEntityType.PurchaseInvoice, doc.Id.Value.ToString()));
 
             var products = await ctx.Products.AsQueryable().ToListAsync(ct);
-            foreach (var doc in products.Where(d => d.Embedding is null))
+            foreach (var doc in products.Where(d => d.Embedding is not { Length: > 0 }))
                 _queue.Enqueue(new EmbeddingQueueItem(cid, EmbeddableEntityType.Product, doc.Id.Value.ToString()));
 
             var resources = await ctx.AppointmentResources.AsQueryable().ToListAsync(ct);
-            foreach (var doc in resources.Where(d => d.Embedding is null))
+            foreach (var doc in resources.Where(d => d.Embedding is not { Length: > 0 }))
                 _queue.Enqueue(new EmbeddingQueueItem(cid, EmbeddableEntityType.AppointmentResource, doc.Id.ToString()));
 
             // Only future appointments are queued, matching the start-time check in
             // ProcessAppointmentAsync; past ones never get a vector here.
             var appointments = await ctx.Appointments.AsQueryable().Where(a => a.StartTicks > nowTicks).ToListAsync(ct);
-            foreach (var doc in appointments.Where(d => d.Embedding is null))
+            foreach (var doc in appointments.Where(d => d.Embedding is not { Length: > 0 }))
                 _queue.Enqueue(new EmbeddingQueueItem(cid, EmbeddableEntityType.Appointment, doc.Id.ToString()));
 
-            // The counts repeat the null-Embedding filter over the same lists, so they match what
+            // The counts repeat the missing-Embedding filter over the same lists, so they match what
             // was just queued.
             _logger.LogInformation(
                 "Scan embedding: {C}C {I}I {PI}PI {P}P {R}R {A}A accodati.",
-                customers.Count(d => d.Embedding is null),
-                invoices.Count(d => d.Embedding is null),
-                purchaseInvoices.Count(d => d.Embedding is null),
-                products.Count(d => d.Embedding is null),
-                resources.Count(d => d.Embedding is null),
-                appointments.Count(d => d.Embedding is null));
+                customers.Count(d => d.Embedding is not { Length: > 0 }),
+                invoices.Count(d => d.Embedding is not { Length: > 0 }),
+                purchaseInvoices.Count(d => d.Embedding is not { Length: > 0 }),
+                products.Count(d => d.Embedding is not { Length: > 0 }),
+                resources.Count(d => d.Embedding is not { Length: > 0 }),
+                appointments.Count(d => d.Embedding is not { Length: > 0 }));
         }
         catch (OperationCanceledException) { throw; }
         catch (Exception ex)
