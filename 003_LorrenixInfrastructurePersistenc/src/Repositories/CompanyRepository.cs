@@ -15,10 +15,12 @@ internal sealed class CompanyRepository(LorrenixMasterDbContext context) : IComp
 {
     public async Task<ErrorOr<Company?>> GetAsync(CancellationToken ct = default)
     {
-        // Loads every company and takes the first one; with no companies the result is a
-        // successful null, not an error.
-        var docs = await context.Companies.AsQueryable().ToListAsync(ct);
-        var doc = docs.FirstOrDefault();
+        // The selected company (the one the company databases are switched to) comes first; without
+        // a selection the first company is taken, and with no companies the result is a successful
+        // null, not an error.
+        var selectedId = await new CompanyPreferenceRepository(context).GetSelectedCompanyIdAsync(ct);
+        var doc = selectedId is null ? null : await context.Companies.FindByIdAsync(selectedId, ct);
+        doc ??= (await context.Companies.AsQueryable().ToListAsync(ct)).FirstOrDefault();
 
         if (doc is null)
             return (Company?)null;

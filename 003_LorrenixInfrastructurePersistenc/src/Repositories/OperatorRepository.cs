@@ -92,10 +92,9 @@ internal sealed class OperatorRepository(ICompanyContextManager manager) : IOper
     public async Task<ErrorOr<IReadOnlyList<Operator>>> GetAllActiveAsync(
         CancellationToken cancellationToken = default)
     {
-        // Active means InactivatedAt is null; any inactivation date, past or future, excludes the
-        // operator.
+        // Active means not archived: Archive/Restore set IsArchived (InactivatedAt is never written).
         var docs = await Ctx.Operators.AsQueryable()
-            .Where(o => o.InactivatedAt == null)
+            .Where(o => !o.IsArchived)
             .ToListAsync(cancellationToken);
 
         return ErrorOrFactory.From<IReadOnlyList<Operator>>(

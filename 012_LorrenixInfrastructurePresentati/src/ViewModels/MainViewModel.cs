@@ -500,6 +500,13 @@ public partial class MainViewModel : ViewModelBase, IDisposable
         CurrentPage = CurrentPage switch
         {
             DashboardViewModel => new DashboardViewModel(_sender, companyId, _modules),
+            CustomersViewModel => new CustomersViewModel(_sender, _dialog, _municipalityLookup, _modules, companyId,
+                onNavigateToInvoice: NavigateToInvoicesAndOpen,
+                cloudCompanyId: SelectedCompany?.CloudId,
+                creditsProvider: _signatureCreditsProvider,
+                storageAccessor: _storageProviderAccessor,
+                pdfGenerator: _privacyPdfGenerator),
+            CatalogViewModel => new CatalogViewModel(_sender),
             InvoicesViewModel => new InvoicesViewModel(
                 _sender,
                 _dialog,

@@ -112,13 +112,10 @@ public partial class InvoiceDetailViewModel : ViewModelBase
             // customer saved above remains on the invoice.
             if (newCustomerId is null) return;
 
-            // The invoice is linked again only when registration produced a different id. Updating
-            // an existing customer returns the same CustomerId, so no link command is sent.
-            if (newCustomerId != CustomerId)
-            {
-                var linkResult = await _sender.Send(new LinkInvoiceCustomerIdCommand(Id, newCustomerId), ct);
-                if (linkResult.IsError) { ErrorMessage = linkResult.FirstError.Description; return; }
-            }
+            // The invoice is linked again even when an existing customer was updated under the same
+            // id: setting the temporary customer above removed the link.
+            var linkResult = await _sender.Send(new LinkInvoiceCustomerIdCommand(Id, newCustomerId), ct);
+            if (linkResult.IsError) { ErrorMessage = linkResult.FirstError.Description; return; }
         }
 
         await ReloadAsync(ct);
