@@ -90,11 +90,24 @@ public sealed class LicenseServerClient : IAuthService
         }
 
         // Estrae la claim sub dal JWT, senza verifica della firma.
+        ReadSubClaim(tok.AccessToken, email);
+
+        // Senza claim sub l'isolamento del DB userà l'email come fallback.
+        if (_session.UserId is null)
+        {
+            Log.Warning("Claim sub assente nel JWT per {Email}. L'isolamento del DB userà l'email come fallback.", email);
+        }
+
+        return (true, null);
+    }
+
+    private void ReadSubClaim(string accessToken, string? email)
+    {
         try
         {
             // Only the payload segment is read, and the signature is not checked. The sub claim is
             // a local identifier, not proof.
-            var parts = tok.AccessToken.Split('.');
+            var parts = accessToken.Split('.');
             if (parts.Length == 3)
             {
                 var padded = parts[1]
@@ -113,14 +126,6 @@ public sealed class LicenseServerClient : IAuthService
         {
             Log.Warning(ex, "Impossibile estrarre la claim sub dal JWT per {Email}.", email);
         }
-
-        // Senza claim sub l'isolamento del DB userà l'email come fallback.
-        if (_session.UserId is null)
-        {
-            Log.Warning("Claim sub assente nel JWT per {Email}. L'isolamento del DB userà l'email come fallback.", email);
-        }
-
-        return (true, null);
     }
 
     public async Task<bool> TryRefreshAsync(CancellationToken ct = default)
@@ -153,6 +158,8 @@ public sealed class LicenseServerClient : IAuthService
                 return false;
             }
             _session.AccessToken = tok.AccessToken;
+            // An auto-login has no sub yet: it is read from the refreshed token, as at sign-in.
+            if (_session.UserId is null) ReadSubClaim(tok.AccessToken, _session.UserEmail);
             // Keeps the old refresh token when the server does not rotate it.
             _session.RefreshToken = tok.RefreshToken ?? _session.RefreshToken;
             _session.ExpiresAt = DateTimeOffset.UtcNow.AddSeconds(tok.ExpiresIn - 60);

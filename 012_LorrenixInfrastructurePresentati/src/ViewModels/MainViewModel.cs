@@ -322,6 +322,8 @@ public partial class MainViewModel : ViewModelBase, IDisposable
         OnPropertyChanged(nameof(IsPatientFilesModuleEnabled));
         OnPropertyChanged(nameof(IsBodyChartCustomViewsSettingsEnabled));
         OnPropertyChanged(nameof(IsTesseraSanitariaModuleEnabled));
+        OnPropertyChanged(nameof(IsRemoteAccessModuleEnabled));
+        OnPropertyChanged(nameof(IsGoogleCalendarSyncEnabled));
         OnPropertyChanged(nameof(IsAiSettingsEnabled));
     }
 
@@ -487,6 +489,8 @@ public partial class MainViewModel : ViewModelBase, IDisposable
         OnPropertyChanged(nameof(IsPatientFilesModuleEnabled));
         OnPropertyChanged(nameof(IsBodyChartCustomViewsSettingsEnabled));
         OnPropertyChanged(nameof(IsTesseraSanitariaModuleEnabled));
+        OnPropertyChanged(nameof(IsRemoteAccessModuleEnabled));
+        OnPropertyChanged(nameof(IsGoogleCalendarSyncEnabled));
     }
 
     private void RecreateCurrentPageForSelectedCompany()
