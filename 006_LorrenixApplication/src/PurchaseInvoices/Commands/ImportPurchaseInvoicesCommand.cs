@@ -65,7 +65,7 @@ internal sealed class ImportPurchaseInvoicesCommandHandler
                 continue;
 
             CustomerId? supplierId = null;
-            if (_options.AutoSaveSupplierAnagrafica)
+            if (_options.AutoSaveSupplierAnagrafica && dto.Supplier is not null)
             {
                 var supplier = await SaveSupplierAsync(dto.Supplier, cancellationToken);
                 if (supplier.IsError)
