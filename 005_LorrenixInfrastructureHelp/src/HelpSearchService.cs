@@ -10,13 +10,14 @@ namespace Lorrenix.Infrastructure.Help;
 /// vectors stored with the sections. On start the guide shipped with the program is indexed into
 /// help.blite when the file does not hold this version of it yet; IsReady turns true once done.
 /// </summary>
-public sealed class HelpSearchService : IHelpSearchService
+public sealed class HelpSearchService : IHelpSearchService, IDisposable
 {
     private const string GuideVersionKey = "guide-version";
     private readonly HelpDbContext _db;
     private readonly ITextEmbeddingService _embedding;
     private readonly ILogger<HelpSearchService> _logger;
     private readonly Task _initialization;
+    private readonly CancellationTokenSource _stopping = new();
     private volatile bool _isReady;
 
     public HelpSearchService(HelpDbContext db, ITextEmbeddingService embedding, ILogger<HelpSearchService> logger)
@@ -79,6 +80,7 @@ public sealed class HelpSearchService : IHelpSearchService
 
                 foreach (var document in documents)
                 {
+                    _stopping.Token.ThrowIfCancellationRequested();
                     await _db.GuideDocuments.InsertAsync(document);
                     foreach (var chunk in GuideSource.SplitSections(document))
                     {
@@ -91,10 +93,24 @@ public sealed class HelpSearchService : IHelpSearchService
             }
             _isReady = true;
         }
+        catch (OperationCanceledException) when (_stopping.IsCancellationRequested)
+        {
+        }
         catch (Exception ex)
         {
             _logger.LogError(ex, "Indicizzazione della guida non riuscita.");
         }
+    }
+
+    /// <summary>
+    /// Stops the indexing and waits for it, so the embedding model and help.blite that it uses are
+    /// not disposed under it (the container disposes this service before them).
+    /// </summary>
+    public void Dispose()
+    {
+        _stopping.Cancel();
+        _initialization.Wait();
+        _stopping.Dispose();
     }
 
     private static float Cosine(float[] a, float[] b)

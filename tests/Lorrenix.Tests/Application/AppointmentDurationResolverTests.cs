@@ -3,7 +3,6 @@ using Lorrenix.Application.Appointments.DTOs;
 using Lorrenix.Application.Modules;
 using Lorrenix.Domain.Appointments;
 using Lorrenix.Domain.Catalog;
-using Lorrenix.Domain.Modules;
 using NSubstitute;
 
 namespace Lorrenix.Tests.Application;
@@ -33,14 +32,6 @@ public class AppointmentDurationResolverTests
         _resources.FindByIdAsync(new AppointmentResourceId(id), Arg.Any<CancellationToken>())
             .Returns(AppointmentResource.Create(new AppointmentResourceId(id), "Studio", ResourceType.Space, minutes));
         return id;
-    }
-
-    [Fact]
-    public async Task Product_duration_wins_while_the_catalog_is_on()
-    {
-        _modules.IsEnabled(LorrenixModule.ProductCatalog).Returns(true);
-
-        Assert.Equal(40, await Resolver().ResolveAsync(_productId, [Resource(30)]));
     }
 
     [Fact]

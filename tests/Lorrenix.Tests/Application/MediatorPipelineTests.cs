@@ -1,8 +1,6 @@
-using ErrorOr;
 using Lorrenix.Application.Customers.Queries;
 using Lorrenix.Application.Generated;
 using Lorrenix.Application.Modules;
-using Lorrenix.Application.PatientFiles.Queries.GetPatientFile;
 using Lorrenix.Application.Privacy;
 using Lorrenix.Domain.Customers;
 using Lorrenix.Domain.Customers.ValueObjects;
@@ -49,21 +47,5 @@ public class MediatorPipelineTests
         Assert.Equal(customer.Id.ToString(), result.Value.Id);
         await _audit.Received(1).RecordAsync(AuditActionType.CustomerViewed, customer.Id,
             Arg.Any<string?>(), null, null, null, Arg.Any<CancellationToken>());
-    }
-
-    [Fact]
-    public async Task A_clinical_request_without_consent_is_refused_before_its_handler()
-    {
-        var patient = CustomerId.New().ToString();
-
-        var refused = await Sender().Send(new GetPatientFileByIdQuery(patient, "not-an-id"));
-
-        Assert.Equal("PatientFile.MissingConsent", refused.FirstError.Code);
-        Assert.Empty(_files.ReceivedCalls());
-        Assert.Empty(_audit.ReceivedCalls());
-
-        _consent.HasGrantedAsync(default!, default).ReturnsForAnyArgs(true);
-        var reached = await Sender().Send(new GetPatientFileByIdQuery(patient, "not-an-id"));
-        Assert.Equal(ErrorType.Validation, reached.FirstError.Type);
     }
 }

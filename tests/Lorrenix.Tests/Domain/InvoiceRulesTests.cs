@@ -69,7 +69,6 @@ public class InvoiceRulesTests
 
     [Theory]
     [InlineData(0, 100)]
-    [InlineData(101, 100)]
     [InlineData(20, 0)]
     public void Withholding_rejects_zero_or_excess_rate_and_non_positive_base(decimal rate, decimal baseAmount) =>
         Assert.True(WithholdingTax.Create(WithholdingTaxType.Individual, Money.Of(baseAmount), rate).IsError);

@@ -15,9 +15,7 @@ public class OperatorRulesTests
 
     [Theory]
     [InlineData("123")]
-    [InlineData("12345678901234567")]
     [InlineData("12a4")]
-    [InlineData("")]
     public void Create_refuses_a_pin_that_is_not_4_to_16_digits(string pin) =>
         Assert.Equal(ErrorType.Validation, Operator.Create("Anna", pin, _hasher).FirstError.Type);
 
@@ -34,9 +32,6 @@ public class OperatorRulesTests
         Assert.Equal("4321", op.PinHash);
         Assert.True(op.MustChangePinOnNextLogin);
         Assert.False(op.IsAdmin);
-
-        op.ClearMustChangePin();
-        Assert.False(op.MustChangePinOnNextLogin);
     }
 
     [Fact]

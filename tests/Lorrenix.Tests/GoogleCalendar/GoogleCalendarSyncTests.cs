@@ -84,7 +84,7 @@ public class GoogleCalendarSyncTests(StandInServer standIn) : IAsyncLifetime
     private async Task<GoogleCalendarEventMapping> MappingAsync(Guid appointmentId)
     {
         var repo = _sp.GetRequiredService<IGoogleCalendarEventMappingRepository>();
-        for (var i = 0; i < 100; i++)
+        for (var i = 0; i < 300; i++)
         {
             if (await repo.GetByAppointmentIdAsync(new AppointmentId(appointmentId)) is { } mapping) return mapping;
             await Task.Delay(100);

@@ -6,17 +6,26 @@ using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Lorrenix.Tests.Help;
 
-public class HelpSearchTests
+public sealed class HelpSearchTests : IDisposable
 {
-    private static IHelpSearchService HelpSearch(string modelOnnxPath)
+    private readonly string _dir = Directory.CreateTempSubdirectory("lorrenix-help-").FullName;
+    private ServiceProvider? _sp;
+
+    public void Dispose()
     {
-        var dir = Directory.CreateTempSubdirectory("lorrenix-help-").FullName;
+        _sp?.Dispose();
+        try { Directory.Delete(_dir, recursive: true); } catch (IOException) { }
+    }
+
+    private IHelpSearchService HelpSearch(string modelOnnxPath)
+    {
         var services = new ServiceCollection().AddSingleton(typeof(ILogger<>), typeof(NullLogger<>));
         services.AddHelpSearch(
-            blitePath: Path.Combine(dir, "help.blite"),
+            blitePath: Path.Combine(_dir, "help.blite"),
             modelOnnxPath: modelOnnxPath,
             vocabTxtPath: Path.Combine(AppContext.BaseDirectory, "help", "vocab.txt"));
-        return services.BuildServiceProvider().GetRequiredService<IHelpSearchService>();
+        _sp = services.BuildServiceProvider();
+        return _sp.GetRequiredService<IHelpSearchService>();
     }
 
     [Fact]

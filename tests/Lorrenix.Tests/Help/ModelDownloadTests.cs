@@ -6,9 +6,11 @@ using Lorrenix.Tests.StandIn;
 namespace Lorrenix.Tests.Help;
 
 [Collection(StandInCollection.Name)]
-public class ModelDownloadTests(StandInServer server)
+public sealed class ModelDownloadTests(StandInServer server) : IDisposable
 {
     private readonly string _destination = Path.Combine(Directory.CreateTempSubdirectory("lorrenix-dl-").FullName, "model.gguf");
+
+    public void Dispose() => Directory.Delete(Path.GetDirectoryName(_destination)!, recursive: true);
 
     private (Uri Url, string Sha256, byte[] Content) ServedModel()
     {

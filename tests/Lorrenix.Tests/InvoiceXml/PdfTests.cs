@@ -1,11 +1,9 @@
 using Lorrenix.Application.Companies;
 using Lorrenix.Application.Invoices;
 using Lorrenix.Application.Invoices.Pdf;
-using Lorrenix.Application.PatientFiles.DTOs;
 using Lorrenix.Application.Privacy;
 using Lorrenix.Application.Privacy.DTOs;
 using Lorrenix.Domain.Companies;
-using Lorrenix.Domain.PatientFiles;
 using Lorrenix.Domain.Privacy;
 using Lorrenix.Infrastructure.Invoice.Xml.Services;
 using Lorrenix.Infrastructure.Invoice.Xml.Templates;
@@ -41,18 +39,6 @@ public class PdfTests
         var pdf = new PrivacyPolicyPdfService().Generate(data);
 
         Assert.Contains("Luigi Bianchi", PdfText.Of(pdf));
-    }
-
-    [Fact]
-    public void Patient_record_pdf_holds_the_patient_name()
-    {
-        var now = DateTimeOffset.Now;
-        var file = new PatientFileDto(Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), Guid.NewGuid(), ProfessionalProfile.Osteopata,
-            PatientFileLifecycleStatus.Active, now, null, null, now, null, new ClinicalComponents(), []);
-
-        var pdf = new PatientRecordExportService().ExportClinicalProfile(file, "Luigi Bianchi", []);
-
-        Assert.Contains("Luigi Bianchi", PdfText.Of(pdf.Value));
     }
 }
 

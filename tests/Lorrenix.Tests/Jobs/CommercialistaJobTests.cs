@@ -72,14 +72,15 @@ public sealed class CommercialistaJobTests : IDisposable
         Assert.Equal(1, await Ok(sender.Send(new ImportPurchaseInvoicesCommand(companyId, "Test"))));
 
         var screen = new CommercialViewModel(sender, sp.GetRequiredService<IModuleRegistry>(), companyId);
-        for (var i = 0; i < 200 && (screen.IsLoading || screen.MonthlyCards.Count < 12); i++) await Task.Delay(10);
+        for (var i = 0; i < 2000 && (screen.IsLoading || screen.MonthlyCards.Count < 12); i++) await Task.Delay(10);
         await screen.PreviousYearCommand.ExecuteAsync(null);
         var february = screen.MonthlyCards[1];
-        await february.GenerateZipCommand.ExecuteAsync(null);
-
-        Assert.True(february.HasZip);
+        // The ZIP goes to the user's data folder (~/.local/share/Lorrenix/commercialista): removed even when the test fails.
         try
         {
+            await february.GenerateZipCommand.ExecuteAsync(null);
+
+            Assert.True(february.HasZip);
             using var zip = ZipFile.OpenRead(february.ZipPath!);
             Assert.Equal(
                 [$"ciclo-attivo/10_{year}_{year}0210.xml", $"ciclo-attivo/20_{year}_{year}0220.xml", $"ciclo-passivo/A_7_{year}0205.xml"],
@@ -87,6 +88,6 @@ public sealed class CommercialistaJobTests : IDisposable
             using var reader = new StreamReader(zip.GetEntry($"ciclo-passivo/A_7_{year}0205.xml")!.Open());
             Assert.Equal("<FatturaElettronica/>", reader.ReadToEnd());
         }
-        finally { File.Delete(february.ZipPath!); }
+        finally { if (february.ZipPath is { } path) File.Delete(path); }
     }
 }

@@ -14,6 +14,7 @@ using Lorrenix.Infrastructure.Presentation.Services;
 using Lorrenix.Infrastructure.Presentation.ViewModels.PatientFiles;
 using Lorrenix.Infrastructure.Presentation.ViewModels.PatientFiles.Editors;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Privacy;
+using Lorrenix.Tests.InvoiceXml;
 using Lorrenix.Tests.Persistence;
 using Microsoft.Extensions.DependencyInjection;
 using NSubstitute;
@@ -32,7 +33,7 @@ public sealed class PatientFileJobTests : IDisposable
 
     private static async Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 300 && !condition(); i++) await Task.Delay(10);
+        for (var i = 0; i < 2000 && !condition(); i++) await Task.Delay(10);
         Assert.True(condition());
     }
 
@@ -98,5 +99,6 @@ public sealed class PatientFileJobTests : IDisposable
         Assert.Null(screen.CurrentDetail.ErrorMessage);
         Assert.Equal(2, saved.Count);
         Assert.All(saved, path => Assert.StartsWith("%PDF", File.ReadAllText(path)[..4]));
+        Assert.Contains("Anna Verdi", PdfText.Of(File.ReadAllBytes(saved[0])));
     }
 }

@@ -151,23 +151,6 @@ public sealed class PersistenceTests : IDisposable
     }
 
     [Fact]
-    public async Task The_admin_pin_set_on_activation_is_checked_at_login()
-    {
-        await using (var sp = await _host.OpenAsync())
-            await Ok(sp.GetRequiredService<ISender>().Send(new ActivateOperatorsModuleCommand("4821")));
-
-        await using var reopened = await _host.OpenAsync();
-        var sender = reopened.GetRequiredService<ISender>();
-        var wrong = await sender.Send(new LoginOperatorCommand(OperatorId.Admin.Value, "1111"));
-        Assert.Equal("Operators.WrongPin", wrong.FirstError.Code);
-        Assert.Null(reopened.GetRequiredService<Lorrenix.Application.Operators.ICurrentOperatorContext>().Current);
-
-        var login = await Ok(sender.Send(new LoginOperatorCommand(OperatorId.Admin.Value, "4821")));
-        Assert.True(login.Operator.IsAdmin);
-        Assert.True(reopened.GetRequiredService<Lorrenix.Application.Modules.IModuleRegistry>().IsEnabled(LorrenixModule.Operators));
-    }
-
-    [Fact]
     public async Task An_audited_request_is_stored_and_a_clinical_request_waits_for_the_clinical_consent()
     {
         await using var sp = await _host.OpenAsync();

@@ -75,9 +75,9 @@ public sealed class OperatorSessionTests : IDisposable
 
         using var watchdog = new InactivityWatchdog(sender);
         watchdog.Start(TimeSpan.FromSeconds(2));
-        for (var i = 0; i < 8; i++)
+        for (var i = 0; i < 16; i++)
         {
-            await Task.Delay(400);
+            await Task.Delay(200);
             watchdog.RegisterActivity();
         }
         Assert.NotNull(current.Current);

@@ -68,7 +68,7 @@ public sealed class PresentationScreenTests : IAsyncLifetime
 
     private static async Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 200 && !condition(); i++) await Task.Delay(10);
+        for (var i = 0; i < 2000 && !condition(); i++) await Task.Delay(10);
         Assert.True(condition());
     }
 

@@ -65,6 +65,7 @@ public sealed class RemoteAccessTests : IAsyncLifetime
 
     public async Task DisposeAsync()
     {
+        Environment.SetEnvironmentVariable("LORRENIX_LAN_PAIRING_BEACON", null);
         await _sp.GetRequiredService<ILanPairingServer>().StopAsync();
         await _sp.GetRequiredService<IRemoteApiHost>().StopAsync();
         await _sp.DisposeAsync();
@@ -122,7 +123,7 @@ public sealed class RemoteAccessTests : IAsyncLifetime
         var started = await Ok(_sender.Send(new StartLanPairingCommand()));
         Assert.Equal((_appKey, _port), (started.AppKey, started.TcpPort));
 
-        var announce = JsonNode.Parse((await beacon.ReceiveAsync()).Buffer)!;
+        var announce = JsonNode.Parse((await beacon.ReceiveAsync().WaitAsync(TimeSpan.FromSeconds(30))).Buffer)!;
         Assert.Equal(Environment.MachineName, (string?)announce["n"]);
         var pairingPort = (int)announce["p"]!;
 
@@ -136,7 +137,7 @@ public sealed class RemoteAccessTests : IAsyncLifetime
             var stream = tcp.GetStream();
             await WriteJsonAsync(stream, new { t = 2, n = "Pixel di Anna", c = code });
 
-            var request = await server.WaitForPairingRequestAsync();
+            var request = await server.WaitForPairingRequestAsync().WaitAsync(TimeSpan.FromSeconds(30));
             if (request.PairingCode == shownOnPhone.Replace(" ", ""))
             {
                 var registered = await Ok(_sender.Send(new RegisterRemoteClientCommand(request.DeviceName)));

@@ -61,11 +61,15 @@ public sealed class StandInServer : IAsyncLifetime
         throw new TimeoutException("Stand-in did not start listening within 30 s.");
     }
 
-    public Task DisposeAsync()
+    public async Task DisposeAsync()
     {
-        if (_process is { HasExited: false }) _process.Kill(entireProcessTree: true);
+        if (_process is { HasExited: false })
+        {
+            _process.Kill(entireProcessTree: true);
+            await _process.WaitForExitAsync();
+        }
         _process?.Dispose();
-        return Task.CompletedTask;
+        try { Directory.Delete(ModelsDir, recursive: true); } catch (IOException) { }
     }
 
     /// <summary>The newest Lorrenix.Stubs.Servers.dll under stubs/Servers/bin of this repository.</summary>

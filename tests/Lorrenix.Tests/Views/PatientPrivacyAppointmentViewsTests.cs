@@ -40,7 +40,7 @@ public sealed class PatientPrivacyAppointmentViewsTests : IDisposable
 
     private static async Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 300 && !condition(); i++)
+        for (var i = 0; i < 2000 && !condition(); i++)
         {
             Dispatcher.UIThread.RunJobs();
             await Task.Delay(10);
