@@ -45,7 +45,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments
                 Content = new SymbolIcon { Symbol = Symbol.Archive, FontSize = 14 }
             };
             Grid.SetColumn(archiveButton, 2);
-            archiveButton.Bind(Button.CommandProperty, CreateViewModelCommandBinding("ArchiveCommand"));
+            archiveButton.Bind(Button.CommandProperty, CreateViewModelCommandBinding("ArchiveResourceCommand"));
             // Commands receive the resource Id, not the row object.
             archiveButton.Bind(Button.CommandParameterProperty, new Binding("Id"));
             archiveButton.Bind(Visual.IsVisibleProperty, new Binding("!IsArchived"));
@@ -59,7 +59,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments
             // Both buttons share column 2; their visibility bindings are opposites ("!IsArchived"
             // and "IsArchived"), so exactly one shows at a time.
             Grid.SetColumn(restoreButton, 2);
-            restoreButton.Bind(Button.CommandProperty, CreateViewModelCommandBinding("RestoreCommand"));
+            restoreButton.Bind(Button.CommandProperty, CreateViewModelCommandBinding("RestoreResourceCommand"));
             restoreButton.Bind(Button.CommandParameterProperty, new Binding("Id"));
             restoreButton.Bind(Visual.IsVisibleProperty, new Binding("IsArchived"));
             ToolTip.SetTip(restoreButton, "Ripristina");

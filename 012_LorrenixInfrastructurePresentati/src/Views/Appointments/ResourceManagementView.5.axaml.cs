@@ -71,7 +71,7 @@ public partial class ResourceManagementView : UserControl
 
         // Edit passes the whole row item (an empty Binding binds to the DataContext itself), while
         // archive and restore pass only its Id.
-        grid.Children.Add(CreateActionButton(2, "EditResourceCommand", new Binding(), "!IsArchived", "Modifica", EditSymbol));
+        grid.Children.Add(CreateActionButton(2, "StartEditProviderCommand", new Binding(), "!IsArchived", "Modifica", EditSymbol));
         grid.Children.Add(CreateActionButton(3, "ArchiveResourceCommand", new Binding("Id"), "!IsArchived", "Archivia", ArchiveSymbol));
         // Shares column 3 with the archive button; the opposite visibility bindings on IsArchived
         // mean only one of the two is ever shown in a row.

@@ -43,7 +43,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments
                 TextBlock nameText = new TextBlock();
                 grid.Children.Add(nameText);
                 Grid.SetColumn(nameText, 0);
-                nameText.Bind(TextBlock.TextProperty, new Binding("Name"));
+                nameText.Bind(TextBlock.TextProperty, new Binding("Day"));
                 nameText.FontWeight = FontWeight.SemiBold;
                 nameText.FontSize = 13;
                 nameText.VerticalAlignment = VerticalAlignment.Center;
@@ -56,7 +56,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments
                 timeText.VerticalAlignment = VerticalAlignment.Center;
 
                 Run fromRun = new Run();
-                fromRun.Bind(Run.TextProperty, new Binding("AvailableFrom"));
+                fromRun.Bind(Run.TextProperty, new Binding("From"));
                 timeText.Inlines.Add(fromRun);
                 // Literal spaces around the dash give a result like "08:00 – 12:00".
                 timeText.Inlines.Add(" ");
@@ -64,7 +64,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments
                 timeText.Inlines.Add(" ");
 
                 Run toRun = new Run();
-                toRun.Bind(Run.TextProperty, new Binding("AvailableTo"));
+                toRun.Bind(Run.TextProperty, new Binding("To"));
                 timeText.Inlines.Add(toRun);
 
                 Button removeButton = new Button();
@@ -73,7 +73,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments
                 // The Self source makes this path resolve against the button's own DataContext,
                 // which inside this template is the entry. The command is therefore looked up on
                 // the entry object, and no CommandParameter is passed.
-                removeButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveAvailabilityCommand")
+                removeButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveCommand")
                 {
                     RelativeSource = new RelativeSource(RelativeSourceMode.Self)
                 });

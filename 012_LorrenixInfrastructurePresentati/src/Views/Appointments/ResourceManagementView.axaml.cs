@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.Appointments;
 
@@ -11,5 +12,10 @@ public partial class ResourceManagementView : UserControl
     {
         // Must run before any named controls are accessed.
         InitializeComponent();
+        // Rows come from the code-built templates: archive/restore for spaces and equipment, plus
+        // edit for providers, and the removable availability slots of the provider being edited.
+        SpacesList.ItemTemplate = EquipmentList.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildResourceItem());
+        ProvidersList.ItemTemplate = ResourceRowTemplate;
+        AvailabilityList.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)XamlClosure_8.Build_5(null!));
     }
 }
