@@ -25,6 +25,7 @@ using Lorrenix.Tests.Persistence;
 using Microsoft.Extensions.DependencyInjection;
 using NSubstitute;
 using Synaptrix;
+using static Lorrenix.Tests.Wait;
 
 namespace Lorrenix.Tests.Jobs;
 
@@ -45,12 +46,6 @@ public sealed class JobFaultTests : IDisposable
         var result = await sent;
         Assert.False(result.IsError, result.IsError ? result.FirstError.Description : null);
         return result.Value;
-    }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 300 && !condition(); i++) await Task.Delay(10);
-        Assert.True(condition());
     }
 
     private Task SupplierAsync(ISender sender, string companyId, string name) => Ok(sender.Send(new SaveSupplierInfoCommand(
@@ -94,7 +89,7 @@ public sealed class JobFaultTests : IDisposable
         await SupplierAsync(sender, second.ToString(), "Studio Verdi");
 
         var page = new CompanyViewModel(sender, _dialog, new MunicipalityLookupService());
-        await Until(() => !page.IsLoading);
+        await Until(() => !page.IsLoading, 300);
         page.AddBankAccountCommand.Execute(null);
         page.AddBankAccountForm!.Iban = "IT60X0542811101000000123456";
         await page.AddBankAccountForm.SaveCommand.ExecuteAsync(null);
@@ -158,11 +153,11 @@ public sealed class JobFaultTests : IDisposable
             Substitute.For<IModelDownloadService>(), Substitute.For<ILlmGeneratorService>(), Substitute.For<IHelpSearchService>(),
             Substitute.For<ILlmModelSelectionService>(), Substitute.For<IModelDownloadTracker>(),
             Substitute.For<IAppInfoService>(), Substitute.For<ILanPairingServer>());
-        await Until(() => main.SelectedCompany?.Id == first && main.AvailableCompanies.Count == 2);
+        await Until(() => main.SelectedCompany?.Id == first && main.AvailableCompanies.Count == 2, 300);
         main.NavigateToCustomersCommand.Execute(null);
-        await Until(() => main.CurrentPage is CustomersViewModel { IsLoading: false, Customers.Count: 1 });
+        await Until(() => main.CurrentPage is CustomersViewModel { IsLoading: false, Customers.Count: 1 }, 300);
 
         main.SelectedCompany = main.AvailableCompanies.Single(c => c.Id == second.ToString());
-        await Until(() => main.CurrentPage is CustomersViewModel { IsLoading: false, Customers.Count: 0 });
+        await Until(() => main.CurrentPage is CustomersViewModel { IsLoading: false, Customers.Count: 0 }, 300);
     }
 }

@@ -19,6 +19,7 @@ using Lorrenix.Tests.Persistence;
 using Microsoft.Extensions.DependencyInjection;
 using NSubstitute;
 using Synaptrix;
+using static Lorrenix.Tests.Wait;
 
 namespace Lorrenix.Tests.Jobs;
 
@@ -30,12 +31,6 @@ public sealed class PatientFileJobTests : IDisposable
     };
 
     public void Dispose() => _host.Dispose();
-
-    private static async Task Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 2000 && !condition(); i++) await Task.Delay(10);
-        Assert.True(condition());
-    }
 
     [Fact]
     public async Task A_new_patient_with_clinical_consent_gets_a_file_whose_sections_are_saved_and_exported()

@@ -23,6 +23,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Synaptrix;
+using static Lorrenix.Tests.Wait;
 
 namespace Lorrenix.Tests.Presentation;
 
@@ -64,12 +65,6 @@ public sealed class PresentationScreenTests : IAsyncLifetime
     {
         await _sp.DisposeAsync();
         try { Directory.Delete(_dir, recursive: true); } catch (IOException) { }
-    }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 2000 && !condition(); i++) await Task.Delay(10);
-        Assert.True(condition());
     }
 
     private CustomersViewModel CustomersScreen() =>

@@ -17,6 +17,7 @@ using Lorrenix.Tests.Persistence;
 using Microsoft.Extensions.DependencyInjection;
 using NSubstitute;
 using Synaptrix;
+using static Lorrenix.Tests.UiWait;
 
 namespace Lorrenix.Tests.Views;
 
@@ -42,17 +43,6 @@ public sealed class MainWindowViewTests : IDisposable
             sp.GetService(p.ParameterType)
             ?? (p.HasDefaultValue && p.ParameterType != typeof(ISupportServerClient) ? null : Substitute.For([p.ParameterType], []))).ToArray();
         return (MainViewModel)ctor.Invoke(args);
-    }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 2000 && !condition(); i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            await Task.Delay(10);
-        }
-        Dispatcher.UIThread.RunJobs();
-        Assert.True(condition());
     }
 
     private static Control? PageView(Window window) =>

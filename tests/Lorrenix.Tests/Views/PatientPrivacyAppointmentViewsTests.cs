@@ -17,6 +17,7 @@ using Lorrenix.Tests.Persistence;
 using Microsoft.Extensions.DependencyInjection;
 using NSubstitute;
 using Synaptrix;
+using static Lorrenix.Tests.UiWait;
 
 namespace Lorrenix.Tests.Views;
 
@@ -36,16 +37,6 @@ public sealed class PatientPrivacyAppointmentViewsTests : IDisposable
         window.Show();
         Dispatcher.UIThread.RunJobs();
         return window;
-    }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 2000 && !condition(); i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            await Task.Delay(10);
-        }
-        Assert.True(condition());
     }
 
     [Fact]

@@ -10,6 +10,7 @@ using Lorrenix.Infrastructure.Presentation.Views.Appointments;
 using Lorrenix.Tests.Persistence;
 using Microsoft.Extensions.DependencyInjection;
 using Synaptrix;
+using static Lorrenix.Tests.UiWait;
 
 namespace Lorrenix.Tests.Views;
 
@@ -22,16 +23,6 @@ public sealed class ResourceManagementViewTests : IDisposable
     private readonly PersistenceHost _host = new();
 
     public void Dispose() => _host.Dispose();
-
-    private static async Task Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 2000 && !condition(); i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            await Task.Delay(10);
-        }
-        Assert.True(condition());
-    }
 
     /// <summary>A real mouse click at the button's centre, so its command runs only if enabled.</summary>
     private static void Click(Window window, Button button)

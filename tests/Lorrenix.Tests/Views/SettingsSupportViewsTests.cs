@@ -11,6 +11,7 @@ using Lorrenix.Tests.Persistence;
 using Microsoft.Extensions.DependencyInjection;
 using NSubstitute;
 using Synaptrix;
+using static Lorrenix.Tests.UiWait;
 
 namespace Lorrenix.Tests.Views;
 
@@ -30,16 +31,6 @@ public sealed class SettingsSupportViewsTests : IDisposable
         var args = ctor.GetParameters().Select(p => given.FirstOrDefault(p.ParameterType.IsInstanceOfType)
             ?? sp.GetService(p.ParameterType) ?? Substitute.For([p.ParameterType], [])).ToArray();
         return (MainViewModel)ctor.Invoke(args);
-    }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 2000 && !condition(); i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            await Task.Delay(10);
-        }
-        Assert.True(condition());
     }
 
     private static MainWindow Open(MainViewModel vm)
