@@ -1,6 +1,6 @@
 using Avalonia;
 using Avalonia.Headless;
-using Avalonia.Themes.Fluent;
+using FluentAvalonia.Styling;
 using Lorrenix.Infrastructure.Presentation.Views;
 
 [assembly: AvaloniaTestApplication(typeof(Lorrenix.Tests.Views.ViewsTestApp))]
@@ -18,7 +18,7 @@ public sealed class ViewsTestApp : Avalonia.Application
     {
         // The art of the program (avares://Lorrenix/...) is in the Lorrenix assembly.
         _ = typeof(Lorrenix.App).Assembly;
-        Styles.Add(new FluentTheme());
+        Styles.Add(new FluentAvaloniaTheme());
         DataTemplates.Add(new ViewLocator());
     }
 
