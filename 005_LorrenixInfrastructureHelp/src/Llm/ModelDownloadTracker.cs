@@ -34,6 +34,8 @@ public sealed class ModelDownloadTracker : IModelDownloadTracker
     {
         lock (_lock)
         {
+            // A progress report that arrives after Finish leaves the final message in place.
+            if (!IsActive) return;
             Percent = percent;
             StatusText = statusText;
         }

@@ -533,7 +533,7 @@ public partial class MainViewModel : ViewModelBase, IDisposable
                 (parent, auth) => new GoogleCalendarDeviceCodeDialogViewModel(_sender, parent, auth)),
             OperatorsManagementViewModel when _operatorDialogs is not null && _operatorWatchdog is not null => new OperatorsManagementViewModel(_sender, _currentOperator, _operatorDialogs, _operatorWatchdog),
             PrivacyHubViewModel => new PrivacyHubViewModel(_sender, _privacyPdfGenerator, _storageProviderAccessor),
-            WeeklyPlannerViewModel => new Lorrenix.Infrastructure.Presentation.ViewModels.Appointments.WeeklyPlannerViewModel(_sender),
+            WeeklyPlannerViewModel => new Lorrenix.Infrastructure.Presentation.ViewModels.Appointments.WeeklyPlannerViewModel(_sender, _modules),
             PatientFilesViewModel => new PatientFilesViewModel(
                 _sender,
                 _storageProviderAccessor,
@@ -553,7 +553,8 @@ public partial class MainViewModel : ViewModelBase, IDisposable
                     : new Lorrenix.Infrastructure.Presentation.ViewModels.Agent.AgentChatViewModel(
                         _agentChat, _sender,
                         getCompanyId: () => SelectedCompany?.Id ?? string.Empty,
-                        systemPrompt: Lorrenix.Application.Agent.AgentToolRegistry.BuildAgentSystemPrompt()),
+                        systemPrompt: Lorrenix.Application.Agent.AgentToolRegistry.BuildAgentSystemPrompt(),
+                        helpSearch: _helpSearch),
             _ => CurrentPage
         };
     }
@@ -673,7 +674,7 @@ public partial class MainViewModel : ViewModelBase, IDisposable
     [RelayCommand]
     private void NavigateToAppointments()
     {
-        CurrentPage = new Lorrenix.Infrastructure.Presentation.ViewModels.Appointments.WeeklyPlannerViewModel(_sender);
+        CurrentPage = new Lorrenix.Infrastructure.Presentation.ViewModels.Appointments.WeeklyPlannerViewModel(_sender, _modules);
     }
 
     [RelayCommand]
@@ -735,7 +736,8 @@ public partial class MainViewModel : ViewModelBase, IDisposable
             _agentChat,
             _sender,
             getCompanyId: () => SelectedCompany?.Id ?? string.Empty,
-            systemPrompt: Lorrenix.Application.Agent.AgentToolRegistry.BuildAgentSystemPrompt());
+            systemPrompt: Lorrenix.Application.Agent.AgentToolRegistry.BuildAgentSystemPrompt(),
+            helpSearch: _helpSearch);
     }
 
     [RelayCommand]

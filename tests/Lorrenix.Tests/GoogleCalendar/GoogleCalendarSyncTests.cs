@@ -2,6 +2,7 @@ using System.Net.Http.Headers;
 using System.Text.Json.Nodes;
 using Lorrenix.Application.Appointments;
 using Lorrenix.Application.Appointments.Commands.CreateAppointment;
+using Lorrenix.Application.Appointments.Commands.DeleteAppointment;
 using Lorrenix.Application.Modules;
 using Lorrenix.Application.Privacy;
 using Lorrenix.Application.Settings.GoogleCalendar;
@@ -137,5 +138,24 @@ public class GoogleCalendarSyncTests(StandInServer standIn) : IAsyncLifetime
         Assert.Contains("404", mapping.ErrorMessage);
         var pending = await _sp.GetRequiredService<IGoogleCalendarEventMappingRepository>().GetPendingAsync();
         Assert.Contains(pending, m => m.AppointmentId.Value == id);
+    }
+
+    [Fact]
+    public async Task Deleting_an_appointment_removes_its_event_from_the_calendar()
+    {
+        await ConnectAsync();
+        var id = await CreateAppointmentAsync(Studio);
+        var eventId = (await MappingAsync(id)).GCalEventId;
+
+        Assert.False((await Sender().Send(new DeleteAppointmentCommand(id))).IsError);
+
+        var repo = _sp.GetRequiredService<IGoogleCalendarEventMappingRepository>();
+        for (var i = 0; i < 300 && await repo.GetByAppointmentIdAsync(new AppointmentId(id)) is not null; i++)
+            await Task.Delay(100);
+        using var http = new HttpClient();
+        http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer",
+            (await _sp.GetRequiredService<IGoogleCalendarSettingsStore>().GetAsync()).AccessToken);
+        var held = await http.GetAsync($"{standIn.BaseUrl}/google-calendar/calendars/{Uri.EscapeDataString(Studio)}/events/{eventId}");
+        Assert.Equal(System.Net.HttpStatusCode.Gone, held.StatusCode);
     }
 }

@@ -1,7 +1,11 @@
 using System.Security.Cryptography;
 using Lorrenix.Application.Help;
+using Avalonia.Threading;
 using Lorrenix.Infrastructure.Help;
+using Lorrenix.Infrastructure.Presentation.ViewModels.Settings;
 using Lorrenix.Tests.StandIn;
+using Lorrenix.Tests.Views;
+using NSubstitute;
 
 namespace Lorrenix.Tests.Help;
 
@@ -47,6 +51,26 @@ public sealed class ModelDownloadTests(StandInServer server) : IDisposable
         Assert.Equal("ModelDownload.ChecksumMismatch", result.FirstError.Code);
         Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(_destination)!));
     }
+
+    [Fact]
+    public Task A_finished_download_in_the_AI_settings_shows_its_finish_message() => ViewsTestApp.Run(async () =>
+    {
+        var (url, sha256, _) = ServedModel();
+        // The catalog's base address is read once per process, so the variant is pointed at the stand-in here.
+        var variant = LlmModelCatalog.All[0] with { DownloadUrl = url, ExpectedSha256 = sha256 };
+        var selection = Substitute.For<ILlmModelSelectionService>();
+        selection.AllVariants.Returns([variant]);
+        selection.SavedVariant.Returns(variant);
+        selection.GetModelPath(variant).Returns(_destination);
+        var page = new AiSettingsViewModel(selection, Substitute.For<ILlmGeneratorService>(), new ModelDownloadService(), new ModelDownloadTracker());
+
+        await page.DownloadModelCommand.ExecuteAsync(null);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.False(page.IsDownloading);
+        Assert.Equal("Download completato. Riavvia l'app per attivare il modello.", page.DownloadStatusText);
+        return true;
+    });
 
     private sealed class SyncProgress(Action<ModelDownloadProgress> report) : IProgress<ModelDownloadProgress>
     {

@@ -10,6 +10,7 @@ using Lorrenix.Application.Appointments.Commands.CreateAppointment;
 using Lorrenix.Application.Appointments.DTOs;
 using Lorrenix.Application.Invoices.Commands;
 using Lorrenix.Domain.Appointments;
+using Lorrenix.Domain.Invoices;
 using Synaptrix;
 
 namespace Lorrenix.Infrastructure.Presentation.ViewModels.Agent;
@@ -182,7 +183,14 @@ public sealed class AgentToolDispatcher
 
         // Null when the argument is absent.
         var customerId = args.GetValueOrDefault("customer_id");
-        var type = args.GetValueOrDefault("type", "TD01");
+        // The tool offers FatturaPA codes; the command takes InvoiceType names.
+        var type = args.GetValueOrDefault("type", "TD01") switch
+        {
+            "TD01" => nameof(InvoiceType.Invoice),
+            "TD04" => nameof(InvoiceType.CreditNote),
+            "TD07" => nameof(InvoiceType.SimplifiedInvoice),
+            var other => other
+        };
         var dateStr = args.GetValueOrDefault("date", DateOnly.FromDateTime(DateTime.Today).ToString("yyyy-MM-dd"));
         // A date that does not parse falls back to today rather than failing.
         var issueDate = DateOnly.TryParse(dateStr, out var d) ? d : DateOnly.FromDateTime(DateTime.Today);

@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using Lorrenix.Application.Appointments.DTOs;
 using Lorrenix.Application.Appointments.Queries.GetAllResources;
 using Lorrenix.Application.Appointments.Queries.GetWeeklyPlanner;
+using Lorrenix.Application.Modules;
 using Synaptrix;
 using System;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ namespace Lorrenix.Infrastructure.Presentation.ViewModels.Appointments;
 public partial class WeeklyPlannerViewModel : ViewModelBase
 {
     private readonly ISender _sender;
+    private readonly IModuleRegistry? _modules;
 
     [ObservableProperty]
     private bool _isLoading;
@@ -69,8 +71,9 @@ public partial class WeeklyPlannerViewModel : ViewModelBase
     {
         get
         {
-            // With no planner loaded this is empty, which still yields seven empty columns.
-            var allAppointments = Planner?.Lanes.SelectMany(l => l.Appointments).ToList() ?? [];
+            // With no planner loaded this is empty, which still yields seven empty columns. An
+            // appointment sits in the lane of each resource it uses, so it is taken once.
+            var allAppointments = Planner?.Lanes.SelectMany(l => l.Appointments).DistinctBy(a => a.Id).ToList() ?? [];
 
             var resourceFilterId = SelectedResourceFilter?.Id;
             if (resourceFilterId.HasValue)
@@ -103,9 +106,10 @@ public partial class WeeklyPlannerViewModel : ViewModelBase
 
     public ObservableCollection<ResourceFilterItem> ResourceFilters { get; } = [];
 
-    public WeeklyPlannerViewModel(ISender sender)
+    public WeeklyPlannerViewModel(ISender sender, IModuleRegistry? modules = null)
     {
         _sender = sender;
+        _modules = modules;
         _currentWeekStart = GetMonday(DateOnly.FromDateTime(DateTime.Today));
         // This starts as true so the view shows loading until InitializeAsync completes its first
         // load.
@@ -204,7 +208,8 @@ public partial class WeeklyPlannerViewModel : ViewModelBase
                     () => OpenAppointmentCommand.Execute(dto));
                 AppointmentDetail = null;
             },
-            onDeleted: () => { ClosePanel(); _ = LoadAsync(); });
+            onDeleted: () => { ClosePanel(); _ = LoadAsync(); },
+            modules: _modules);
 
         // Only the detail panel should stay open, so the others are cleared.
         AppointmentEdit = null;
