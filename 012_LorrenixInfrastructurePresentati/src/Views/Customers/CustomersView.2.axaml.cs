@@ -31,7 +31,7 @@ public partial class CustomersView : UserControl
     /// command and resolves through the inherited DataContext, so a renamed view model member fails
     /// silently at run time, not at compile time.
     /// </summary>
-    private static Control BuildNewCustomerForm()
+    internal static Control BuildNewCustomerForm()
     {
         var form = new StackPanel { MaxWidth = 520, Spacing = 16 };
 

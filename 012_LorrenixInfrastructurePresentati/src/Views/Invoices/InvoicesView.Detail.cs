@@ -6,6 +6,7 @@ using Avalonia.Data;
 using Avalonia.Data.Converters;
 using Avalonia.Layout;
 using Avalonia.Media;
+using Lorrenix.Application.Catalog;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Invoices;
 
 namespace Lorrenix.Infrastructure.Presentation.Views.Invoices;
@@ -93,7 +94,7 @@ public partial class InvoicesView
         {
             [!Visual.IsVisibleProperty] = new Binding("IsAddingLine"),
             [!ContentControl.ContentProperty] = new Binding("AddLineForm"),
-            ContentTemplate = new FuncDataTemplate<AddInvoiceLineFormViewModel>((_, _) => BuildAddLineForm("Nuova riga")),
+            ContentTemplate = new FuncDataTemplate<AddInvoiceLineFormViewModel>((_, _) => BuildAddLineForm("Nuova riga", productPicker: true)),
         });
         root.Children.Add(new ContentControl
         {
@@ -123,17 +124,46 @@ public partial class InvoicesView
         actions.Children.Add(Action("Annulla fattura", "CancelInvoiceCommand", "CanCancel"));
         root.Children.Add(actions);
 
+        // The answers of "Valida XML" (green when the XML is valid) and "Invia a SDI", whose outcome
+        // can be copied.
+        var validation = ErrorText("XsdValidationMessage");
+        validation.Bind(TextBlock.ForegroundProperty, new Binding("XsdValidationSuccess")
+        {
+            Converter = new FuncValueConverter<bool, IBrush>(valid => valid ? Brushes.ForestGreen : Brushes.Firebrick),
+        });
+        root.Children.Add(validation);
+        root.Children.Add(Editor("HasSendOutcome",
+            Bound(new TextBlock { TextWrapping = TextWrapping.Wrap }, TextBlock.TextProperty, "SendOutcomeText"),
+            Command("Copia esito", "CopySendOutcomeCommand")));
+
         return root;
     }
 
     /// <summary>
     /// The line form of both AddInvoiceLineFormViewModel and EditInvoiceLineFormViewModel, which
-    /// share these names.
+    /// share these names. Only the add form has the catalog picker: its button while the catalog
+    /// module is on, then the categories and the chosen one's products; picking one fills the line.
     /// </summary>
-    private static Control BuildAddLineForm(string title)
+    private static Control BuildAddLineForm(string title, bool productPicker = false)
     {
         var form = new StackPanel { Spacing = 8, MaxWidth = 520 };
         form.Children.Add(new TextBlock { Text = title, FontWeight = FontWeight.SemiBold });
+        if (productPicker)
+        {
+            form.Children.Add(Bound(Command("Scegli dal catalogo", "OpenProductPickerCommand"), Visual.IsVisibleProperty, "IsProductPickerVisible"));
+            form.Children.Add(Editor("ShowProductPanel",
+                Choice("PickerCategories", "PickerSelectedCategory", "Name"),
+                new ItemsControl
+                {
+                    [!ItemsControl.ItemsSourceProperty] = new Binding("PickerProducts"),
+                    ItemTemplate = new FuncDataTemplate<ProductDto>((_, _) => new Button
+                    {
+                        [!ContentControl.ContentProperty] = new Binding("Name"),
+                        [!Button.CommandProperty] = FromDetail("SelectProductCommand"),
+                        [!Button.CommandParameterProperty] = new Binding(),
+                    }),
+                }));
+        }
         form.Children.Add(Bound(new TextBox { Name = "LineDescriptionBox", Watermark = "Descrizione" }, TextBox.TextProperty, "LineDescription"));
         form.Children.Add(Bound(new NumericUpDown { Name = "LineQuantityBox", Minimum = 0 }, NumericUpDown.ValueProperty, "Quantity"));
         form.Children.Add(Bound(new NumericUpDown { Name = "LineUnitPriceBox", Minimum = 0, FormatString = "0.00" }, NumericUpDown.ValueProperty, "UnitPrice"));

@@ -224,8 +224,8 @@ public partial class InvoicesView
     };
 
     /// <summary>
-    /// A path on the invoice detail from inside a row template: the detail is the DataContext of the
-    /// nearest ItemsControl, the list the row belongs to.
+    /// A path on the invoice detail (or the add-line form, for its products) from inside a row
+    /// template: it is the DataContext of the nearest ItemsControl, the list the row belongs to.
     /// </summary>
     private static Binding FromDetail(string path) => new("DataContext." + path)
     {
