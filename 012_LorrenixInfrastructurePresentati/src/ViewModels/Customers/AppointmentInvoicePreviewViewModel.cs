@@ -9,8 +9,10 @@ using Lorrenix.Application.Appointments.Commands.ToggleAppointmentRegularized;
 using Lorrenix.Application.Appointments.DTOs;
 using Lorrenix.Application.Catalog;
 using Lorrenix.Application.Catalog.Products.Queries.SearchProducts;
+using Lorrenix.Application.Customers.DTOs;
 using Lorrenix.Application.Invoices.Commands;
 using Lorrenix.Application.Invoices.DTOs;
+using Lorrenix.Infrastructure.Presentation.ViewModels.Invoices;
 using Synaptrix;
 
 namespace Lorrenix.Infrastructure.Presentation.ViewModels.Customers;
@@ -19,7 +21,7 @@ public partial class AppointmentInvoicePreviewViewModel : ObservableObject
 {
     private readonly ISender _sender;
     private readonly string _companyId;
-    private readonly string _customerId;
+    private readonly CustomerDto _customer;
     private readonly IReadOnlyList<AppointmentDto> _appointments;
     private readonly Action<string> _onCreated;
     private readonly Action _onCancel;
@@ -43,14 +45,14 @@ public partial class AppointmentInvoicePreviewViewModel : ObservableObject
     public AppointmentInvoicePreviewViewModel(
         ISender sender,
         string companyId,
-        string customerId,
+        CustomerDto customer,
         IReadOnlyList<AppointmentDto> appointments,
         Action<string> onCreated,
         Action onCancel)
     {
         _sender = sender;
         _companyId = companyId;
-        _customerId = customerId;
+        _customer = customer;
         _appointments = appointments;
         _onCreated = onCreated;
         _onCancel = onCancel;
@@ -148,7 +150,7 @@ public partial class AppointmentInvoicePreviewViewModel : ObservableObject
 
             var createResult = await _sender.Send(new CreateInvoiceCommand(
                 _companyId,
-                _customerId,
+                _customer.Id,
                 "Invoice",
                 null,
                 DateOnly.FromDateTime(DateTime.Today),
@@ -161,6 +163,21 @@ public partial class AppointmentInvoicePreviewViewModel : ObservableObject
             }
 
             var invoiceId = createResult.Value.Id;
+
+            // The customer's name and data go on the draft as the new-invoice form puts a customer
+            // picked from the address book. Putting them there drops the link, which is made again.
+            var form = new CreateInvoiceFormViewModel(_sender, _companyId, _ => Task.CompletedTask, () => { })
+            {
+                SelectedCustomer = new CustomerPickerItem(_customer.Id, _customer.DisplayName ?? _customer.Id, _customer)
+            };
+            var customerResult = await _sender.Send(form.TemporaryCustomerCommand(invoiceId));
+            if (!customerResult.IsError)
+                customerResult = await _sender.Send(new LinkInvoiceCustomerIdCommand(invoiceId, _customer.Id));
+            if (customerResult.IsError)
+            {
+                ErrorMessage = customerResult.FirstError.Description;
+                return;
+            }
 
             // Line numbers start at 1 and follow the order of Lines. The loop stops at the first
             // failed line; lines already added stay on the created invoice.

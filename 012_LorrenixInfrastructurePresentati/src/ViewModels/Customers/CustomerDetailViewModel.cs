@@ -171,7 +171,7 @@ public partial class CustomerDetailViewModel : ViewModelBase
         InvoicePreview = new AppointmentInvoicePreviewViewModel(
             _sender,
             _companyId,
-            Id,
+            _lastDto!,
             selected,
             invoiceId =>
             {
@@ -571,7 +571,8 @@ public partial class CustomerDetailViewModel : ViewModelBase
 
     public void LoadFrom(CustomerDto dto)
     {
-        // Kept for the consent form, which needs the loaded name, fiscal code and address.
+        // Kept for the consent form and the appointments' invoice, which need the loaded name, fiscal
+        // code and address.
         _lastDto = dto;
         Id = dto.Id;
         Type = dto.Type;

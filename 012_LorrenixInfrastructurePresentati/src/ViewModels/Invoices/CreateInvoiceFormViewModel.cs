@@ -179,11 +179,7 @@ public partial class CreateInvoiceFormViewModel : ViewModelBase
             // with ErrorMessage set and _onSaved not called.
             var invoiceId = result.Value.Id;
 
-            var customerCommand = new SetInvoiceTemporaryCustomerCommand(
-                invoiceId, TempCountryCode, TempVatId, TempFiscalCode, TempCompanyName,
-                TempFirstName, TempLastName, TempStreet, TempStreetNumber, TempPostalCode,
-                TempCity, TempProvince, TempAddressCountry, TempEmail, TempSdiCode, TempPecAddress);
-            var customerResult = await _sender.Send(customerCommand, ct);
+            var customerResult = await _sender.Send(TemporaryCustomerCommand(invoiceId), ct);
             if (customerResult.IsError)
             {
                 ErrorMessage = customerResult.FirstError.Description;
@@ -259,6 +255,15 @@ public partial class CreateInvoiceFormViewModel : ViewModelBase
             IsSaving = false;
         }
     }
+
+    /// <summary>
+    /// The customer of the form as the command that puts it on the invoice: also used for a draft
+    /// made from a customer's appointments, with that customer picked here.
+    /// </summary>
+    internal SetInvoiceTemporaryCustomerCommand TemporaryCustomerCommand(string invoiceId) => new(
+        invoiceId, TempCountryCode, TempVatId, TempFiscalCode, TempCompanyName,
+        TempFirstName, TempLastName, TempStreet, TempStreetNumber, TempPostalCode,
+        TempCity, TempProvince, TempAddressCountry, TempEmail, TempSdiCode, TempPecAddress);
 
     private async Task<string?> RegisterCustomerAsync(CancellationToken ct)
     {

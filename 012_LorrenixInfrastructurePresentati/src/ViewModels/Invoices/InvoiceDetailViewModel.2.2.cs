@@ -333,14 +333,10 @@ public partial class InvoiceDetailViewModel : ViewModelBase
     {
         if (SelectedTemplate is null) return;
 
-        // GrossTotal holds formatted text, so only the part before the first space is parsed.
-        // Every '.' becomes ',' before the parse with the current culture. This only gives the
-        // right number when that culture uses ',' as its decimal separator. Grouping dots become
-        // commas as well, and NumberStyles.Any treats those commas as thousands separators.
-        var grossStr = GrossTotal.Split(' ')[0].Replace('.', ',');
+        var gross = _currentDto?.GrossTotal.Amount ?? 0m;
         // A zero or negative total is rejected, so a template never spreads an empty amount across
         // payments.
-        if (!decimal.TryParse(grossStr, NumberStyles.Any, CultureInfo.CurrentCulture, out var gross) || gross <= 0)
+        if (gross <= 0)
         {
             ErrorMessage = "Impossibile determinare il totale fattura.";
             return;
