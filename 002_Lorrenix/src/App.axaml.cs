@@ -591,6 +591,7 @@ public class App : Avalonia.Application
                 new HttpClient(sp.GetRequiredService<Services.AuthenticatedHttpHandler>())
                 { BaseAddress = new Uri(lic.ServerUrl) },
                 sp.GetRequiredService<Lorrenix.Domain.Companies.ICompanyRepository>(),
+                sp.GetRequiredService<IInvoiceXmlService>(),
                 sp.GetRequiredService<ILogger<Services.FatturaLorrenixPurchaseInvoiceImporter>>());
         });
 

@@ -123,7 +123,7 @@ internal sealed class FolderPurchaseInvoiceImporter : IPurchaseInvoiceImporter
         return Task.FromResult(MapInvoice(deserialized.Value, xml, sourceName, companyId));
     }
 
-    private static ErrorOr<PurchaseInvoiceDto> MapInvoice(
+    internal static ErrorOr<PurchaseInvoiceDto> MapInvoice(
         Xml.Models.FatturaElettronicaType invoice,
         string xml,
         string sourceName,

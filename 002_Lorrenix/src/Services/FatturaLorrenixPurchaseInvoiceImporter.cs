@@ -6,6 +6,8 @@ using ErrorOr;
 using Microsoft.Extensions.Logging;
 using Lorrenix.Application.PurchaseInvoices;
 using Lorrenix.Domain.Companies;
+using Lorrenix.Infrastructure.Invoice.Folder;
+using Lorrenix.Infrastructure.Invoice.Xml.Services;
 
 namespace Lorrenix.Services;
 
@@ -19,6 +21,7 @@ public sealed class FatturaLorrenixPurchaseInvoiceImporter : IPurchaseInvoiceImp
 
     private readonly HttpClient _http;
     private readonly ICompanyRepository _companyRepository;
+    private readonly IInvoiceXmlService _invoiceXmlService;
     private readonly ILogger<FatturaLorrenixPurchaseInvoiceImporter> _logger;
 
     private static readonly JsonSerializerOptions Json = new()
@@ -50,10 +53,12 @@ public sealed class FatturaLorrenixPurchaseInvoiceImporter : IPurchaseInvoiceImp
     public FatturaLorrenixPurchaseInvoiceImporter(
         HttpClient http,
         ICompanyRepository companyRepository,
+        IInvoiceXmlService invoiceXmlService,
         ILogger<FatturaLorrenixPurchaseInvoiceImporter> logger)
     {
         _http = http;
         _companyRepository = companyRepository;
+        _invoiceXmlService = invoiceXmlService;
         _logger = logger;
     }
 
@@ -123,8 +128,10 @@ public sealed class FatturaLorrenixPurchaseInvoiceImporter : IPurchaseInvoiceImp
             var document = item.NumeroDocumento ?? item.ExternalId.ToString();
             var issueDate = TryParseDate(item.DataDocumento);
 
-            // Currency is always EUR and counterparty and lines are left empty; only the raw XML
-            // carries full detail.
+            // Currency is always EUR; supplier and lines come from the XML by the folder importer's
+            // mapping, and an XML that does not map leaves them empty.
+            var parsed = _invoiceXmlService.Deserialize(item.Xml);
+            var mapped = parsed.IsError ? parsed.Errors : FolderPurchaseInvoiceImporter.MapInvoice(parsed.Value, item.Xml, document, companyId);
             result.Add(new PurchaseInvoiceDto(
                 SupplierDocumentNumber: document,
                 IssueDate: issueDate,
@@ -132,8 +139,8 @@ public sealed class FatturaLorrenixPurchaseInvoiceImporter : IPurchaseInvoiceImp
                 Currency: "EUR",
                 XmlContent: item.Xml,
                 ImportSource: Key,
-                Supplier: null!,
-                Lines: Array.Empty<PurchaseInvoiceLineDto>()));
+                Supplier: mapped.IsError ? null! : mapped.Value.Supplier,
+                Lines: mapped.IsError ? Array.Empty<PurchaseInvoiceLineDto>() : mapped.Value.Lines));
         }
 
         return result;

@@ -1,7 +1,13 @@
+using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text.Json;
 using Lorrenix.Application.Agent;
+using Lorrenix.Application.Companies.Commands.SetSelectedCompany;
+using Lorrenix.Application.Customers.Queries;
 using Lorrenix.Application.Help;
+using Lorrenix.Application.PurchaseInvoices.Commands;
+using Lorrenix.Application.PurchaseInvoices.Queries;
+using Lorrenix.Domain.Companies;
 using Lorrenix.Infrastructure.Help;
 using Lorrenix.Infrastructure.Presentation.ViewModels;
 using Lorrenix.Infrastructure.Presentation.ViewModels.License;
@@ -10,9 +16,11 @@ using Lorrenix.Licensing;
 using Lorrenix.Licensing.MachineId;
 using Lorrenix.Licensing.Model;
 using Lorrenix.Services;
+using Lorrenix.Tests.InvoiceXml;
 using Lorrenix.Tests.StandIn;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
+using Synaptrix;
 
 namespace Lorrenix.Tests.Startup;
 
@@ -167,5 +175,31 @@ public sealed class StartupTests : IDisposable
         {
             App.PlatformExtraServices = null;
         }
+    }
+
+    [Fact]
+    public async Task ThePostLoginContainer_ImportsAnInvoiceReceivedThroughTheVendor_WithSupplierLinesAndTotalsFromItsXml()
+    {
+        var session = await SignedInSessionAsync();
+        using var vendor = new HttpClient { BaseAddress = new Uri(new LicenseServerSettings().ServerUrl) };
+        vendor.DefaultRequestHeaders.Authorization = new("Bearer", session.AccessToken);
+        (await vendor.PostAsJsonAsync("/api/users/me/companies", new { name = "Studio Verdi", vatNumber = "01234567897" })).EnsureSuccessStatusCode();
+        using var services = (ServiceProvider)App.BuildPostLoginServices(session, new MachineIdProvider());
+        await services.GetRequiredService<ICompanySyncService>().SyncAsync();
+        var company = Assert.Single((await services.GetRequiredService<ICompanyRepository>().GetAllAsync()).Value);
+        var sender = services.GetRequiredService<ISender>();
+        Assert.False((await sender.Send(new SetSelectedCompanyCommand(company.Id.ToString()))).IsError);
+        (await vendor.PostAsync($"/api/invoices/receive/{company.CloudId}",
+            new StringContent(FatturaXmlTests.Xml(FatturaXmlTests.Fee("7/B"))))).EnsureSuccessStatusCode();
+
+        Assert.Equal(1, (await sender.Send(new ImportPurchaseInvoicesCommand(company.Id.ToString(), "FatturaLorrenix"))).Value);
+
+        var summary = Assert.Single((await sender.Send(new GetPurchaseInvoicesQuery(company.Id.ToString(), null, null, null))).Value);
+        var invoice = (await sender.Send(new GetPurchaseInvoiceDetailQuery(summary.Id))).Value;
+        Assert.Equal("Mario Rossi", invoice.SupplierName);
+        Assert.Equal(["Seduta osteopatica", "Kinesio tape"], invoice.Lines.Select(l => l.Description));
+        Assert.Equal(170.00m, invoice.TaxableAmount);
+        var supplier = Assert.Single((await sender.Send(new GetAllCustomersQuery())).Value);
+        Assert.Equal("IT01234567890", supplier.BillingInfo!.VatNumber);
     }
 }

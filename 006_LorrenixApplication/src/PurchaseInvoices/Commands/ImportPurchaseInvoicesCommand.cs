@@ -113,7 +113,8 @@ internal sealed class ImportPurchaseInvoicesCommandHandler
     /// </summary>
     private async Task<ErrorOr<CustomerId?>> SaveSupplierAsync(PartySnapshot party, CancellationToken ct)
     {
-        var vat = party.VatId is { Length: > 0 } vatId ? VatNumber.Create(party.CountryCode, vatId) : (ErrorOr<VatNumber>?)null;
+        // The importers give the VAT id with its country, e.g. "IT01234567890".
+        var vat = party.VatId is { Length: > 2 } vatId ? VatNumber.Create(vatId[..2], vatId[2..]) : (ErrorOr<VatNumber>?)null;
         var fiscalCode = party.FiscalCode is { Length: > 0 } cf ? FiscalCode.Create(cf) : (ErrorOr<FiscalCode>?)null;
 
         ErrorOr<Customer>? found = null;
