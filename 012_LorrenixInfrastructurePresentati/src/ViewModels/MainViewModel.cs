@@ -387,8 +387,9 @@ public partial class MainViewModel : ViewModelBase, IDisposable
         }
 
         // Assigning an item that differs from the current one runs OnSelectedCompanyChanged. That
-        // persists the selection, syncs the licence, may log the operator out and recreates the
-        // page, even on a preserveSelection refresh where the id is unchanged.
+        // persists the selection, syncs the licence and recreates the page, even on a
+        // preserveSelection refresh where the id is unchanged. The operator is logged out only when
+        // another company was selected before, not on a new main window's first load.
         SelectedCompany = preferred;
 
         // Only a full load replaces the page with a fresh dashboard. A post-sync refresh leaves
@@ -438,30 +439,30 @@ public partial class MainViewModel : ViewModelBase, IDisposable
         }
     }
 
-    partial void OnSelectedCompanyChanged(CompanySelectorItemViewModel? value)
+    partial void OnSelectedCompanyChanged(CompanySelectorItemViewModel? oldValue, CompanySelectorItemViewModel newValue)
     {
         // A null selection is ignored, so clearing the selector triggers no persistence, licence
         // sync or logout.
-        if (value is null)
+        if (newValue is null)
             return;
 
         // Fire and forget: property change callbacks are synchronous, so the async switch runs
         // unobserved.
-        _ = HandleSelectedCompanyChangedAsync(value);
+        _ = HandleSelectedCompanyChangedAsync(newValue, oldValue is not null && oldValue.Id != newValue.Id);
     }
 
-    private async Task HandleSelectedCompanyChangedAsync(CompanySelectorItemViewModel value)
+    private async Task HandleSelectedCompanyChangedAsync(CompanySelectorItemViewModel value, bool companySwitched)
     {
         // The order matters. The selection is persisted first, then the licence is synced, the
-        // operator is logged out, credits are refreshed, module flags are re-raised and, last, the
-        // page is rebuilt with the new company's modules.
+        // operator is logged out on a switch from another company, credits are refreshed, module
+        // flags are re-raised and, last, the page is rebuilt with the new company's modules.
         await _sender.Send(new SetSelectedCompanyCommand(value.Id));
 
         // Refresh the license for the newly selected company. If the operators module
         // is active, also force a logout: switching company changes the data context,
         // and a stale operator session belonging to the previous company must not carry over.
         await _licenseService.SyncAsync();
-        if (_modules.IsEnabled(LorrenixModule.Operators))
+        if (companySwitched && _modules.IsEnabled(LorrenixModule.Operators))
             await _sender.Send(new LogoutOperatorCommand());
 
         await RefreshCreditsAsync();

@@ -1,7 +1,15 @@
 using System.Security.Cryptography;
 using System.Text.Json;
 using Lorrenix.Application.Agent;
+using Lorrenix.Application.Companies.Commands.SetSelectedCompany;
 using Lorrenix.Application.Help;
+using Lorrenix.Application.Modules;
+using Lorrenix.Application.Operators;
+using Lorrenix.Application.Operators.Commands.ActivateOperatorsModule;
+using Lorrenix.Application.Operators.Commands.LoginOperator;
+using Lorrenix.Domain.Companies;
+using Lorrenix.Domain.Modules;
+using Lorrenix.Domain.Operators;
 using Lorrenix.Infrastructure.Help;
 using Lorrenix.Infrastructure.Presentation.ViewModels;
 using Lorrenix.Infrastructure.Presentation.ViewModels.License;
@@ -13,6 +21,7 @@ using Lorrenix.Services;
 using Lorrenix.Tests.StandIn;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
+using Synaptrix;
 
 namespace Lorrenix.Tests.Startup;
 
@@ -168,4 +177,50 @@ public sealed class StartupTests : IDisposable
             App.PlatformExtraServices = null;
         }
     }
+
+    /// <summary>On the UI thread, as App runs the main view model.</summary>
+    [Fact]
+    public Task ThePinSignedOperator_StaysAfterTheMainWindowsFirstCompanyLoad_AndASwitchOfCompanyLogsOut() => Views.ViewsTestApp.Run(async () =>
+    {
+        var session = await SignedInSessionAsync();
+        App.PlatformExtraServices = sc => sc.AddSingleton<ILlmGeneratorService>(_ => new LlamaHelpGeneratorService(
+            LlmModelCatalog.SuggestForAvailableRam(), _configHome, NullLogger<LlamaHelpGeneratorService>.Instance));
+        try
+        {
+            await using var services = (ServiceProvider)App.BuildPostLoginServices(session, new MachineIdProvider());
+            var sender = services.GetRequiredService<ISender>();
+            CompanyId first = CompanyId.New(), second = CompanyId.New();
+            services.GetRequiredService<IModuleRegistry>().SetLicensedModules(Enum.GetNames<LorrenixModule>());
+            // Collaboratori switched on in both companies; the first one is selected at the PIN login.
+            foreach (var company in new[] { second, first })
+            {
+                await services.GetRequiredService<ICompanyRepository>().SaveAsync(Company.Create(company));
+                Assert.False((await sender.Send(new SetSelectedCompanyCommand(company.ToString()))).IsError);
+                Assert.False((await sender.Send(new ActivateOperatorsModuleCommand("4821"))).IsError);
+            }
+            Assert.False((await sender.Send(new LoginOperatorCommand(OperatorId.Admin.Value, "4821"))).IsError);
+            var current = services.GetRequiredService<ICurrentOperatorContext>();
+
+            // As App.OpenMainWindow after the PIN login: a new main view model loads the companies.
+            var main = services.GetRequiredService<MainViewModel>();
+            var selectionHandled = false;
+            main.PropertyChanged += (_, e) => selectionHandled |= e.PropertyName == nameof(MainViewModel.IsOperatorsModuleEnabled);
+            await UiWait.Until(() => selectionHandled);
+            Assert.Equal("Amministratore", current.Current?.Name);
+
+            // A refresh of the list after a sync keeps the same company, and the operator with it.
+            selectionHandled = false;
+            await main.RefreshAfterSyncAsync();
+            await UiWait.Until(() => selectionHandled);
+            Assert.Equal("Amministratore", current.Current?.Name);
+
+            main.SelectedCompany = main.AvailableCompanies.Single(c => c.Id == second.ToString());
+            await UiWait.Until(() => current.Current is null);
+        }
+        finally
+        {
+            App.PlatformExtraServices = null;
+        }
+        return true;
+    });
 }
