@@ -18,32 +18,8 @@ internal sealed class DiscardPurchaseInvoiceCommandHandler
         _repository = repository;
     }
 
-    public async ValueTask<ErrorOr<PurchaseInvoiceSummaryDto>> Handle(
+    public ValueTask<ErrorOr<PurchaseInvoiceSummaryDto>> Handle(
         DiscardPurchaseInvoiceCommand request,
-        CancellationToken cancellationToken)
-    {
-        if (!Ulid.TryParse(request.PurchaseInvoiceId, out var ulid))
-            return Error.Validation(
-                "PurchaseInvoice.Id",
-                "L'identificatore fattura non è un ULID valido.");
-
-        ErrorOr<PurchaseInvoice> fetched = await _repository.GetByIdAsync(
-            new PurchaseInvoiceId(ulid),
-            cancellationToken);
-
-        if (fetched.IsError)
-            return fetched.Errors;
-
-        PurchaseInvoice invoice = fetched.Value;
-
-        ErrorOr<Updated> transition = invoice.Discard();
-        if (transition.IsError)
-            return transition.Errors;
-
-        ErrorOr<Updated> updated = await _repository.UpdateAsync(invoice, cancellationToken);
-        if (updated.IsError)
-            return updated.Errors;
-
-        return PurchaseInvoiceMapper.ToSummary(invoice);
-    }
+        CancellationToken cancellationToken) =>
+        PurchaseInvoiceTransition.ApplyAsync(_repository, request.PurchaseInvoiceId, invoice => invoice.Discard(), cancellationToken);
 }

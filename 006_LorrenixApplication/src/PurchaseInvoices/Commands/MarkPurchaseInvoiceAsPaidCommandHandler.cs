@@ -18,35 +18,8 @@ internal sealed class MarkPurchaseInvoiceAsPaidCommandHandler
         _repository = repository;
     }
 
-    public async ValueTask<ErrorOr<PurchaseInvoiceSummaryDto>> Handle(
+    public ValueTask<ErrorOr<PurchaseInvoiceSummaryDto>> Handle(
         MarkPurchaseInvoiceAsPaidCommand request,
-        CancellationToken cancellationToken)
-    {
-        if (!Ulid.TryParse(request.PurchaseInvoiceId, out var ulid))
-            return Error.Validation(
-                "PurchaseInvoice.Id",
-                "L'identificatore fattura non è un ULID valido.");
-
-        ErrorOr<PurchaseInvoice> fetched = await _repository.GetByIdAsync(
-            new PurchaseInvoiceId(ulid),
-            cancellationToken);
-
-        if (fetched.IsError)
-            return fetched.Errors;
-
-        PurchaseInvoice invoice = fetched.Value;
-
-        // The domain rule runs before UpdateAsync, so a rejected transition leaves storage
-        // unchanged.
-        ErrorOr<Updated> transition = invoice.MarkAsPaid();
-        if (transition.IsError)
-            return transition.Errors;
-
-        ErrorOr<Updated> updated = await _repository.UpdateAsync(invoice, cancellationToken);
-        if (updated.IsError)
-            return updated.Errors;
-
-        // The summary is built from the in-memory invoice, not from a fresh read.
-        return PurchaseInvoiceMapper.ToSummary(invoice);
-    }
+        CancellationToken cancellationToken) =>
+        PurchaseInvoiceTransition.ApplyAsync(_repository, request.PurchaseInvoiceId, invoice => invoice.MarkAsPaid(), cancellationToken);
 }
