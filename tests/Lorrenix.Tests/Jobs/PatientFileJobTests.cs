@@ -1,5 +1,6 @@
 using Avalonia.Platform.Storage;
 using Lifter.Avalonia;
+using Lorrenix.Application.Customers.Commands;
 using Lorrenix.Application.Operators.Commands.ActivateOperatorsModule;
 using Lorrenix.Application.Operators.Commands.LoginOperator;
 using Lorrenix.Application.Modules;
@@ -32,10 +33,9 @@ public sealed class PatientFileJobTests : IDisposable
 
     public void Dispose() => _host.Dispose();
 
-    [Fact]
-    public async Task A_new_patient_with_clinical_consent_gets_a_file_whose_sections_are_saved_and_exported()
+    /// <summary>The admin signed in, Privacy and patient files on, one mandatory clinical consent item.</summary>
+    private static async Task<ISender> SetUpAsync(IServiceProvider sp)
     {
-        await using var sp = await _host.OpenAsync();
         var sender = sp.GetRequiredService<ISender>();
         Assert.False((await sender.Send(new ActivateOperatorsModuleCommand("4821"))).IsError);
         Assert.False((await sender.Send(new LoginOperatorCommand(OperatorId.Admin.Value, "4821"))).IsError);
@@ -45,6 +45,14 @@ public sealed class PatientFileJobTests : IDisposable
         var consent = new ConsentDefinitionTabViewModel(sender) { NewCategory = ConsentTreatmentCategory.ClinicalFile, NewIsMandatory = true };
         consent.ApplyDefaultTextCommand.Execute(null);
         await consent.AddItemCommand.ExecuteAsync(null);
+        return sender;
+    }
+
+    [Fact]
+    public async Task A_new_patient_with_clinical_consent_gets_a_file_whose_sections_are_saved_and_exported()
+    {
+        await using var sp = await _host.OpenAsync();
+        var sender = await SetUpAsync(sp);
 
         var saved = new List<string>();
         var picker = Substitute.For<IStorageProvider>();
@@ -95,5 +103,34 @@ public sealed class PatientFileJobTests : IDisposable
         Assert.Equal(2, saved.Count);
         Assert.All(saved, path => Assert.StartsWith("%PDF", File.ReadAllText(path)[..4]));
         Assert.Contains("Anna Verdi", PdfText.Of(File.ReadAllBytes(saved[0])));
+    }
+
+    [Fact]
+    public async Task Consent_collected_in_the_patients_detail_uses_the_pages_credits_and_picker_and_opens_the_file_gate()
+    {
+        await using var sp = await _host.OpenAsync();
+        var sender = await SetUpAsync(sp);
+        await sender.Send(new CreatePersonCustomerCommand("Anna", "Verdi"));
+        var credits = Substitute.For<ISignatureCreditsProvider>();
+        credits.GetCreditsAsync(default).ReturnsForAnyArgs(5);
+        var picker = Substitute.For<IStorageProvider>();
+        picker.OpenFilePickerAsync(default!).ReturnsForAnyArgs(Array.Empty<IStorageFile>());
+        var storage = Substitute.For<IStorageProviderAccessor>();
+        storage.GetStorageProvider().Returns(picker);
+        var screen = new PatientFilesViewModel(sender, storage, new AvaloniaDialogService(), new MunicipalityLookupService(), null, credits);
+        await Until(() => !screen.IsLoading);
+        screen.SelectedPatientEntry = Assert.Single(screen.Customers);
+        await Until(() => screen.PatientDetail is not null && screen.ConsentStatusLabel is not null);
+
+        screen.PatientDetail!.StartCollectConsentCommand.Execute(null);
+        var form = screen.PatientDetail.ConsentForm!;
+        await Until(() => !form.IsLoading);
+        Assert.True(form.HasCredits);
+        form.Items[0].IsGranted = true;
+        await form.UploadScannedDocumentCommand.ExecuteAsync(null);
+        await picker.ReceivedWithAnyArgs().OpenFilePickerAsync(default!);
+        await form.SaveCommand.ExecuteAsync(null);
+
+        await Until(() => screen.HasClinicalConsent && screen.CanOpenFile);
     }
 }

@@ -449,7 +449,9 @@ public partial class PatientFilesViewModel : ViewModelBase
             var result = await _sender.Send(new GetCustomerByIdQuery(customer.Id));
             if (result.IsError) return;
 
-            var vm = new CustomerDetailViewModel(_sender, _dialog, _municipalityLookup);
+            var vm = new CustomerDetailViewModel(_sender, _dialog, _municipalityLookup, cloudCompanyId: _cloudCompanyId, creditsProvider: _creditsProvider, storageAccessor: _storageAccessor, pdfGenerator: _pdfGenerator);
+            // Closing the detail's consent form, after a consent is recorded there, rereads the page's gate.
+            vm.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(CustomerDetailViewModel.IsCollectingConsent) && !vm.IsCollectingConsent) _ = LoadConsentStatusAsync(customer); };
             vm.LoadFrom(result.Value);
             PatientDetail = vm;
         }
