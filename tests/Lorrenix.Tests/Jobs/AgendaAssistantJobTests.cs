@@ -99,7 +99,7 @@ public sealed class AgendaAssistantJobTests : IDisposable
     }
 
     [Fact]
-    public async Task An_appointment_with_two_providers_shows_once_in_its_day()
+    public async Task An_appointment_with_two_providers_shows_once_in_its_day_and_in_the_assistants_search()
     {
         var (sender, main) = await OpenAsync(LorrenixModule.Appointments);
         List<Guid> providers = [await Ok(sender.Send(new CreateAppointmentResourceCommand("Dott. Rossi", ResourceType.ServiceProvider))),
@@ -110,6 +110,8 @@ public sealed class AgendaAssistantJobTests : IDisposable
         var planner = await PlannerAsync(main);
 
         Assert.Single(planner.Days.SelectMany(d => d.Appointments), a => a.Subject.DisplayName == "Mario Bianchi");
+        var answer = await new AgentToolDispatcher(sender, () => _companyId.ToString()).ExecuteAsync("search_appointments", new Dictionary<string, string>(), default);
+        Assert.StartsWith("Trovati 1 ", answer);
     }
 
     [Fact]

@@ -144,9 +144,11 @@ public sealed class AgentToolDispatcher
             return $"Errore nella ricerca: {result.Errors[0].Description}";
 
         // The planner returns the whole week across all lanes, so results are narrowed to the
-        // requested day, compared in this machine's local time.
+        // requested day, compared in this machine's local time. An appointment sits in the lane of
+        // each resource it uses, so it is taken once.
         var appointments = result.Value.Lanes
             .SelectMany(l => l.Appointments)
+            .DistinctBy(a => a.Id)
             .Where(a => DateOnly.FromDateTime(a.Start.LocalDateTime) == date)
             .ToList();
 
