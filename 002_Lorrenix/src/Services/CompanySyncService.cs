@@ -33,9 +33,14 @@ public sealed class CompanySyncService : ICompanySyncService
         }
 
         var localResult = await _repository.GetAllAsync(ct);
-        // If the local read fails the list is empty, so every cloud company goes down the create
-        // path.
-        var localList = localResult.IsError ? new List<Company>() : localResult.Value.ToList();
+        // If the local read fails the sync stops and the local register is left untouched.
+        if (localResult.IsError)
+        {
+            Log.Warning("CompanySyncService: impossibile leggere le aziende locali: {Errors}",
+                string.Join(", ", localResult.Errors.Select(e => e.Description)));
+            return;
+        }
+        var localList = localResult.Value.ToList();
 
         foreach (var cloud in cloudCompanies)
         {
