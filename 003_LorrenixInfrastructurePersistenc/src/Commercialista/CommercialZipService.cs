@@ -103,6 +103,7 @@ internal sealed class CommercialZipService : ICommercialZipService
             }
 
             // Ciclo passivo (acquisti)
+            var usedPassiveNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var pi in passiveInvoices)
             {
                 // Usa il numero documento fornitore
@@ -110,6 +111,9 @@ internal sealed class CommercialZipService : ICommercialZipService
                 // The supplier number is external data, hence sanitised before being used as a
                 // file name.
                 var entryName  = $"ciclo-passivo/{safeRef}_{pi.IssueDate:yyyyMMdd}.xml";
+                var suffix     = 2;
+                while (!usedPassiveNames.Add(entryName))
+                    entryName = $"ciclo-passivo/{safeRef}_{pi.IssueDate:yyyyMMdd}_{suffix++}.xml";
                 var entry      = archive.CreateEntry(entryName, CompressionLevel.Optimal);
                 await using var stream = entry.Open();
                 await using var writer = new StreamWriter(stream);
