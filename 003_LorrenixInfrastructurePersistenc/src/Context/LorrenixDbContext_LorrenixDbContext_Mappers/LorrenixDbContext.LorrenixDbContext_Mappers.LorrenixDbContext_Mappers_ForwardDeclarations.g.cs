@@ -221,11 +221,13 @@ public class System_UlidMapper
 {
     public void SerializeFields(global::System.Ulid entity, ref global::BLite.Bson.BsonSpanWriter writer)
 {
+writer.WriteString("value", entity.ToString());
 }
 
     public int Serialize(global::System.Ulid entity, global::BLite.Bson.BsonSpanWriter writer)
     {
         var sizePos = writer.BeginDocument();
+        writer.WriteString("value", entity.ToString());
         
         writer.EndDocument(sizePos);
         return writer.Position;
@@ -233,6 +235,7 @@ public class System_UlidMapper
 
     public global::System.Ulid Deserialize(ref global::BLite.Bson.BsonSpanReader reader)
     {
+        global::System.Ulid? value_raw = default;
         
 
         var _bsonSize = reader.ReadDocumentSize();
@@ -245,11 +248,12 @@ public class System_UlidMapper
             var _elem = reader.ReadElementHeader();
             switch (_elem)
             {
+                case "value": value_raw = _bsonType != global::BLite.Bson.BsonType.Null ? global::System.Ulid.Parse(reader.ReadString()) : default(global::System.Ulid?); break;
                 default: reader.SkipValue(_bsonType); break;
             }
         }
 
-        var result = new global::System.Ulid();
+        var result = value_raw.GetValueOrDefault();
         return result;
     }
 
