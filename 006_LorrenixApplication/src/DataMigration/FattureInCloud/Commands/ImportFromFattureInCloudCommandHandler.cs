@@ -1,3 +1,4 @@
+using System.Globalization;
 using ErrorOr;
 using Synaptrix;
 using Lorrenix.Application.DataMigration.FattureInCloud;
@@ -644,7 +645,7 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
     {
         if (string.IsNullOrWhiteSpace(cap)) return "00000";
         // Handle numeric strings like "94100.00" → "94100"
-        if (decimal.TryParse(cap, out var numeric))
+        if (decimal.TryParse(cap, NumberStyles.Number, CultureInfo.InvariantCulture, out var numeric))
             return ((int)numeric).ToString("D5");
         return cap.Trim().PadLeft(5, '0');
     }
