@@ -46,9 +46,9 @@ public sealed class AuditPipelineBehavior<TRequest, TResponse>
             AuditTarget? target = auditable.ResolveTarget(response);
             if (target is { } t)
             {
-                // Best-effort: la registrazione non deve mai propagare eccezioni né bloccare
-                // la pipeline. RecordAsync gestisce già internamente i propri errori (log + swallow).
-                _audit.RecordAsync(
+                // Best-effort: la registrazione non deve mai propagare eccezioni alla
+                // pipeline. RecordAsync gestisce già internamente i propri errori (log + swallow).
+                await _audit.RecordAsync(
                     auditable.Action,
                     t.CustomerId,
                     t.CustomerDisplayName,
