@@ -123,4 +123,20 @@ public class StsSubmissionTests(StandInServer standIn) : IAsyncLifetime
         Assert.Null(failed.ProtocolloSts);
         Assert.Contains("401", failed.FailureReason);
     }
+
+    [Fact]
+    public async Task Two_invoices_with_the_same_number_are_both_marked_sent()
+    {
+        await _sp.GetRequiredService<ITesseraSanitariaSettingsStore>().SaveAsync(new TesseraSanitariaSettingsDto(true, "studio", "segreta", "1234", null));
+        var queue = _sp.GetRequiredService<IStsSubmissionQueue>();
+        Assert.True(await queue.EnqueueIfEligibleAsync(await SavedInvoice("1", null, "RSSMRA80A01H501U")));
+        Assert.True(await queue.EnqueueIfEligibleAsync(await SavedInvoice("1", null, "VRDNNA85C41H501Q")));
+        foreach (var submission in await queue.GetAllAsync())
+            Assert.False((await Sender().Send(new SetStsSubmissionStatusCommand(submission.Id, StsSubmissionStatus.ReadyToSend))).IsError);
+
+        var result = await Sender().Send(new SendStsSubmissionsCommand());
+
+        Assert.Equal(2, result.Value.Sent);
+        Assert.All(await queue.GetAllAsync(), s => Assert.Equal(StsSubmissionStatus.Sent, s.Status));
+    }
 }

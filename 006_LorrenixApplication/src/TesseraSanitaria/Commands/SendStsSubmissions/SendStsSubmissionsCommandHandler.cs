@@ -77,7 +77,7 @@ internal sealed class SendStsSubmissionsCommandHandler
 
         // Load invoices and build DTOs
         var spese = new List<SpesaSanitariaDto>(candidates.Count);
-        var invoiceMap = new Dictionary<string, string>(); // NumDocumento -> submission.id
+        var invoiceMap = new Dictionary<string, string>(); // submission.id -> NumDocumento
 
         // An unparsable invoice id or a failed invoice lookup skips the submission. It never
         // reaches the service and ends up in FailedSubmissionIds.
@@ -94,7 +94,7 @@ internal sealed class SendStsSubmissionsCommandHandler
             spese.Add(dto);
             // This map only collects the submission ids that produced a DTO. Those ids decide what
             // is marked Sent.
-            invoiceMap[dto.IdSpesa.NumDocumento] = sub.Id;
+            invoiceMap[sub.Id] = dto.IdSpesa.NumDocumento;
         }
 
         if (spese.Count == 0)
@@ -120,7 +120,7 @@ internal sealed class SendStsSubmissionsCommandHandler
 
         var protocollo = invioResult.Value.Protocollo;
         // Every sent submission gets the same protocollo from this single send.
-        var sentIds = new HashSet<string>(invoiceMap.Values);
+        var sentIds = new HashSet<string>(invoiceMap.Keys);
         foreach (var sub in candidates)
         {
             if (!sentIds.Contains(sub.Id)) continue;
