@@ -65,23 +65,25 @@ internal sealed class ConsentFormsListMessageHandler : INetworkMessageHandler
         var definition = await _definitions.GetOrCreateAsync(context.CancellationToken);
         var allRecords = await _records.GetByCustomerAsync(customerId, context.CancellationToken);
 
-        // Item UUID → most recent granted date
-        var grantedDates = new Dictionary<Guid, DateTimeOffset>(definition.Items.Count);
-        // For each item, the latest CollectedAt among records that grant it wins. Grants collected
+        // Item UUID → most recent decision (date and whether it granted)
+        var latestDecisions = new Dictionary<Guid, (DateTimeOffset At, bool Granted)>(definition.Items.Count);
+        // For each item, the decision with the latest CollectedAt wins. Grants collected
         // at T1 < T2 keep T2, whatever the record order.
         foreach (var record in allRecords)
         {
             foreach (var decision in record.Decisions)
             {
-                // Denials are only skipped and never remove an earlier grant. An item granted in
-                // one record and refused in a later one still reports as signed.
-                if (!decision.Granted)
-                    continue;
+                // A refusal collected later than a grant withdraws it. An item granted in
+                // one record and refused in a later one reports as unsigned.
                 var itemGuid = decision.ItemId.Value;
-                if (!grantedDates.TryGetValue(itemGuid, out var existing) || record.CollectedAt > existing)
-                    grantedDates[itemGuid] = record.CollectedAt;
+                if (!latestDecisions.TryGetValue(itemGuid, out var existing) || record.CollectedAt > existing.At)
+                    latestDecisions[itemGuid] = (record.CollectedAt, decision.Granted);
             }
         }
+        // Item UUID → most recent granted date
+        var grantedDates = latestDecisions
+            .Where(p => p.Value.Granted)
+            .ToDictionary(p => p.Key, p => p.Value.At);
 
         var response = new ConsentFormsListResponse
         {
