@@ -11,6 +11,7 @@ internal sealed class RemoteApiHost : IRemoteApiHost
     private readonly ISyncServer                _server;
     private readonly LorrenixRemoteNodeConfigProvider _config;
     private readonly IRemoteAccessSettingsStore _settingsStore;
+    private bool                                _configHandlerAttached;
 
     public bool IsRunning => _server.ListeningEndpoint is not null;
 
@@ -44,6 +45,8 @@ internal sealed class RemoteApiHost : IRemoteApiHost
         await _server.Start();
 
         // When _config changes (e.g. port change), restart the server.
+        if (_configHandlerAttached) return;
+        _configHandlerAttached = true;
         _config.ConfigurationChanged += async (_, _) =>
         {
             if (IsRunning)
