@@ -138,9 +138,8 @@ internal sealed class FolderPurchaseInvoiceImporter : IPurchaseInvoiceImporter
         var body = invoice.FatturaElettronicaBody[0];
         var supplier = MapSupplier(invoice.FatturaElettronicaHeader.CedentePrestatore);
         var document = body.DatiGenerali.DatiGeneraliDocumento;
-        // VAT rate and nature come from the first summary entry and are applied to every line;
-        // with no summary they fall back to 0 and null. A missing quantity defaults to 1, and only
-        // the first discount percentage is kept.
+        // VAT rate and nature come from each line's own data. A missing quantity defaults to 1,
+        // and only the first discount percentage is kept.
         var lines = body.DatiBeniServizi.DettaglioLinee
             .Select(line => new PurchaseInvoiceLineDto(
                 (int)line.NumeroLinea,
@@ -149,8 +148,8 @@ internal sealed class FolderPurchaseInvoiceImporter : IPurchaseInvoiceImporter
                 line.UnitaMisura,
                 line.PrezzoUnitario,
                 document.Divisa,
-                body.DatiBeniServizi.DatiRiepilogo.FirstOrDefault()?.AliquotaIva ?? 0m,
-                body.DatiBeniServizi.DatiRiepilogo.FirstOrDefault()?.Natura?.ToString(),
+                line.AliquotaIva,
+                line.Natura?.ToString(),
                 line.ScontoMaggiorazione.FirstOrDefault()?.Percentuale))
             .ToList();
 

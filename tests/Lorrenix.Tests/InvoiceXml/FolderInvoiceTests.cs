@@ -61,6 +61,7 @@ public sealed class FolderInvoiceTests : IDisposable
         Assert.Equal("IT01234567890", invoice.Supplier.VatId);
         Assert.Equal(new[] { "Seduta osteopatica", "Kinesio tape" }, invoice.Lines.Select(l => l.Description));
         Assert.Equal(170.00m, invoice.Lines.Sum(l => l.Quantity * l.UnitPrice));
+        Assert.Equal(new[] { 0m, 22m }, invoice.Lines.Select(l => l.VatRate));
         Assert.Equal("Folder", invoice.ImportSource);
     }
 
