@@ -180,7 +180,7 @@ public sealed class PartySnapshot : ValueObject
             countryCode.Trim().ToUpperInvariant(),
             vatId?.Trim(),
             fiscalCode?.Trim().ToUpperInvariant(),
-            companyName?.Trim(),
+            string.IsNullOrWhiteSpace(companyName) ? null : companyName.Trim(),
             firstName?.Trim(),
             lastName?.Trim(),
             taxRegime,
