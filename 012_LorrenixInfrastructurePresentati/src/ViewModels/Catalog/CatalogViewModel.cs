@@ -159,6 +159,7 @@ public partial class CatalogViewModel : ViewModelBase
     private async Task LoadProductsAsync(Guid categoryId, CancellationToken ct = default)
     {
         var result = await _sender.Send(new GetProductsByCategoryQuery(categoryId), ct);
+        if (SelectedCategory?.Id != categoryId) return;
         Products.Clear();
         // A failed product query leaves the list empty and sets no error message.
         if (result.IsError) return;
