@@ -324,11 +324,11 @@ public partial class CompanyViewModel : ViewModelBase
                 NullIfEmpty(SiAdminReference),
                 SiDefaultStamp,
                 SiDefaultWithholdingType?.Value,
-                decimal.TryParse(SiDefaultWithholdingRate, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var s) ? (decimal?)s : null,
+                decimal.TryParse(SiDefaultWithholdingRate?.Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var s) ? (decimal?)s : null,
                 NullIfEmpty(SiDefaultWithholdingPayReason),
                 NullIfEmpty(SiDefaultRivalsaTipoCassa),
-                decimal.TryParse(SiDefaultRivalsaRate, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var rr) ? (decimal?)rr : null,
-                decimal.TryParse(SiDefaultRivalsaVatRate, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var rv) ? (decimal?)rv : null,
+                decimal.TryParse(SiDefaultRivalsaRate?.Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var rr) ? (decimal?)rr : null,
+                decimal.TryParse(SiDefaultRivalsaVatRate?.Replace(',', '.'), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var rv) ? (decimal?)rv : null,
                 SiDefaultRivalsaSubjectToWt), ct);
 
             if (result.IsError)
