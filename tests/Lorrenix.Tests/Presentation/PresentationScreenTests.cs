@@ -112,6 +112,32 @@ public sealed class PresentationScreenTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task An_address_edit_the_store_refuses_keeps_the_address()
+    {
+        var screen = CustomersScreen();
+        await Until(() => !screen.IsLoading);
+        screen.NewCustomerCommand.Execute(null);
+        var form = screen.CreateForm!;
+        (form.FirstName, form.LastName) = ("Anna", "Verdi");
+        await form.SaveCommand.ExecuteAsync(null);
+        await Until(() => screen.CustomerDetail is not null);
+        var detail = screen.CustomerDetail!;
+        detail.StartAddAddressCommand.Execute(null);
+        (detail.AddAddressForm!.Street, detail.AddAddressForm.City, detail.AddAddressForm.PostalCode) = ("Via Po", "Roma", "00198");
+        await detail.AddAddressForm.SaveCommand.ExecuteAsync(null);
+        await Until(() => detail.Addresses.Count == 1);
+
+        detail.Addresses[0].EditCommand.Execute(null);
+        var edit = detail.AddAddressForm!;
+        (edit.Street, edit.Country) = ("Via Tevere", "");
+        await edit.SaveCommand.ExecuteAsync(null);
+
+        Assert.Equal("Il paese non può essere vuoto.", edit.ErrorMessage);
+        var stored = (await _sender.Send(new GetCustomerByIdQuery(detail.Id))).Value;
+        Assert.Equal("Via Po", Assert.Single(stored.Addresses).Street);
+    }
+
+    [Fact]
     public async Task An_invoice_draft_gets_a_line_shows_its_totals_and_is_marked_ready()
     {
         var supplier = await _sender.Send(new SaveSupplierInfoCommand(

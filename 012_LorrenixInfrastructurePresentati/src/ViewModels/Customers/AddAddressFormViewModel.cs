@@ -166,23 +166,35 @@ public partial class AddAddressFormViewModel : ViewModelBase
                 }
             }
 
-            // Values are trimmed only here, so the fields keep what the user typed.
-            var addRes = await _sender.Send(
-                new AddAddressCommand(
-                    _customerId,
-                    AddressType.Value,
-                    Street.Trim(),
-                    StreetNumber.Trim(),
-                    City.Trim(),
-                    Province.Trim(),
-                    PostalCode.Trim(),
-                    Country.Trim()),
-                ct);
-
-            if (addRes.IsError)
+            try
             {
-                ErrorMessage = addRes.FirstError.Description;
-                return;
+                // Values are trimmed only here, so the fields keep what the user typed.
+                var addRes = await _sender.Send(
+                    new AddAddressCommand(
+                        _customerId,
+                        AddressType.Value,
+                        Street.Trim(),
+                        StreetNumber.Trim(),
+                        City.Trim(),
+                        Province.Trim(),
+                        PostalCode.Trim(),
+                        Country.Trim()),
+                    ct);
+
+                if (addRes.IsError)
+                {
+                    if (_originalDto is not null)
+                    {
+                        await RestoreOriginalAsync();
+                    }
+                    ErrorMessage = addRes.FirstError.Description;
+                    return;
+                }
+            }
+            catch (OperationCanceledException) when (_originalDto is not null)
+            {
+                await RestoreOriginalAsync();
+                throw;
             }
 
             // Awaited inside the try, so IsSaving stays true until the callback finishes. It runs
@@ -195,5 +207,20 @@ public partial class AddAddressFormViewModel : ViewModelBase
             // exceptions.
             IsSaving = false;
         }
+    }
+
+    private async Task RestoreOriginalAsync()
+    {
+        await _sender.Send(
+            new AddAddressCommand(
+                _customerId,
+                _originalDto!.Type,
+                _originalDto.Street,
+                _originalDto.StreetNumber,
+                _originalDto.City,
+                _originalDto.Province,
+                _originalDto.PostalCode,
+                _originalDto.Country),
+            CancellationToken.None);
     }
 }
