@@ -83,6 +83,7 @@ public partial class AddContactFormViewModel : ViewModelBase
         }
 
         IsSaving = true;
+        var restoreOriginal = false;
         try
         {
             if (_originalDto is not null)
@@ -96,6 +97,7 @@ public partial class AddContactFormViewModel : ViewModelBase
                     ErrorMessage = removeRes.FirstError.Description;
                     return;
                 }
+                restoreOriginal = true;
             }
 
             var addRes = await _sender.Send(
@@ -107,10 +109,19 @@ public partial class AddContactFormViewModel : ViewModelBase
                 return;
             }
 
+            restoreOriginal = false;
             await _onSaved();
         }
         finally
         {
+            // The removed original is put back when the replacement was not added.
+            if (restoreOriginal && _originalDto is not null)
+            {
+                await _sender.Send(
+                    new AddContactCommand(_customerId, _originalDto.Type, _originalDto.Value, _originalDto.IsPrimary),
+                    CancellationToken.None);
+            }
+
             // Cleared on every exit path, including error returns and cancellation.
             IsSaving = false;
         }
