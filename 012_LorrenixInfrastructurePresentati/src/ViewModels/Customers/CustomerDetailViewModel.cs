@@ -91,6 +91,9 @@ public partial class CustomerDetailViewModel : ViewModelBase
     // costruire il CollectConsentForm (Cognome/Nome/CF/Indirizzo precompilati).
     private CustomerDto? _lastDto;
 
+    // Incremented on each consent status load; only the latest load writes its results.
+    private int _consentLoadVersion;
+
     public bool GenderIsMale => Gender == "M";
     public bool GenderIsFemale => Gender == "F";
 
@@ -491,6 +494,7 @@ public partial class CustomerDetailViewModel : ViewModelBase
     {
         // Resetting first means that an early return, a failed query or an exception leaves the
         // status at "no consent", never the previous customer's values.
+        var version = ++_consentLoadVersion;
         HasClinicalConsent = false;
         LastConsentAt = null;
         ConsentStatusLabel = IsPerson
@@ -503,6 +507,7 @@ public partial class CustomerDetailViewModel : ViewModelBase
         try
         {
             var history = await _sender.Send(new GetConsentHistoryQuery(Id), ct);
+            if (version != _consentLoadVersion) return;
             if (history.IsError)
             {
                 ConsentStatusLabel = "Stato consenso non disponibile.";
@@ -513,6 +518,7 @@ public partial class CustomerDetailViewModel : ViewModelBase
             // modifica dell'informativa corrente: se l'informativa è più
             // recente, il paziente va ricontattato (consenso "vecchio").
             var currentDef = await _sender.Send(new GetConsentDefinitionQuery(), ct);
+            if (version != _consentLoadVersion) return;
             // If the consent definition can't be read, the version date stays null and no consent
             // can be marked stale.
             var informativaVersionDate = currentDef.IsError ? (DateTimeOffset?)null : currentDef.Value.LastUpdatedAt;
@@ -551,6 +557,7 @@ public partial class CustomerDetailViewModel : ViewModelBase
         {
             // Any exception from either query ends up as label text. HasClinicalConsent stays
             // false from the reset above.
+            if (version != _consentLoadVersion) return;
             ConsentStatusLabel = $"Errore lettura consenso: {ex.Message}";
         }
     }
@@ -615,6 +622,7 @@ public partial class CustomerDetailViewModel : ViewModelBase
             // Clearing the cache makes the past tab work from this customer's list, not one loaded
             // earlier. Setting the tab to 0 never triggers the lazy past load.
             _allAppointments = null;
+            PastAppointments = [];
             SelectedAppointmentTab = 0;
             _ = LoadEagerAppointmentsAsync(CancellationToken.None);
         }
