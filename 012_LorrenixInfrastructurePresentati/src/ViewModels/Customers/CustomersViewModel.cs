@@ -214,6 +214,7 @@ public partial class CustomersViewModel : ViewModelBase
     {
         ErrorMessage = null;
         var result = await _sender.Send(new GetCustomerByIdQuery(id), ct);
+        if (SelectedCustomer?.Id != id) return;
         if (result.IsError) { ErrorMessage = result.FirstError.Description; return; }
 
         // A fresh detail view model is built for each load and receives every optional dependency
