@@ -131,4 +131,21 @@ public sealed class InvoiceDraftTests(StandInServer standIn) : IAsyncLifetime
             CultureInfo.CurrentCulture = previousCulture;
         }
     }
+
+    [Fact]
+    public async Task A_rivalsa_rate_typed_with_a_decimal_comma_is_saved_as_that_rate()
+    {
+        var created = (await _sender.Send(new CreateInvoiceCommand(_companyId, null!, "Invoice", null!,
+            DateOnly.FromDateTime(DateTime.Today)))).Value;
+        Assert.False((await _sender.Send(new AddInvoiceLineCommand(created.Id, 1, "Seduta", 1m, 100m, 22m, null))).IsError);
+        var detail = await OpenInvoiceAsync(created.Id);
+
+        detail.StartEditRivalsaCommand.Execute(null);
+        detail.EditApplyRivalsa = true;
+        detail.EditRivalsaRate = "4,5";
+        await detail.SaveRivalsaCommand.ExecuteAsync(null);
+
+        Assert.Null(detail.RivalsaError);
+        Assert.Equal(4.5m, (await _sender.Send(new GetInvoiceByIdQuery(created.Id))).Value.Rivalsa!.Rate);
+    }
 }

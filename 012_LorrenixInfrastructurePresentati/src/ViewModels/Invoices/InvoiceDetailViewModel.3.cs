@@ -308,10 +308,10 @@ public partial class InvoiceDetailViewModel : ViewModelBase
             if (EditWithholdingType is null)
             { BolloRitenutaError = "Selezionare il tipo di ritenuta."; return; }
 
-            // Only invariant-culture input is parsed here, which matches the "F2" invariant text
-            // written by StartEditBolloRitenuta. For example, a rate of 20 is shown as "20.00" and
-            // reads back as 20.
-            if (!decimal.TryParse(EditWithholdingRate, System.Globalization.NumberStyles.Any,
+            // A decimal comma is read as a point, and the "F2" invariant text written by
+            // StartEditBolloRitenuta reads back unchanged. For example, "20,5" and "20.50" both
+            // read as 20.5.
+            if (!decimal.TryParse(EditWithholdingRate?.Replace(',', '.'), System.Globalization.NumberStyles.Any,
                     System.Globalization.CultureInfo.InvariantCulture, out var rate))
             { BolloRitenutaError = "Aliquota ritenuta non valida."; return; }
 
@@ -385,7 +385,7 @@ public partial class InvoiceDetailViewModel : ViewModelBase
             if (EditRivalsaTipoCassa is null)
             { RivalsaError = "Selezionare il tipo cassa previdenziale."; return; }
 
-            if (!decimal.TryParse(EditRivalsaRate, System.Globalization.NumberStyles.Any,
+            if (!decimal.TryParse(EditRivalsaRate?.Replace(',', '.'), System.Globalization.NumberStyles.Any,
                     System.Globalization.CultureInfo.InvariantCulture, out var rate))
             { RivalsaError = "Aliquota rivalsa non valida."; return; }
 
@@ -419,9 +419,10 @@ public partial class InvoiceDetailViewModel : ViewModelBase
     {
         FromNetPayableError = null;
 
-        // Input is parsed with the invariant culture first, so "1000.00" is read with a point
-        // decimal in any locale. The current culture is tried only if that fails.
-        if (!decimal.TryParse(EditTargetNetPayable, System.Globalization.NumberStyles.Any,
+        // Input is parsed with the invariant culture first, without thousands separators, so
+        // "1000.00" is read with a point decimal in any locale. The current culture is tried only
+        // if that fails, so "1000,50" reads as the Italian culture expects.
+        if (!decimal.TryParse(EditTargetNetPayable, System.Globalization.NumberStyles.Any & ~System.Globalization.NumberStyles.AllowThousands,
                 System.Globalization.CultureInfo.InvariantCulture, out var targetNet)
             && !decimal.TryParse(EditTargetNetPayable, System.Globalization.NumberStyles.Any,
                 System.Globalization.CultureInfo.CurrentCulture, out targetNet))
