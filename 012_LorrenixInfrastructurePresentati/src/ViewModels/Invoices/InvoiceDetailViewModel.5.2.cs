@@ -568,7 +568,7 @@ public partial class InvoiceDetailViewModel(
 
             // The advance credit is recomputed on every successful save, not only
             // advance-affecting ones.
-            await RecomputeAdvanceCreditFromDetailAsync().ConfigureAwait(false);
+            await RecomputeAdvanceCreditFromDetailAsync();
         }
         catch (OperationCanceledException)
         {
