@@ -24,6 +24,7 @@ public partial class InvoicesViewModel : ViewModelBase
     private readonly IFatturaPreviewService _previewService;
     private readonly string _companyId;
     private readonly IModuleRegistry _modules;
+    private int _loadVersion;
 
     public IReadOnlyList<InvoiceMonthViewModel> Months { get; }
 
@@ -185,11 +186,14 @@ public partial class InvoicesViewModel : ViewModelBase
     [RelayCommand]
     private async Task LoadByYearAsync(CancellationToken ct)
     {
+        var version = ++_loadVersion;
         IsLoading = true;
         ErrorMessage = null;
         try
         {
             var result = await _sender.Send(new GetInvoicesByYearQuery(_companyId, SelectedYear), ct);
+            // A newer load has started; its results take precedence.
+            if (version != _loadVersion) return;
             // On error the months are not repopulated and keep their previous contents.
             if (result.IsError) { ErrorMessage = result.FirstError.Description; return; }
 
@@ -212,8 +216,8 @@ public partial class InvoicesViewModel : ViewModelBase
         }
         finally
         {
-            // Runs on error, cancellation or exception, so the loading indicator never stays on.
-            IsLoading = false;
+            // Runs on error, cancellation or exception; the latest load turns the indicator off.
+            if (version == _loadVersion) IsLoading = false;
         }
     }
 
