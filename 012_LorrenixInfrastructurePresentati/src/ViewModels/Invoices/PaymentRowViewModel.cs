@@ -121,7 +121,7 @@ public partial class PaymentRowViewModel : ViewModelBase
             PaymentDetails: IncassoDetails,
             CashRegister: IncassoCashRegister), ct);
 
-        if (addResult.IsError) { IncassoError = addResult.FirstError.Description; return; }
+        if (addResult.IsError) { await RestoreOriginalAsync(); IncassoError = addResult.FirstError.Description; await _onChanged(); return; }
 
         IsIncassing = false;
         await _onChanged();
@@ -180,7 +180,7 @@ public partial class PaymentRowViewModel : ViewModelBase
 
         var addResult = await _sender.Send(new AddInvoicePaymentCommand(
             _invoiceId, EditSelectedMethod.Code, amount, dueDate, EditIban, EditBankName), ct);
-        if (addResult.IsError) { EditError = addResult.FirstError.Description; return; }
+        if (addResult.IsError) { await RestoreOriginalAsync(); EditError = addResult.FirstError.Description; await _onChanged(); return; }
 
         IsEditing = false;
         await _onChanged();
@@ -193,6 +193,21 @@ public partial class PaymentRowViewModel : ViewModelBase
         // A failed removal is silently ignored and the list is not refreshed.
         if (result.IsError) return;
         await _onChanged();
+    }
+
+    // Re-adds this instalment with its original values after a failed replacement.
+    private async Task RestoreOriginalAsync()
+    {
+        await _sender.Send(new AddInvoicePaymentCommand(
+            _invoiceId,
+            Method,
+            decimal.Parse(AmountDisplay.Split(' ')[0], NumberStyles.Number, CultureInfo.CurrentCulture),
+            DueDateDisplay == "—" ? null : DateOnly.ParseExact(DueDateDisplay, "dd/MM/yyyy"),
+            Iban,
+            BankName,
+            PaidDate: PaidDateDisplay is null ? null : DateOnly.ParseExact(PaidDateDisplay, "dd/MM/yyyy"),
+            PaymentDetails: PaymentDetails,
+            CashRegister: CashRegister), CancellationToken.None);
     }
 
     // ── Static helpers ────────────────────────────────────────────────────────
