@@ -21,8 +21,14 @@ public partial class MaintenanceViewModel : ViewModelBase
     private readonly IInvoiceCreditsProvider? _invoiceCredits;
     private readonly ISignatureCreditsProvider? _signatureCredits;
 
-    [ObservableProperty] private bool _isExporting;
-    [ObservableProperty] private bool _isImporting;
+    [ObservableProperty]
+    [NotifyCanExecuteChangedFor(nameof(ExportBackupCommand))]
+    [NotifyCanExecuteChangedFor(nameof(ImportBackupCommand))]
+    private bool _isExporting;
+    [ObservableProperty]
+    [NotifyCanExecuteChangedFor(nameof(ExportBackupCommand))]
+    [NotifyCanExecuteChangedFor(nameof(ImportBackupCommand))]
+    private bool _isImporting;
     [ObservableProperty] private string? _statusMessage;
     [ObservableProperty] private bool _isStatusError;
     [ObservableProperty] private bool _requiresRestart;
