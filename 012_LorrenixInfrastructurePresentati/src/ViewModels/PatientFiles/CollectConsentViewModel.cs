@@ -480,11 +480,10 @@ public partial class CollectConsentViewModel : ViewModelBase
     [RelayCommand]
     private void CloseAfterSign()
     {
-        // The completed callback fires once the flow reaches Completed or once a consent was
-        // recorded in this session, even if the signature step did not finish. Otherwise it counts
-        // as cancelled.
-        if (FlowState == CollectConsentFlowState.Completed || _recordedConsent is not null)
-            _onCompleted?.Invoke(_recordedConsent!);
+        // The completed callback fires once a consent was recorded in this session, even if the
+        // signature step did not finish. Otherwise it counts as cancelled.
+        if (_recordedConsent is not null)
+            _onCompleted?.Invoke(_recordedConsent);
         else
             _onCancelled?.Invoke();
     }
