@@ -37,6 +37,9 @@ public partial class PatientFilesViewModel : ViewModelBase
     /// knownHasCredits.
     /// </summary>
     private bool? _cachedHasCredits;
+    private int _filesLoadVersion;
+    private int _consentLoadVersion;
+    private int _detailLoadVersion;
 
     // ── Customer list ────────────────────────────────────────────────────────
     public ObservableCollection<CustomerDto> Customers { get; } = new();
@@ -256,6 +259,7 @@ public partial class PatientFilesViewModel : ViewModelBase
     {
         // These resets run synchronously before the first await, even for a null customer. Any
         // caller that wants to keep an open detail has to restore it afterwards.
+        var version = ++_filesLoadVersion;
         PatientFiles.Clear();
         SelectedFile = null;
         CurrentDetail = null;
@@ -265,6 +269,7 @@ public partial class PatientFilesViewModel : ViewModelBase
         try
         {
             var result = await _sender.Send(new ListPatientFilesForCustomerQuery(customer.Id));
+            if (version != _filesLoadVersion) return;
             if (result.IsError) { ErrorMessage = result.FirstError.Description; return; }
 
             foreach (var f in result.Value)
@@ -284,6 +289,7 @@ public partial class PatientFilesViewModel : ViewModelBase
     {
         // The gate is closed while the history loads. The query error and exception paths leave it
         // closed.
+        var version = ++_consentLoadVersion;
         HasClinicalConsent = false;
         ConsentCollectedAt = null;
         ConsentStatusLabel = null;
@@ -295,6 +301,7 @@ public partial class PatientFilesViewModel : ViewModelBase
         try
         {
             var result = await _sender.Send(new GetConsentHistoryQuery(customer.Id));
+            if (version != _consentLoadVersion) return;
             if (result.IsError)
             {
                 ConsentStatusLabel = "Stato consenso non disponibile";
@@ -320,6 +327,7 @@ public partial class PatientFilesViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
+            if (version != _consentLoadVersion) return;
             ConsentStatusLabel = $"Errore lettura consenso: {ex.Message}";
         }
     }
@@ -441,12 +449,14 @@ public partial class PatientFilesViewModel : ViewModelBase
     {
         // Cleared first so the previous patient's form is not shown while loading. Any failure
         // leaves it null.
+        var version = ++_detailLoadVersion;
         PatientDetail = null;
         if (customer is null) return;
 
         try
         {
             var result = await _sender.Send(new GetCustomerByIdQuery(customer.Id));
+            if (version != _detailLoadVersion) return;
             if (result.IsError) return;
 
             var vm = new CustomerDetailViewModel(_sender, _dialog, _municipalityLookup, cloudCompanyId: _cloudCompanyId, creditsProvider: _creditsProvider, storageAccessor: _storageAccessor, pdfGenerator: _pdfGenerator);
