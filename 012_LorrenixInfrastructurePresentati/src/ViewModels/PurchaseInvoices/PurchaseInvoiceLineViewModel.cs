@@ -28,10 +28,10 @@ public sealed class PurchaseInvoiceLineViewModel
         UnitOfMeasure = dto.UnitOfMeasure ?? string.Empty;
         // With this culture, 1234.5 becomes "1.234,50".
         UnitPrice = dto.UnitPrice.ToString("N2", It);
-        VatRate = $"{dto.VatRate:G}%";
+        VatRate = $"{dto.VatRate.ToString("G", It)}%";
         VatNature = dto.VatNature ?? string.Empty;
         // A zero discount leaves the cell blank instead of showing "0%".
-        DiscountPercent = dto.DiscountPercent == 0m ? string.Empty : $"{dto.DiscountPercent:G}%";
-        LineTotal = $"{dto.LineTotal:N2} {dto.Currency}";
+        DiscountPercent = dto.DiscountPercent == 0m ? string.Empty : $"{dto.DiscountPercent.ToString("G", It)}%";
+        LineTotal = $"{dto.LineTotal.ToString("N2", It)} {dto.Currency}";
     }
 }
