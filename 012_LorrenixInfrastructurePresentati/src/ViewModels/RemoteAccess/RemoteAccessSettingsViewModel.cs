@@ -49,6 +49,9 @@ public partial class RemoteAccessSettingsViewModel : ViewModelBase
     private ObservableCollection<RemoteClientRowViewModel> _clients = [];
 
     [ObservableProperty]
+    [NotifyCanExecuteChangedFor(nameof(ToggleEnabledCommand))]
+    [NotifyCanExecuteChangedFor(nameof(RevokeClientCommand))]
+    [NotifyCanExecuteChangedFor(nameof(DeleteClientCommand))]
     private bool _isBusy;
 
     [ObservableProperty]
