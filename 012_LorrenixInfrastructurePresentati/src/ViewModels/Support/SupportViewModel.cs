@@ -19,6 +19,7 @@ public sealed partial class SupportViewModel : ViewModelBase
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(HasMultiplePages))]
     [NotifyPropertyChangedFor(nameof(CanGoPrevious))]
+    [NotifyPropertyChangedFor(nameof(CanGoNext))]
     private int _currentPage = 1;
 
     [ObservableProperty]
