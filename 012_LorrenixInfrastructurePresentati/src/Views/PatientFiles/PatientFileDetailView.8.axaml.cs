@@ -10,6 +10,6 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 /// <summary>
 /// Detail view for creating/editing an anagraphic entry.
 /// </summary>
-public class PatientFileDetailView : UserControl
+public partial class PatientFileDetailView : UserControl
 {
 }
