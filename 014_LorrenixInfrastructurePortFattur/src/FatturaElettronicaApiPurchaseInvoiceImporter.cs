@@ -117,11 +117,6 @@ internal sealed class FatturaElettronicaApiPurchaseInvoiceImporter(
 
         PartySnapshot? supplier = MapSupplier(invoice.FatturaElettronicaHeader.CedentePrestatore);
 
-        // Every line gets the rate and nature of the first summary entry, so mixed-rate invoices
-        // are flattened to one rate. With no summary the rate is 0 and the nature is null.
-        decimal vatRate = body.DatiBeniServizi.DatiRiepilogo.FirstOrDefault()?.AliquotaIva ?? 0m;
-        string? vatNature = body.DatiBeniServizi.DatiRiepilogo.FirstOrDefault()?.Natura?.ToString();
-
         List<PurchaseInvoiceLineDto> lines = body.DatiBeniServizi.DettaglioLinee
             .Select(line => new PurchaseInvoiceLineDto(
                 LineNumber: line.NumeroLinea,
@@ -130,8 +125,8 @@ internal sealed class FatturaElettronicaApiPurchaseInvoiceImporter(
                 UnitOfMeasure: line.UnitaMisura,
                 UnitPrice: line.PrezzoUnitario,
                 Currency: document.Divisa,
-                VatRate: vatRate,
-                VatNature: vatNature,
+                VatRate: line.AliquotaIva,
+                VatNature: line.Natura?.ToString(),
                 DiscountPercent: line.ScontoMaggiorazione.FirstOrDefault()?.Percentuale))
             .ToList();
 

@@ -74,6 +74,7 @@ public class FatturaElettronicaApiChannelTests(StandInServer standIn)
         Assert.Equal("77/IN", invoice.SupplierDocumentNumber);
         Assert.Equal("FatturaElettronicaApi", invoice.ImportSource);
         Assert.Equal(2, invoice.Lines.Count);
+        Assert.Equal(new[] { 0m, 22m }, invoice.Lines.Select(l => l.VatRate));
         Assert.Contains("<Numero>77/IN</Numero>", invoice.XmlContent);
     }
 
