@@ -559,13 +559,13 @@ internal sealed class ImportFromFattureInCloudCommandHandler(
         var rivalsa = (Lorrenix.Domain.Invoices.ValueObjects.Rivalsa?)null;
         if (dto.RivalsaInps > 0)
         {
-            var rivalsaImporto = Lorrenix.Domain.Invoices.ValueObjects.Money.Create(dto.Imponibile, "EUR");
-            if (!rivalsaImporto.IsError)
+            var rivalsaImponibile = Lorrenix.Domain.Invoices.ValueObjects.Money.Create(dto.Imponibile, "EUR");
+            if (!rivalsaImponibile.IsError)
             {
                 var rivalsaResult = Lorrenix.Domain.Invoices.ValueObjects.Rivalsa.Create(
                     tipoCassa:           rivalsaTipoCassa,
                     rate:                rivalsaRate,
-                    taxableBase:         rivalsaImporto.Value,
+                    taxableBase:         rivalsaImponibile.Value,
                     vatRate:             rivalsaVatRate,
                     subjectToWithholding: rivalsaSubjectToWithholding);
                 if (!rivalsaResult.IsError) rivalsa = rivalsaResult.Value;
