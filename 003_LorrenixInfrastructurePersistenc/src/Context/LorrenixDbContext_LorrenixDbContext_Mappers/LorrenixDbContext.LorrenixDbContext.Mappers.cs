@@ -582,8 +582,6 @@ public class Lorrenix_Domain_PatientFiles_PatientClinicalProfileIdMapper
 
     public void SerializeFields(Lorrenix.Domain.PatientFiles.PatientClinicalProfileId entity, ref BsonSpanWriter writer)
     {
-        // This local copy is not used; the nested writer below reads entity.Value directly.
-        var _child_value = entity.Value;
         // The Ulid is stored as an embedded sub-document under "value", not as a Guid, so its
         // layout is whatever System_UlidMapper writes, and both sides must use that mapper.
         var _bsonSizeValue = writer.BeginDocument("value");
@@ -596,7 +594,6 @@ public class Lorrenix_Domain_PatientFiles_PatientClinicalProfileIdMapper
     public int Serialize(Lorrenix.Domain.PatientFiles.PatientClinicalProfileId entity, BsonSpanWriter writer)
     {
         var sizePos = writer.BeginDocument();
-        var _child_value = entity.Value;
         var _bsonSizeValue = writer.BeginDocument("value");
         var _mapper_child_Value = new System_UlidMapper();
         _mapper_child_Value.SerializeFields(entity.Value, ref writer);
