@@ -1,7 +1,0 @@
-using Avalonia.Controls;
-
-namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
-
-public partial class CollectConsentView : UserControl
-{
-}
