@@ -6,7 +6,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 
 dotnet build stubs/Servers/Servers.csproj -nologo -v q
-dotnet build 001_LorrenixDesktop/Lorrenix.Desktop.csproj -nologo -v q
+dotnet build Lorrenix.Desktop/Lorrenix.Desktop.csproj -nologo -v q
 
 # The program keeps its data under the user's config folder (.NET gives an empty path, i.e. the
 # current folder, when that folder does not exist yet).
@@ -36,4 +36,4 @@ export LORRENIX_FES_BASE_URL="$BASE/fes"
 export LORRENIX_MODEL_BASE_URL="$BASE/models"
 
 echo "Stand-in servers on $BASE"
-dotnet run --no-build --project 001_LorrenixDesktop/Lorrenix.Desktop.csproj -- "$@"
+dotnet run --no-build --project Lorrenix.Desktop/Lorrenix.Desktop.csproj -- "$@"

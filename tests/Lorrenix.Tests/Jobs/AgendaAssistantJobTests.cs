@@ -70,7 +70,7 @@ public sealed class AgendaAssistantJobTests : IDisposable
         var session = new TokenSession();
         Assert.True((await new LicenseServerClient(session, new LicenseServerSettings())
             .LoginAsync($"studio.{Guid.NewGuid():N}@example.it", "segreta-1")).Ok);
-        // What Program (001) adds at start: the local model service, here a substitute.
+        // What Program (Lorrenix.Desktop) adds at start: the local model service, here a substitute.
         App.PlatformExtraServices = sc =>
         {
             sc.AddSingleton(Substitute.For<ILlmGeneratorService>());

@@ -162,7 +162,7 @@ public sealed class StartupTests : IDisposable
         List<ServiceDescriptor> registered = [];
         App.PlatformExtraServices = sc =>
         {
-            // What Program (001) adds at start: the local model service behind help and agent chat.
+            // What Program (Lorrenix.Desktop) adds at start: the local model service behind help and agent chat.
             sc.AddSingleton<ILlmGeneratorService>(_ => new LlamaHelpGeneratorService(
                 LlmModelCatalog.SuggestForAvailableRam(), _configHome, NullLogger<LlamaHelpGeneratorService>.Instance));
             sc.AddSingleton<IAgentChatService>(sp => (IAgentChatService)sp.GetRequiredService<ILlmGeneratorService>());
