@@ -85,7 +85,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments
 
                 SymbolIcon removeIcon = new SymbolIcon();
                 removeButton.Content = removeIcon;
-                removeIcon.Symbol = (Symbol)105;
+                removeIcon.Symbol = Symbol.Delete;
                 removeIcon.FontSize = 12;
                 removeIcon.Bind(TemplatedControl.ForegroundProperty, removeIcon.GetResourceObservable("SystemFillColorCriticalBrush"));
 

@@ -14,12 +14,9 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments;
 /// </summary>
 public partial class ResourceManagementView : UserControl
 {
-    /// <summary>
-    /// Symbol values are given by number and depend on the order of the FluentIcons Symbol enum.
-    /// </summary>
-    private const Symbol EditSymbol = (Symbol)126;
-    private const Symbol ArchiveSymbol = (Symbol)15;
-    private const Symbol RestoreSymbol = (Symbol)449;
+    private const Symbol EditSymbol = Symbol.Edit;
+    private const Symbol ArchiveSymbol = Symbol.Archive;
+    private const Symbol RestoreSymbol = Symbol.ArrowUndo;
 
     /// <summary>
     /// Template of a single row of the resource list.

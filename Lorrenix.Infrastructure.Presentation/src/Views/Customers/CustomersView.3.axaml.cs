@@ -120,14 +120,14 @@ public partial class CustomersView : UserControl
         var actions = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
         content.Children.Add(actions);
 
-        var saveButton = CreateActionButton((Symbol)249, "Salva", "SaveCommand");
+        var saveButton = CreateActionButton(Symbol.Save, "Salva", "SaveCommand");
         // This IsEnabled binding sits alongside the command binding; while IsSaving is true the
         // button stays disabled whatever the command reports.
         saveButton.Bind(InputElement.IsEnabledProperty, new Binding("!IsSaving"));
         saveButton.Classes.Add("accent");
         actions.Children.Add(saveButton);
 
-        actions.Children.Add(CreateActionButton((Symbol)112, "Annulla", "CancelCommand"));
+        actions.Children.Add(CreateActionButton(Symbol.Dismiss, "Annulla", "CancelCommand"));
 
         return card;
     }

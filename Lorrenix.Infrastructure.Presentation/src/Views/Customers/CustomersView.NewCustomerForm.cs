@@ -17,14 +17,14 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Customers;
 public partial class CustomersView : UserControl
 {
     /// <summary>
-    /// Icon constants are cast from raw Symbol values; each is used only through CreateIcon, so
-    /// changing one changes just that glyph.
+    /// Each icon constant is used only through CreateIcon, so changing one changes just that
+    /// glyph.
     /// </summary>
-    private const Symbol IndividualIcon = (Symbol)215;
-    private const Symbol CompanyIcon = (Symbol)48;
-    private const Symbol ErrorIcon = (Symbol)425;
-    private const Symbol SaveIcon = (Symbol)249;
-    private const Symbol CancelIcon = (Symbol)112;
+    private const Symbol IndividualIcon = Symbol.Person;
+    private const Symbol CompanyIcon = Symbol.Building;
+    private const Symbol ErrorIcon = Symbol.ErrorCircle;
+    private const Symbol SaveIcon = Symbol.Save;
+    private const Symbol CancelIcon = Symbol.Dismiss;
 
     /// <summary>
     /// Builds the whole new-client form in code. Every binding path names a view model property or

@@ -84,7 +84,7 @@ public partial class PatientFileDetailView : UserControl
     private Control CreateHeader()
     {
         var titleRow = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };
-        titleRow.Children.Add(new SymbolIcon { Symbol = (Symbol)215, FontSize = 20 });
+        titleRow.Children.Add(new SymbolIcon { Symbol = Symbol.Person, FontSize = 20 });
 
         var title = new TextBlock
         {
@@ -112,17 +112,17 @@ public partial class PatientFileDetailView : UserControl
         info.Children.Add(titleRow);
         info.Children.Add(updatedAt);
 
-        var exportButton = CreateActionButton((Symbol)496, "Esporta PDF", "ExportClinicalProfileCommand");
+        var exportButton = CreateActionButton(Symbol.DocumentPdf, "Esporta PDF", "ExportClinicalProfileCommand");
         // Export and access log are both disabled while IsExporting is true, so neither can start
         // during an export. Reload and Save are not gated here.
         exportButton.Bind(IsEnabledProperty, new Binding("!IsExporting"));
 
-        var accessLogButton = CreateActionButton((Symbol)1268, "Log accessi", "ExportAuditLogCommand");
+        var accessLogButton = CreateActionButton(Symbol.ShieldCheckmark, "Log accessi", "ExportAuditLogCommand");
         accessLogButton.Bind(IsEnabledProperty, new Binding("!IsExporting"));
 
-        var reloadButton = CreateActionButton((Symbol)447, "Ricarica", "ReloadCommand");
+        var reloadButton = CreateActionButton(Symbol.ArrowSync, "Ricarica", "ReloadCommand");
 
-        var saveButton = CreateActionButton((Symbol)249, "Salva", "SaveCommand");
+        var saveButton = CreateActionButton(Symbol.Save, "Salva", "SaveCommand");
         saveButton.Classes.Add("accent");
 
         var actions = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8 };

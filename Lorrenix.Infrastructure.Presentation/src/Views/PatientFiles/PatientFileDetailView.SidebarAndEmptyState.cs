@@ -53,7 +53,7 @@ public partial class PatientFileDetailView : UserControl
 
         var completedIcon = new SymbolIcon
         {
-            Symbol = (Symbol)81,
+            Symbol = Symbol.Checkmark,
             FontSize = 14,
             VerticalAlignment = VerticalAlignment.Center,
             Margin = new Thickness(6, 0, 0, 0)

@@ -47,7 +47,7 @@ public partial class PrivacyHubView : UserControl
                     {
                         // This icon is chosen by its numeric value in the Symbol enum, so it
                         // depends on that enum's numbering.
-                        Symbol = (Symbol)1268,
+                        Symbol = Symbol.ShieldCheckmark,
                         FontSize = 20,
                         VerticalAlignment = VerticalAlignment.Center
                     },
