@@ -14,9 +14,9 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments
 {
     public partial class ResourceManagementView : UserControl
     {
-        private partial class XamlClosure_8
+        private partial class AvailabilitySlotTemplates
         {
-            public static object Build_5(IServiceProvider param)
+            public static object BuildAvailabilitySlot(IServiceProvider param)
             {
                 Border border = new Border();
                 // Resource observables keep the brushes in step with theme changes instead of
@@ -92,7 +92,7 @@ namespace Lorrenix.Infrastructure.Presentation.Views.Appointments
                 return border;
             }
 
-            public static object Build_6(IServiceProvider param)
+            public static object BuildMessageText(IServiceProvider param)
             {
                 TextBlock messageText = new TextBlock();
                 messageText.Bind(TextBlock.TextProperty, new Binding("Message"));

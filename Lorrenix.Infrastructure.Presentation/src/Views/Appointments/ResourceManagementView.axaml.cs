@@ -16,6 +16,6 @@ public partial class ResourceManagementView : UserControl
         // edit for providers, and the removable availability slots of the provider being edited.
         SpacesList.ItemTemplate = EquipmentList.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildResourceItem());
         ProvidersList.ItemTemplate = ResourceRowTemplate;
-        AvailabilityList.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)XamlClosure_8.Build_5(null!));
+        AvailabilityList.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)AvailabilitySlotTemplates.BuildAvailabilitySlot(null!));
     }
 }

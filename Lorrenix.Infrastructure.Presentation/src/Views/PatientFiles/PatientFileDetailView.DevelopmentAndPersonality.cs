@@ -11,17 +11,17 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles;
 
 public partial class PatientFileDetailView : UserControl
 {
-    private static Control BuildStoriaPersonaleSviluppoEditor() => (Control)XamlClosure_32.Build_43(null!);
+    private static Control BuildStoriaPersonaleSviluppoEditor() => (Control)DevelopmentAndPersonalityEditors.BuildStoriaPersonaleSviluppo(null!);
 
-    private static Control BuildProfiloPersonalitaEditor() => (Control)XamlClosure_32.Build_44(null!);
+    private static Control BuildProfiloPersonalitaEditor() => (Control)DevelopmentAndPersonalityEditors.BuildProfiloPersonalita(null!);
 
-    private partial class XamlClosure_32
+    private partial class DevelopmentAndPersonalityEditors
     {
         /// <summary>
         /// Builds the life-history section: a stack of captions, each followed by a multi-line text
         /// box bound to one property of the data context.
         /// </summary>
-        public static object Build_43(IServiceProvider serviceProvider)
+        public static object BuildStoriaPersonaleSviluppo(IServiceProvider serviceProvider)
         {
             TextBox CreateMultilineTextBox(string path, double height)
             {
@@ -75,10 +75,10 @@ public partial class PatientFileDetailView : UserControl
         }
 
         /// <summary>
-        /// Builds the personality section the same way as Build_43, with its own copy of the
-        /// text-box helper.
+        /// Builds the personality section the same way as BuildStoriaPersonaleSviluppo, with its own
+        /// copy of the text-box helper.
         /// </summary>
-        public static object Build_44(IServiceProvider serviceProvider)
+        public static object BuildProfiloPersonalita(IServiceProvider serviceProvider)
         {
             TextBox CreateMultilineTextBox(string path, double height)
             {
