@@ -18,6 +18,7 @@ public partial class PaymentRowViewModel : ViewModelBase
     private readonly string _invoiceId;
     private readonly int _index;
     private readonly Func<Task> _onChanged;
+    private readonly PaymentInfoDto _dto;
 
     // display readonly
     public string Method { get; }
@@ -60,6 +61,7 @@ public partial class PaymentRowViewModel : ViewModelBase
         _invoiceId = invoiceId;
         _index = index;
         _onChanged = onChanged;
+        _dto = dto;
 
         Method = dto.Method.ToString();
         MethodLabel = ToLabel(dto.Method.ToString());
@@ -201,13 +203,13 @@ public partial class PaymentRowViewModel : ViewModelBase
         await _sender.Send(new AddInvoicePaymentCommand(
             _invoiceId,
             Method,
-            decimal.Parse(AmountDisplay.Split(' ')[0], NumberStyles.Number, CultureInfo.CurrentCulture),
-            DueDateDisplay == "—" ? null : DateOnly.ParseExact(DueDateDisplay, "dd/MM/yyyy"),
-            Iban,
-            BankName,
-            PaidDate: PaidDateDisplay is null ? null : DateOnly.ParseExact(PaidDateDisplay, "dd/MM/yyyy"),
-            PaymentDetails: PaymentDetails,
-            CashRegister: CashRegister), CancellationToken.None);
+            _dto.Amount.Amount,
+            _dto.DueDate,
+            _dto.Iban,
+            _dto.BankName,
+            PaidDate: _dto.PaidDate,
+            PaymentDetails: _dto.PaymentDetails,
+            CashRegister: _dto.CashRegister), CancellationToken.None);
     }
 
     // ── Static helpers ────────────────────────────────────────────────────────
