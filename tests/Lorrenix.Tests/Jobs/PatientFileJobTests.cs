@@ -4,10 +4,12 @@ using Lorrenix.Application.Customers.Commands;
 using Lorrenix.Application.Operators.Commands.ActivateOperatorsModule;
 using Lorrenix.Application.Operators.Commands.LoginOperator;
 using Lorrenix.Application.Modules;
+using Lorrenix.Application.PatientFiles.Commands.ExportPatientFile;
 using Lorrenix.Application.PatientFiles.Pdf;
 using Lorrenix.Domain.Modules;
 using Lorrenix.Domain.Operators;
 using Lorrenix.Domain.PatientFiles;
+using Lorrenix.Domain.PatientFiles.Components;
 using Lorrenix.Domain.Privacy;
 using Lorrenix.Infrastructure.Invoice.Folder;
 using Lorrenix.Infrastructure.Invoice.Xml.Services;
@@ -103,6 +105,26 @@ public sealed class PatientFileJobTests : IDisposable
         Assert.Equal(2, saved.Count);
         Assert.All(saved, path => Assert.StartsWith("%PDF", File.ReadAllText(path)[..4]));
         Assert.Contains("Anna Verdi", PdfText.Of(File.ReadAllBytes(saved[0])));
+        // The file is not exported under another patient.
+        Assert.True((await sender.Send(new ExportPatientFileCommand(Ulid.NewUlid().ToString(), screen.CurrentDetail.Id, "Anna Verdi"))).IsError);
+    }
+
+    [Fact]
+    public void A_section_saved_again_keeps_the_stored_values_its_editor_does_not_show_and_an_unreadable_number_alone_stores_nothing()
+    {
+        var stored = ClinicalComponents.Empty with
+        {
+            StoriaPersonaleSviluppo = new StoriaPersonaleSviluppo(Education: "laurea", GenogramJson: "{}"),
+            LimitazioniFunzionali = new LimitazioniFunzionali([new FunctionalLimitation("vestirsi", 2)]),
+        };
+        var history = new StoriaPersonaleSviluppoEditorViewModel();
+        history.LoadFrom(stored);
+        Assert.Equal("{}", ((StoriaPersonaleSviluppo)history.Build()!).GenogramJson);
+        var limits = new LimitazioniFunzionaliEditorViewModel();
+        limits.LoadFrom(stored);
+        Assert.Equal(stored.LimitazioniFunzionali.Adl, ((LimitazioniFunzionali)limits.Build()!).Adl);
+
+        Assert.Null(new AnamnesiFisiologicaMedicaEditorViewModel { PackYears = "circa dieci" }.Build());
     }
 
     [Fact]

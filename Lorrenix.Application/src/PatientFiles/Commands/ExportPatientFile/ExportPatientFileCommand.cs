@@ -32,8 +32,8 @@ public sealed record ExportPatientFileCommand(
 
     public AuditTarget? ResolveTarget(ErrorOr<byte[]> response)
     {
-        // Only a successful export is audited. A customer id that is not a valid Ulid also yields
-        // no target, even after a successful export.
+        // Only a successful export is audited. The handler refuses a customer id that is not a valid
+        // Ulid or not the file's patient, so a successful export always has this target.
         if (response.IsError) return null;
 
         if (!Ulid.TryParse(PatientCustomerId, out var ulid)) return null;
@@ -74,6 +74,8 @@ internal sealed class ExportPatientFileCommandHandler(
         // generated.
         var result = await repository.GetByIdAsync(profileId, cancellationToken);
         if (result.IsError) return result.Errors;
+        if (!Ulid.TryParse(request.PatientCustomerId, out var customerUlid) || !result.Value.PatientCustomerId.Value.Equals(customerUlid))
+            return Error.NotFound("PatientFiles.NotFound", "Cartella clinica non trovata per il paziente indicato.");
 
         var dto = PatientFileMapper.ToDto(result.Value);
 

@@ -49,7 +49,7 @@ public sealed partial class AnamnesiFisiologicaMedicaEditorViewModel : ClinicalC
         var phy = Trim(PhysicalActivity);
         var sle = Trim(SleepWakeRhythm);
         var ciga = CigarettesPerDay;
-        var pack = Trim(PackYears);
+        decimal? pack = decimal.TryParse(Trim(PackYears), out var pk) ? pk : null;
         var alc = Trim(AlcoholQuantity);
         var drug = Trim(DrugUse);
         var bow = Trim(BowelDiuresisHabits);
@@ -59,7 +59,6 @@ public sealed partial class AnamnesiFisiologicaMedicaEditorViewModel : ClinicalC
             ciga is null && pack is null && alc is null && drug is null && bow is null && gyn is null)
             return null;
 
-        decimal? packVal = decimal.TryParse(Trim(PackYears), out var pk) ? pk : null;
-        return new AnamnesiFisiologicaMedica(per, die, wei, phy, sle, ciga, packVal, alc, drug, bow, gyn);
+        return new AnamnesiFisiologicaMedica(per, die, wei, phy, sle, ciga, pack, alc, drug, bow, gyn);
     }
 }

@@ -66,10 +66,12 @@ public sealed partial class StoriaPersonaleSviluppoEditorViewModel()
     [ObservableProperty] private string? _affectiveLife;
     [ObservableProperty] private string? _familyOfOrigin;
     [ObservableProperty] private string? _currentFamily;
+    private string? _genogramJson;
 
     public override void LoadFrom(ClinicalComponents c)
     {
         StoriaPersonaleSviluppo? v = c.StoriaPersonaleSviluppo;
+        _genogramJson = v?.GenogramJson;
         ChildhoodAdolescence = v?.ChildhoodAdolescence;
         Education = v?.Education;
         Career = v?.Career;
@@ -87,10 +89,9 @@ public sealed partial class StoriaPersonaleSviluppoEditorViewModel()
         var origin = Trim(FamilyOfOrigin);
         var family = Trim(CurrentFamily);
         if (childhood is null && education is null && career is null && affective is null
-            && origin is null && family is null) return null;
-        // The seventh constructor argument is always passed as null, so whatever it held when
-        // loaded is not carried over on save.
-        return new StoriaPersonaleSviluppo(childhood, education, career, affective, origin, family, null);
+            && origin is null && family is null && _genogramJson is null) return null;
+        // The genogram has no field here: the value loaded is carried over on save.
+        return new StoriaPersonaleSviluppo(childhood, education, career, affective, origin, family, _genogramJson);
     }
 }
 

@@ -46,6 +46,7 @@ public sealed partial class LimitazioniFunzionaliEditorViewModel : ClinicalCompo
     [ObservableProperty] private string? _workLimitations;
     [ObservableProperty] private string? _sportLimitations;
     [ObservableProperty] private string? _adlNotes;
+    private IReadOnlyList<FunctionalLimitation> _adl = Array.Empty<FunctionalLimitation>();
 
     public LimitazioniFunzionaliEditorViewModel()
         : base(AnamnesisComponentCode.LimitazioniFunzionali, "Limitazioni funzionali") { }
@@ -54,6 +55,7 @@ public sealed partial class LimitazioniFunzionaliEditorViewModel : ClinicalCompo
     {
         WorkLimitations = c.LimitazioniFunzionali?.WorkLimitations;
         SportLimitations = c.LimitazioniFunzionali?.SportLimitations;
+        _adl = c.LimitazioniFunzionali?.Adl ?? Array.Empty<FunctionalLimitation>();
         // A missing section or a null Adl list both count as zero, which leaves AdlNotes null.
         int n = c.LimitazioniFunzionali?.Adl?.Count ?? 0;
         AdlNotes = n > 0 ? $"{n} attività ADL registrate (editor strutturato M7)." : null;
@@ -65,10 +67,10 @@ public sealed partial class LimitazioniFunzionaliEditorViewModel : ClinicalCompo
         string? w = Trim(WorkLimitations);
         string? s = Trim(SportLimitations);
         // AdlNotes takes no part in this check, so the count text alone never saves the section.
-        if (w is null && s is null) return null;
-        // The ADL list is always saved empty: LoadFrom only reports its count in AdlNotes, and
-        // AdlNotes is never read here, so saving this section drops any stored ADL activities.
-        return new LimitazioniFunzionali(Array.Empty<FunctionalLimitation>(), w, s);
+        if (w is null && s is null && _adl.Count == 0) return null;
+        // The ADL list is not edited here (LoadFrom only reports its count in AdlNotes), so the
+        // activities loaded are saved back unchanged.
+        return new LimitazioniFunzionali(_adl, w, s);
     }
 }
 
