@@ -136,11 +136,13 @@ internal sealed class UpdatePatientFieldMessageHandler : INetworkMessageHandler
         if (!Guid.TryParse(session.OperatorId, out var operatorGuid))
             return (Fail("Operatore non valido."), LiteProtocol.MSG_UPDATE_PATIENT_FIELD_RESP);
 
-        // Only MotivoConsulto is swapped in a copy of the components. Its other four fields are
-        // set to null.
+        // Only MotivoConsulto's description is swapped in a copy of the components. Its other four
+        // fields keep their values.
         var newComponents = profile.Components with
         {
-            MotivoConsulto = new MotivoConsulto(value, null, null, null, null)
+            MotivoConsulto = profile.Components.MotivoConsulto is { } motivo
+                ? motivo with { Description = value }
+                : new MotivoConsulto(value, null, null, null, null)
         };
 
         var changesResult = profile.ApplyChanges(newComponents, new OperatorId(operatorGuid));

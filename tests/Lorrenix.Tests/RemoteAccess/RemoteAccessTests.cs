@@ -7,17 +7,22 @@ using EntglDb.Network.Protocol;
 using ErrorOr;
 using Google.Protobuf;
 using Lorrenix.Application.Appointments.Commands.CreateAppointment;
+using Lorrenix.Application.Customers.Commands;
 using Lorrenix.Application.Operators.Commands.ActivateOperatorsModule;
 using Lorrenix.Application.Modules;
 using Lorrenix.Application.Operators.Commands.LoginOperator;
 using Lorrenix.Application.RemoteAccess;
+using Lorrenix.Application.RemoteAccess.Commands.DisableRemoteAccess;
 using Lorrenix.Application.RemoteAccess.Commands.EnableRemoteAccess;
 using Lorrenix.Application.RemoteAccess.Commands.RegisterRemoteClient;
 using Lorrenix.Application.RemoteAccess.Commands.RevokeRemoteClient;
 using Lorrenix.Application.RemoteAccess.Commands.StartLanPairing;
 using Lorrenix.Application.RemoteAccess.Queries.GetRegisteredClients;
+using Lorrenix.Domain.Customers;
 using Lorrenix.Domain.Modules;
 using Lorrenix.Domain.Operators;
+using Lorrenix.Domain.PatientFiles;
+using Lorrenix.Domain.PatientFiles.Components;
 using Lorrenix.Infrastructure.RemoteAccess;
 using Lorrenix.Infrastructure.RemoteAccess.Proto;
 using Lorrenix.Tests.Persistence;
@@ -94,6 +99,31 @@ public sealed class RemoteAccessTests : IAsyncLifetime
         Assert.Contains("Mario Rossi", week.PlannerJson);
         Assert.DoesNotContain("Mario Rossi", (await phone.SendAsync(LiteMessageType.GetWeeklyPlannerReq,
             new GetWeeklyPlannerRequest { WeekStart = "2025-05-12" }, GetWeeklyPlannerResponse.Parser)).PlannerJson);
+
+        // The anamnesis summary typed on the phone replaces the consult reason's description only.
+        var patient = await Ok(_sender.Send(new CreatePersonCustomerCommand("Anna", "Verdi")));
+        var profiles = _sp.GetRequiredService<IPatientClinicalProfileRepository>();
+        var file = PatientClinicalProfile.Open(PatientClinicalProfileId.New(), new CustomerId(Ulid.Parse(patient.Id)), OperatorId.Admin, ProfessionalProfile.Osteopata).Value;
+        file.ApplyChanges(ClinicalComponents.Empty with { MotivoConsulto = new MotivoConsulto("lombalgia", Duration: "3 mesi") }, OperatorId.Admin);
+        Assert.False((await profiles.AddAsync(file)).IsError);
+        var summary = new UpdatePatientFieldRequest { CustomerId = patient.Id, FieldName = "AnamnesisSummary", Value = "lombalgia acuta" };
+        Assert.True((await phone.SendAsync(LiteMessageType.UpdatePatientFieldReq, summary, UpdatePatientFieldResponse.Parser)).Success);
+        var reason = (await profiles.GetByIdAsync(file.Id)).Value.Components.MotivoConsulto!;
+        Assert.Equal(("lombalgia acuta", "3 mesi"), (reason.Description, reason.Duration));
+    }
+
+    [Fact]
+    public async Task Enabling_on_a_port_in_use_leaves_remote_access_off_and_the_next_enable_starts_the_listener()
+    {
+        await Ok(_sender.Send(new DisableRemoteAccessCommand()));
+        var busy = new TcpListener(IPAddress.Any, _port);
+        busy.Start();
+        await Assert.ThrowsAsync<SocketException>(async () => await _sender.Send(new EnableRemoteAccessCommand()));
+        busy.Stop();
+        Assert.False((await _sp.GetRequiredService<IRemoteAccessSettingsStore>().GetOrCreateAsync()).IsEnabled);
+
+        await Ok(_sender.Send(new EnableRemoteAccessCommand()));
+        Assert.True(_sp.GetRequiredService<IRemoteApiHost>().IsRunning);
     }
 
     [Fact]

@@ -38,12 +38,12 @@ internal sealed class EnableRemoteAccessCommandHandler
         if (doc.IsEnabled)
             return Result.Success;
 
-        // The flag is saved before the listener starts, then saved again after the mapping attempt
-        // to record its outcome.
+        // The flag is saved once the listener has started, so a failed start leaves it off; it is
+        // saved again after the mapping attempt to record its outcome.
+        await host.StartAsync(doc.LocalPort, cancellationToken);
         doc.IsEnabled = true;
         await settings.SaveAsync(doc, cancellationToken);
 
-        await host.StartAsync(doc.LocalPort, cancellationToken);
         var mapping = await natPortManager.RequestMappingAsync(doc.LocalPort, NatLeaseDuration,
             cancellationToken);
 
