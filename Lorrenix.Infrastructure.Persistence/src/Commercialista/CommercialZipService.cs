@@ -3,14 +3,15 @@ using ErrorOr;
 using Lorrenix.Application.Commercialista;
 using Lorrenix.Domain.Invoices;
 using Lorrenix.Domain.PurchaseInvoices;
+using Lorrenix.Infrastructure.Persistence.Companies;
 
 namespace Lorrenix.Infrastructure.Persistence.Commercialista;
 
 /// <summary>
 /// Genera i pacchetti ZIP mensili per il commercialista: fatture attive e passive dell'azienda.
 ///
-/// Struttura dello ZIP:
-///   YYYY-MM.zip
+/// Struttura dello ZIP (una cartella per azienda):
+///   id-azienda/YYYY-MM.zip
 ///     ciclo-attivo/
 ///       numero_yyyyMMdd.xml
 ///     ciclo-passivo/
@@ -26,17 +27,20 @@ internal sealed class CommercialZipService : ICommercialZipService
 
     private readonly IInvoiceRepository _invoiceRepository;
     private readonly IPurchaseInvoiceRepository _purchaseInvoiceRepository;
+    private readonly ICompanyContextManager _manager;
 
     public CommercialZipService(
         IInvoiceRepository invoiceRepository,
-        IPurchaseInvoiceRepository purchaseInvoiceRepository)
+        IPurchaseInvoiceRepository purchaseInvoiceRepository,
+        ICompanyContextManager manager)
     {
         _invoiceRepository = invoiceRepository;
         _purchaseInvoiceRepository = purchaseInvoiceRepository;
+        _manager = manager;
     }
 
     public string GetZipPath(int year, int month)
-        => Path.Combine(BaseFolder, $"{year}-{month:00}.zip");
+        => Path.Combine(BaseFolder, _manager.CurrentCompanyId.Value.ToString(), $"{year}-{month:00}.zip");
 
     public Task<bool> ExistsAsync(int year, int month)
         => Task.FromResult(File.Exists(GetZipPath(year, month)));
@@ -79,10 +83,10 @@ internal sealed class CommercialZipService : ICommercialZipService
                 "Commercialista.NoInvoices",
                 $"Nessuna fattura con XML disponibile per {month:00}/{year}.");
 
-        // The ZIP path depends only on year and month, not on the company, so generating for
-        // another company overwrites the same file.
-        Directory.CreateDirectory(BaseFolder);
+        // The ZIP path depends on the selected company as well as on year and month, so each
+        // company keeps its own archive.
         var zipPath = GetZipPath(year, month);
+        Directory.CreateDirectory(Path.GetDirectoryName(zipPath)!);
 
         // FileMode.Create truncates any existing ZIP; the archive is finalised when the usings
         // close, so the path is returned only after that.

@@ -1,12 +1,15 @@
 using System.IO.Compression;
 using ErrorOr;
+using Lorrenix.Application.Commercialista.Queries.GetMonthlyZipsStatus;
 using Lorrenix.Application.Companies.Commands;
+using Lorrenix.Application.Companies.Commands.SetSelectedCompany;
 using Lorrenix.Application.Customers.Commands;
 using Lorrenix.Application.Invoices.Commands;
 using Lorrenix.Application.Invoices.Services;
 using Lorrenix.Application.Modules;
 using Lorrenix.Application.PurchaseInvoices;
 using Lorrenix.Application.PurchaseInvoices.Commands;
+using Lorrenix.Domain.Companies;
 using Lorrenix.Domain.Customers.ValueObjects;
 using Lorrenix.Domain.Invoices.ValueObjects;
 using Lorrenix.Domain.Modules;
@@ -75,7 +78,7 @@ public sealed class CommercialistaJobTests : IDisposable
         for (var i = 0; i < 2000 && (screen.IsLoading || screen.MonthlyCards.Count < 12); i++) await Task.Delay(10);
         await screen.PreviousYearCommand.ExecuteAsync(null);
         var february = screen.MonthlyCards[1];
-        // The ZIP goes to the user's data folder (~/.local/share/Lorrenix/commercialista): removed even when the test fails.
+        // The ZIP goes to the user's data folder (~/.local/share/Lorrenix/commercialista/<company>): removed even when the test fails.
         try
         {
             await february.GenerateZipCommand.ExecuteAsync(null);
@@ -87,7 +90,13 @@ public sealed class CommercialistaJobTests : IDisposable
                 zip.Entries.Select(e => e.FullName).Order());
             using var reader = new StreamReader(zip.GetEntry($"ciclo-passivo/A_7_{year}0205.xml")!.Open());
             Assert.Equal("<FatturaElettronica/>", reader.ReadToEnd());
+
+            // Another company has generated no package for that month.
+            var second = CompanyId.New();
+            await sp.GetRequiredService<ICompanyRepository>().SaveAsync(Company.Create(second));
+            await Ok(sender.Send(new SetSelectedCompanyCommand(second.ToString())));
+            Assert.False((await Ok(sender.Send(new GetMonthlyZipsStatusQuery(year))))[1].IsGenerated);
         }
-        finally { if (february.ZipPath is { } path) File.Delete(path); }
+        finally { if (february.ZipPath is { } path) Directory.Delete(Path.GetDirectoryName(path)!, true); }
     }
 }
