@@ -191,7 +191,7 @@ internal static class InvoiceToFatturaMapper
             {
                 NumeroLinea = (ushort)line.LineNumber,
                 Descrizione = line.Description.Truncate(1000),
-                Quantita = D(line.Quantity),
+                Quantita = D(line.Quantity, Math.Clamp((int)line.Quantity.Scale, 2, 8)),
                 UnitaMisura = line.UnitOfMeasure?.Truncate(10),
                 PrezzoUnitario = D(line.UnitPrice.Amount),
                 PrezzoTotale = D(line.LineTotal.Amount),

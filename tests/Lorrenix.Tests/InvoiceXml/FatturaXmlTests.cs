@@ -43,6 +43,18 @@ public class FatturaXmlTests
     }
 
     [Fact]
+    public void A_quantity_with_three_decimals_is_written_whole_so_price_times_quantity_is_the_line_total()
+    {
+        var invoice = Fee();
+        invoice.AddLine(InvoiceLine.Create(3, "Crema", 0.333m, Money.Of(30), 22).Value);
+
+        var xml = Xml(invoice);
+
+        Assert.Contains("<Quantita>0.333</Quantita>", xml);
+        Assert.Contains("<PrezzoTotale>9.99</PrezzoTotale>", xml);
+    }
+
+    [Fact]
     public void Missing_required_field_fails_validation_with_a_message()
     {
         var xml = Xml(Fee(withLines: false));
