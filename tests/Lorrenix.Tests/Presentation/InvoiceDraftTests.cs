@@ -148,4 +148,21 @@ public sealed class InvoiceDraftTests(StandInServer standIn) : IAsyncLifetime
         Assert.Null(detail.RivalsaError);
         Assert.Equal(4.5m, (await _sender.Send(new GetInvoiceByIdQuery(created.Id))).Value.Rivalsa!.Rate);
     }
+
+    [Fact]
+    public async Task Editing_the_amount_of_a_bank_slip_instalment_keeps_its_method()
+    {
+        var created = (await _sender.Send(new CreateInvoiceCommand(_companyId, null!, "Invoice", null!,
+            DateOnly.FromDateTime(DateTime.Today)))).Value;
+        Assert.False((await _sender.Send(new AddInvoicePaymentCommand(created.Id, "BankSlip", 100m))).IsError);
+        var row = Assert.Single((await OpenInvoiceAsync(created.Id)).Payments);
+
+        row.StartEditCommand.Execute(null);
+        row.EditAmountText = 120m.ToString(CultureInfo.CurrentCulture);
+        await row.SaveEditCommand.ExecuteAsync(null);
+
+        Assert.Null(row.EditError);
+        var payment = Assert.Single((await _sender.Send(new GetInvoiceByIdQuery(created.Id))).Value.Payments);
+        Assert.Equal(("BankSlip", 120m), (payment.Method.ToString(), payment.Amount.Amount));
+    }
 }

@@ -83,8 +83,7 @@ public partial class PaymentRowViewModel : ViewModelBase
     private void StartIncassa()
     {
         IncassoPaidDateText = DateOnly.FromDateTime(DateTime.Today).ToString("dd/MM/yyyy");
-        // Preselect the instalment's own method. Codes listed in ToLabel but absent from
-        // AllMethods fall back to Cash.
+        // Preselect the instalment's own method. A code absent from AllMethods falls back to Cash.
         IncassoSelectedMethod = AllMethods.FirstOrDefault(m => m.Code == Method) ?? AllMethods[0];
         IncassoDetails = null;
         IncassoCashRegister = null;
@@ -239,7 +238,8 @@ public partial class PaymentRowViewModel : ViewModelBase
     /// </summary>
     public static IReadOnlyList<PaymentMethodOption> AllMethods => [
         new("Cash","Contanti"), new("Cheque","Assegno"), new("BankCheque","Assegno circolare"),
-        new("BankTransfer","Bonifico"), new("PaymentCard","Carta di pagamento"), new("Riba","Ri.Ba."),
+        new("CashAtTreasury","Tesoreria"), new("BankTransfer","Bonifico"), new("PromissoryNote","Vaglia cambiario"),
+        new("BankSlip","Bollettino bancario"), new("PaymentCard","Carta di pagamento"), new("Riba","Ri.Ba."),
         new("DirectDebit","Domiciliazione bancaria"), new("SepaDirectDebit","SEPA Direct Debit"),
         new("SepaDirectDebitCore","SEPA DD Core"), new("SepaDirectDebitB2B","SEPA DD B2B"),
         new("PagoPA","PagoPA")
