@@ -546,6 +546,7 @@ public partial class MainViewModel : ViewModelBase, IDisposable
             BodyChartCustomViewsSettingsViewModel => new BodyChartCustomViewsSettingsViewModel(_sender, _storageProviderAccessor),
             FattureInCloudImportViewModel => new FattureInCloudImportViewModel(_sender, _storageProviderAccessor),
             CommercialViewModel => new CommercialViewModel(_sender, _modules, companyId),
+            MaintenanceViewModel => new MaintenanceViewModel(_backupService, _storageProviderAccessor, _dialog, _sender, SelectedCompany?.CloudId, _creditsProvider, _signatureCreditsProvider),
             TesseraSanitariaSettingsViewModel => new TesseraSanitariaSettingsViewModel(_sender),
             StsSubmissionsViewModel => new StsSubmissionsViewModel(_sender),
             Lorrenix.Infrastructure.Presentation.ViewModels.Agent.AgentChatViewModel =>

@@ -19,6 +19,7 @@ using Lorrenix.Infrastructure.Presentation.ViewModels;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Companies;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Customers;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Invoices;
+using Lorrenix.Infrastructure.Presentation.ViewModels.Maintenance;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Operators;
 using Lorrenix.Licensing;
 using Lorrenix.Tests.Persistence;
@@ -159,5 +160,11 @@ public sealed class JobFaultTests : IDisposable
 
         main.SelectedCompany = main.AvailableCompanies.Single(c => c.Id == second.ToString());
         await Until(() => main.CurrentPage is CustomersViewModel { IsLoading: false, Customers.Count: 0 }, 300);
+
+        // The maintenance page, bound to the company's cloud id, is rebuilt too.
+        main.NavigateToMaintenanceCommand.Execute(null);
+        var maintenance = main.CurrentPage;
+        main.SelectedCompany = main.AvailableCompanies.Single(c => c.Id == first);
+        await Until(() => main.CurrentPage is MaintenanceViewModel && main.CurrentPage != maintenance, 300);
     }
 }
