@@ -77,7 +77,7 @@ public partial class CustomersView : UserControl
         cityGrid.Children.Add(CreateFieldLabel("Città *", 0));
         var cityBox = new AutoCompleteBox
         {
-            FilterMode = AutoCompleteFilterMode.StartsWithOrdinal,
+            FilterMode = AutoCompleteFilterMode.StartsWith,
             ValueMemberBinding = new Binding("DisplayName"),
             MinimumPrefixLength = 2,
             MaxDropDownHeight = 200,

@@ -90,9 +90,9 @@ namespace Lorrenix.Infrastructure.Presentation.Views.PatientFiles
             // Text and SelectedItem are bound separately, so CityText follows whatever is typed
             // even when no municipality is picked and SelectedMunicipality is left unchanged.
             cityBox.Bind(AutoCompleteBox.TextProperty, new Binding("CityText"));
-            // Matching is by ordinal prefix on each entry's Name, so it is case-sensitive, and
-            // typing fewer than 2 characters opens no suggestions.
-            cityBox.FilterMode = AutoCompleteFilterMode.StartsWithOrdinal;
+            // Matching is by prefix on each entry's Name, ignoring case, and typing fewer than 2
+            // characters opens no suggestions.
+            cityBox.FilterMode = AutoCompleteFilterMode.StartsWith;
             cityBox.ValueMemberBinding = new Binding("Name");
             cityBox.MinimumPrefixLength = 2;
             cityBox.MaxDropDownHeight = 180;
