@@ -29,7 +29,7 @@ internal sealed class RecordCustomerConsentCommandHandler(
 
         var customerResult = await customers.GetByIdAsync(new CustomerId(ulid), cancellationToken);
         if (customerResult.IsError) return customerResult.Errors;
-        // Only customers of type PrivatoConPartitaIva pass; every other type is rejected before
+        // Only customers of type Person pass; every other type is rejected before
         // the consent definition is loaded.
         if (customerResult.Value.Type != CustomerType.Person)
             return Error.Validation("Consent.NotPerson",
