@@ -547,6 +547,7 @@ public partial class MainViewModel : ViewModelBase, IDisposable
             FattureInCloudImportViewModel => new FattureInCloudImportViewModel(_sender, _storageProviderAccessor),
             CommercialViewModel => new CommercialViewModel(_sender, _modules, companyId),
             MaintenanceViewModel => new MaintenanceViewModel(_backupService, _storageProviderAccessor, _dialog, _sender, SelectedCompany?.CloudId, _creditsProvider, _signatureCreditsProvider),
+            ResourceManagementViewModel => new ResourceManagementViewModel(_sender),
             TesseraSanitariaSettingsViewModel => new TesseraSanitariaSettingsViewModel(_sender),
             StsSubmissionsViewModel => new StsSubmissionsViewModel(_sender),
             Lorrenix.Infrastructure.Presentation.ViewModels.Agent.AgentChatViewModel =>

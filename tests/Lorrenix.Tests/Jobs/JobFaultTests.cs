@@ -16,6 +16,7 @@ using Lorrenix.Domain.Companies;
 using Lorrenix.Infrastructure.Invoice.Folder;
 using Lorrenix.Infrastructure.Presentation.Services;
 using Lorrenix.Infrastructure.Presentation.ViewModels;
+using Lorrenix.Infrastructure.Presentation.ViewModels.Appointments;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Companies;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Customers;
 using Lorrenix.Infrastructure.Presentation.ViewModels.Invoices;
@@ -161,10 +162,15 @@ public sealed class JobFaultTests : IDisposable
         main.SelectedCompany = main.AvailableCompanies.Single(c => c.Id == second.ToString());
         await Until(() => main.CurrentPage is CustomersViewModel { IsLoading: false, Customers.Count: 0 }, 300);
 
-        // The maintenance page, bound to the company's cloud id, is rebuilt too.
+        // The maintenance page, bound to the company's cloud id, and the resources page, holding the
+        // company's resources, are rebuilt too.
         main.NavigateToMaintenanceCommand.Execute(null);
         var maintenance = main.CurrentPage;
         main.SelectedCompany = main.AvailableCompanies.Single(c => c.Id == first);
         await Until(() => main.CurrentPage is MaintenanceViewModel && main.CurrentPage != maintenance, 300);
+        main.NavigateToAppointmentResourcesCommand.Execute(null);
+        var resources = main.CurrentPage;
+        main.SelectedCompany = main.AvailableCompanies.Single(c => c.Id == second.ToString());
+        await Until(() => main.CurrentPage is ResourceManagementViewModel && main.CurrentPage != resources, 300);
     }
 }
